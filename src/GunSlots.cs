@@ -1,0 +1,9 @@
+using UnityEngine;
+using WelbeVel;
+
+/// <summary>
+/// Holds no logic.
+/// </summary>
+public class GunSlots : MonoBehaviour {
+
+}

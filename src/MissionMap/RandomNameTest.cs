@@ -1,0 +1,15 @@
+using NorriVia;
+using UnityEngine;
+using WelbeVel.QuestManagement;
+
+namespace MissionMap
+{
+    /// <summary>
+    /// Inspector fields only. This class defines no behaviour.
+    /// </summary>
+    public class RandomNameTest : MonoBehaviour
+    {
+        public FactionType FactionType;
+        public bool GenerateName;
+    }
+}

@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using UnityEngine;
+using WelbeVel.Effects.Api;
+using WelbeVel.Effects.Impl;
+using WelbeVel.Pool.Api;
+using WelbeVel.Pool.Impl;
+
+/// <summary>
+/// Plays pooled particle effects. Instances stay in a queue in the order they were taken from the
+/// pool, until each one reports ready.
+/// </summary>
+public class PoolableEffectHandler : EffectHandlerBase
+{
+  [SerializeField] private PoolBase _pool;
+  [SerializeField] private PoolableEffect _prefab;
+  [SerializeField] private int _capacity;
+  [SerializeField] private bool _resizable; 
+
+  private Queue<Container> _queue;
+  private bool _isPlaying;
+
+  public override int ID
+  {
+    get { return this._id; }
+  }
+  public override bool IsPlaying
+  {
+    get 
+    {
+      bool isPlaying = false;
+
+      // Only the oldest queued effect is checked. Calling this before Instantiation throws, since
+      // the queue is still null.
+      if(this._queue.Count > 0)
+      {
+        isPlaying = this._queue.Peek().Effect.IsAlive;
+      }
+
+
+      return isPlaying;
+    }
+  }
+  public override int CountAlive
+  {
+    get
+    {
+      int countAlive = 0;
+      if(this._queue != null)
+      {
+        foreach (Container container in this._queue)
+        {
+          if (container.Effect.IsAlive)
+          {
+            countAlive++;
+          }
+        }
+      }
+
+      return countAlive;
+    }
+  }
+
+  public override void Instantiation(int id)
+  {
+    this._id = id;
+    this._queue = new Queue<Container>();
+
+    this._pool.Instantiation(this._prefab, this._capacity, this._resizable);
+  }
+
+  public override void Play()
+  {
+    this.Play(Vector3.zero, Quaternion.identity);
+  }
+  public override void Play(Vector3 position)
+  {
+    this.Play(position, Quaternion.identity);
+  }
+  public override void Play(Vector3 position, Quaternion rotation)
+  {
+    // Every play first replays all queued instances, then starts a new one from the pool at the
+    // given pose.
+    if(this._queue.Count > 0)
+    {
+      foreach (Container container in this._queue)
+      {
+        if (container.Effect != null)
+        {
+          container.Effect.Play();
+        }
+      }
+    }
+
+    Container container1 = new Container();
+    container1.PoolableItem = this._pool.Pop(true);
+    // Each instance's ready event removes the queue head, assuming instances finish in the order
+    // they started.
+    container1.PoolableItem.OnReady += this.Effect_OnReady;
+    container1.Effect = container1.PoolableItem.GameObject.GetComponent<IEffect>();
+    if(container1.Effect != null)
+    {
+      container1.Effect.Transform.position = position;
+      container1.Effect.Transform.rotation = rotation;
+      container1.Effect.Play();
+    }
+
+    this._queue.Enqueue(container1);
+  }
+  public override void Pause()
+  {
+    foreach (Container container in this._queue)
+    {
+      if(container.Effect != null)
+      {
+        container.Effect.Pause();
+      }
+    }
+  }
+  public override void Stop()
+  {
+    foreach (Container container in this._queue)
+    {
+      if(container.Effect != null)
+      {
+        container.Effect.Stop();
+      }
+    }
+  }
+
+  private void Effect_OnReady()
+  {
+    // Unsubscribes the head, which is not always the sender; Dequeue throws if the queue is empty.
+    Container container = this._queue.Peek();
+    container.PoolableItem.OnReady -= this.Effect_OnReady;
+    this._queue.Dequeue();
+  }
+
+  public class Container
+  {
+    public IEffect Effect;
+    public IPoolableItem PoolableItem;
+  }
+}

@@ -1,0 +1,7 @@
+public enum ThrottleType {
+	/// <summary>
+	/// Wheel is 0, the default throttle type.
+	/// </summary>
+	Wheel,
+	Arrows
+}

@@ -1,0 +1,17 @@
+namespace WelbeVel.Equipment
+{
+	public class ShopEquipmentStats : EquipmentStats
+	{
+        protected override void Refresh()
+        {
+            Damage.SetMainText(_damage);
+            Health.SetMainText(_health);
+            Speed.SetMainText(_speed);
+
+            // A stat of zero hides its whole row instead of showing 0.
+            Damage.Container.SetActive(_damage != 0);
+            Health.Container.SetActive(_health != 0);
+            Speed.Container.SetActive(_speed != 0);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace WelbeVel.IO
+{
+	/// <summary>
+	/// IOState, None, Loading, Saving
+	/// </summary>
+	public enum IOState
+	{
+		// Not currently loading or saving.
+		None,
+
+		// Currently loading.
+		Loading,
+
+		// Currently saving.
+		Saving
+	}
+}

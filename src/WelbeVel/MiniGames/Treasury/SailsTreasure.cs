@@ -1,0 +1,42 @@
+using UnityEngine;
+using WelbeVel.Serialize;
+using I2.Loc;
+
+namespace WelbeVel.MiniGames.Treasury
+{
+    /// <summary>
+    /// Same storage and merge rules as flags, but drawn from the sails list and saved under its own
+    /// key.
+    /// </summary>
+    public class SailsTreasure : FlagsTreasure
+    {
+        public override string Name
+        {
+            get { return ScriptLocalization.Get("TreasureChest/Sails"); }
+        }
+        public static new string ItemName
+        {
+            get { return ScriptLocalization.Get("TreasureChest/Sails"); }
+        }
+
+        protected override string SaveID
+        {
+            get { return "SailsUnlocks"; }
+        }
+
+        public override int AssignValue(int gold)
+        {
+            // The exclusive upper bound means indices 1 to Count-2, just as for flags.
+            var _flag = Random.Range(1, Database.Instance.Sails.Count - 1);
+            _currentFlag = Database.Instance.Sails[_flag];
+            Database.Instance.InitFlag(_currentFlag);
+
+            return GetFixedValue();
+        }
+
+        public override void DebugContent()
+        {
+            Debug.Log("Sail: " + _currentFlag.ID);
+        }
+    }
+}

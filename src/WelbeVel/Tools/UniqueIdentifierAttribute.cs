@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace WelbeVel.Tools
+{
+    public class UniqueIdentifierAttribute : PropertyAttribute
+    {
+        public UniqueIdentifierAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace WelbeVel.Tools
+{
+    public class Vector3PositionAttribute : PropertyAttribute
+    {
+        public Vector3PositionAttribute()
+        {
+        }
+    }
+}
