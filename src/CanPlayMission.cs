@@ -4,7 +4,6 @@ using WelbeVel;
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
-using AssemblyCSharp;
 
 using WelbeVel.UI;
 

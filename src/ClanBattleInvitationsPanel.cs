@@ -1,7 +1,6 @@
 using DaldeRio.Networking;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Rebuilds the list of clan battle invitations from templates whenever the server sends a list or

@@ -1,4 +1,3 @@
-using IAPAndAdvertisements;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.Linq;
-using IAPAndAdvertisements;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameSparks.Core;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Plain data holders for clan and clan-battle payloads.

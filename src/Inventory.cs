@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using IAPAndAdvertisements;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ArabicSupport;
 using DG.Tweening;
 using WelbeVel.SocialPlatforms;
 using WelbeVel.Utility;

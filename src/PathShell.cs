@@ -4,7 +4,6 @@ using WelbeVel.AI;
 using UnityEngine.AI;
 using System;
 using System.Linq;
-using Shapes;
 using DG.Tweening;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Stopwords.MiniGamesStatisticsAPI.Authentication;
 using UnityEngine;
 
 public class PiratesSocialPlatformMediator : ISocialProviderMediator

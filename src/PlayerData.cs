@@ -1,4 +1,3 @@
-using ArchimedsLab;
 using System;
 using UnityEngine.Purchasing;
 using UnityEngine;

@@ -6,7 +6,6 @@ using WelbeVel.Ranks;
 using WelbeVel.MiniGames.Treasury;
 using WelbeVel.MiniGames.Missions;
 using WelbeVel.UI;
-using Boomlagoon.JSON;
 using System;
 
 /// <summary>

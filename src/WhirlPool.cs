@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using DG.Tweening.Plugins.Options;
 
 /// <summary>
 /// While a ship is inside the trigger sphere, pulls it toward the centre and damages it each

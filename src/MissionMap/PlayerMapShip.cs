@@ -2,14 +2,12 @@ using UnityEngine;
 using UnityEngine.AI;
 using System.Collections.Generic;
 
-using Prime31.MessageKit;
 using WelbeVel.Database;
 using WelbeVel.Audio;
 using System.Collections;
 using WelbeVel;
 using WelbeVel.Timeline.UI;
 using WelbeVel.EndlessOcean;
-using SimpleJSON;
 using WelbeVel.UI;
 using WelbeVel.Hub;
 using WelbeVel.Analytics.Tracking;

@@ -1,4 +1,3 @@
-using NorriVia;
 using UnityEngine;
 using WelbeVel.QuestManagement;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GameSparks.RT;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace DaldeRio.Networking
 {

@@ -3,7 +3,6 @@ using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace DaldeRio.Networking
 {

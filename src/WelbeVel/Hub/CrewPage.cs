@@ -6,7 +6,6 @@ using WelbeVel.Analytics;
 using UnityEngine.EventSystems;
 using WelbeVel.MiniGames.Treasury;
 using DG.Tweening;
-using CbL.Extentions;
 using I2.Loc;
 
 namespace WelbeVel.Hub

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using CbL;
-using CbL.Extentions;
 
 using WelbeVel.Utility;
 using WelbeVel.UI;

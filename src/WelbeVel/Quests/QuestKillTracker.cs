@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using WelbeVel;
 using Account = WelbeVel.Account;
 using I2.Loc;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.Utility;
-using DG.Tweening.Plugins.Options;
 
 namespace WelbeVel.MiniGames.Treasury
 {
