@@ -2,7 +2,6 @@ using UnityEngine;
 using WelbeVel;
 using WelbeVel.Analytics;
 using WelbeVel.IAP;
-using WelbeVel.MissionManager;
 
 /// <summary>
 /// Holds the current purchase location so purchase events can record where the buy happened.

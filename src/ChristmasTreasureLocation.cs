@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using MissionMap;
-using MissionMap.MapTreasure;
+using static MissionMap.MapTreasure;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 #if UNITY_EDITOR
-using WelbeVel.AI;
 using UnityEditor;
 #endif
 using UnityEngine;

@@ -1,6 +1,5 @@
 using DaldeRio.Networking;
 using UnityEngine;
-using UnityEngine.Networking.Match;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using DaldeRio.Networking;
 using UnityEngine;
-using UnityEngine.Networking.Match;
 using UnityEngine.UI;
 
 /// <summary>

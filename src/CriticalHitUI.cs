@@ -1,5 +1,4 @@
 using UnityEngine;
-using WelbeVel.PlayerData;
 using WelbeVel.UI;
 
 [RequireComponent(typeof(Animator))]

@@ -1,7 +1,6 @@
 using I2.Loc;
 using UnityEngine;
 using WelbeVel.SpinTheWheel;
-using WelbeVel.Tasks;
 using DG.Tweening;
 using WelbeVel.Quests;
 

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using WelbeVel;
-using WelbeVel.Easings;
+using WelbeVel.Easing;
 using WelbeVel.MiniGames.Treasury;
 using WelbeVel.Quests;
-using WelbeVel.SaveData;
 using WelbeVel.Utility;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using WelbeVel.UI;
 using BehaviorDesigner.Runtime;
 using UnityEngine.UI;
-using WelbeVel.Save;
 
 /// <summary>
 /// Shows the end-of-game panel and offers a replay on the next difficulty or a return to menus.

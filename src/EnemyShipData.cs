@@ -1,5 +1,5 @@
 using UnityEngine;
-using WelbeVel.Easings;
+using WelbeVel.Easing;
 
 [CreateAssetMenu( fileName = "EnemyShipData", menuName = "Warships/EnemyShipData", order = 1 )]
 [System.Serializable]

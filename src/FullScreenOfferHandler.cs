@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using WelbeVel;
-using WelbeVel.Analytics.Protos;
 using WelbeVel.IAP.Products;
 using WelbeVel.IAP.SpecialOffers.UI;
 using WelbeVel.RemoteConfig;

@@ -58,7 +58,7 @@ public class GameSparkNetWorkTest : MonoBehaviour {
 
     public void OnFindMatchButtonPress()
     {
-        NetworkGameHandler.Instance.CreateQuickGame(NetworkGameHandler.TWO_PLAYER_MATCH);
+        NetworkGameHandler.Instance.CreateQuickGame(NetworkGameHandler.TWO_PLAYER_MATCH, 0);
     }
 
     public void OnSendButtonPress()

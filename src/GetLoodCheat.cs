@@ -1,5 +1,5 @@
 using UnityEngine;
-using Database;
+using static Database;
 using WelbeVel;
 
 public class GetLoodCheat : MonoBehaviour

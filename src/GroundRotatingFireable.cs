@@ -55,8 +55,8 @@ public class GroundRotatingFireable : Fireable {
 
     //projects player position forward in time
     private Vector3 GetProjectedPosition(DifficultyType type) {
-        // Recomputes at most once per second; on Easy the field keeps its initial zero.
-        if (type == DifficultyType.Easy || projectTime + 1f > Time.time) { return projectedPosition; }
+        // Recomputes at most once per second; on Normal the field keeps its initial zero.
+        if (type == DifficultyType.Normal || projectTime + 1f > Time.time) { return projectedPosition; }
 
         if (player == null) {
             Transform player = EventManager.RequestPlayer();

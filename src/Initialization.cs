@@ -9,7 +9,6 @@ using WelbeVel.Cloud;
 using WelbeVel.Analytics;
 using WelbeVel.SocialPlatforms;
 using WelbeVel.Common.Utility;
-using WelbeVel.Shop.UI;
 
 using UnityEngine.Events;
 using Firebase;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using WelbeVel;
-using Database;
+using static Database;
 using UnityEngine.Events;
 
 public class LevelUpCheatREMOVETHIS : MonoBehaviour

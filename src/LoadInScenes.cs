@@ -327,7 +327,7 @@ public class LoadInScenes : Singleton<LoadInScenes>
         DOTween.KillAll();
         asyncOperators.Clear();
 
-        TreasureQuest quest = Database.Instance.GetTreasureQuest(PlayerData.CurrentTreasureID);
+        Database.TreasureQuest quest = Database.Instance.GetTreasureQuest(PlayerData.CurrentTreasureID);
         TreasureData data = quest.TreasureData;
         asyncOperators.Add(SceneManager.LoadSceneAsync(data.MapScene));
         asyncOperators.Add(SceneManager.LoadSceneAsync("Essentials", LoadSceneMode.Additive));
@@ -483,7 +483,7 @@ public class LoadInScenes : Singleton<LoadInScenes>
 
         if (adsEnabled && !noAds && ShowAdvertisement)
         {
-            Singleton<WelbeVel.LoadingScreen.LoadingScreen>.Instance.LoadFake();
+            Singleton<WelbeVel.LoadingScreen.LoadingScreen>.Instance.LoadFake(null);
         }
         else
         {

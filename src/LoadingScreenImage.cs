@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.Audio;
-using WelbeVel.Auth;
-using WelbeVel.Connection;
-using WelbeVel.Input;
 using WelbeVel.Tools;
 using WelbeVel.Utility;
 

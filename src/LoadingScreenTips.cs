@@ -2,9 +2,6 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.Audio;
-using WelbeVel.Auth;
-using WelbeVel.Connection;
-using WelbeVel.Input;
 using WelbeVel.Tools;
 using WelbeVel.Utility;
 

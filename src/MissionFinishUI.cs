@@ -210,7 +210,7 @@ public class MissionFinishUI: MonoBehaviour {
                     for(int i = 0; i < _count; i++) {
                         // Empty loot entries get no slot, but _count still includes them. An array
                         // of only empty items shows the loot bar with no slots.
-                        if(rewards[i].Type == InventoryItemType.Empty) {
+                        if(rewards[i].Type == ItemType.None) {
                             continue;
                         }
 

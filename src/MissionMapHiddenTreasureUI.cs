@@ -2,10 +2,8 @@ using WelbeVel;
 using UnityEngine;
 using WelbeVel.UI;
 using UnityEngine.SceneManagement;
-using SceneManagerHelper = WelbeVel.MarbleMarvin.SceneManagerHelper;
 using UnityEngine.UI;
 using I2.Loc;
-using WelbeVel.MarbleMarvin;
 using DG.Tweening;
 using UnityEngine.Events;
 

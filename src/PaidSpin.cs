@@ -8,7 +8,7 @@ using DG.Tweening;
 /// <summary>
 /// Spin counter for purchased spins, kept under its own saved key apart from the daily free spins.
 /// </summary>
-public class PaidSpin : DailySpin {
+public class PaidSpin : WelbeVel.SpinTheWheel.DailySpin {
 
 	#region Save / Load
 	public override void Save(bool doSaveSpin = true){
@@ -65,7 +65,7 @@ public class PaidSpin : DailySpin {
 		ItemClaimed(CurrentItem);
 		
 		if(SpinWheelComplete != null){
-			SpinWheelComplete();
+			SpinWheelComplete.Invoke();
 		}
 
 		if(OnSpinComplete != null){

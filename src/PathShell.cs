@@ -1,6 +1,4 @@
 using UnityEngine;
-using WelbeVel.Utils;
-using WelbeVel.AI;
 using UnityEngine.AI;
 using System;
 using System.Linq;

@@ -6,7 +6,6 @@ using GameSparks.Api.Responses;
 using GameSparks.Core;
 using WelbeVel;
 using WelbeVel.Garage;
-using WelbeVel.Pause;
 using WelbeVel.Serialize;
 using WelbeVel.Tools;
 using WelbeVel.UI;

@@ -23,7 +23,7 @@ public class PlayerHealth : Health
     }
     void EventManager_OnSpecialUsed(SpecialType special, int amount)
     {
-        if (special != SpecialType.Wilds)
+        if (special != SpecialType.Repair)
             return;
 
         // Death effects are reset before healing so a revived ship does not keep showing them.

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using WelbeVel.Input;
+using WelbeVel;
 using WelbeVel.UI;
 using WelbeVel.Utility;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WelbeVel.Database;
 
 [System.Serializable]
 public class QuestIconData

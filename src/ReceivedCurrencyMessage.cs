@@ -25,7 +25,7 @@ public class ReceivedCurrencyMessage : MonoBehaviour
 
         switch (currencyType)
         {
-            case CurrencyType.FreeCurrency:
+            case CurrencyType.HardCurrency:
                 currencyName = ScriptLocalization.Get("SpecialReward/Free Gold");
                 break;
             case CurrencyType.IAPCurrency:

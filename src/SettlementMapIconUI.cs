@@ -251,7 +251,7 @@ public class SettlementMapIconUI : MapIconUI
             // but it is not tracked in the list.
             if (item != null)
             {
-                image.sprite = item.Icon.Property;
+                image.sprite = item.Icon;
                 list.Add(image);
             }
         }

@@ -5,7 +5,6 @@ using WelbeVel.Equipment;
 using WelbeVel.IAP;
 using WelbeVel.IAP.Products;
 using WelbeVel.IAP.UI;
-using WelbeVel.UtilityClasses;
 using BattleShip.IAP;
 using UnityEngine.EventSystems;
 

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using GameSparksRT;
 using UnityEngine;
 using WelbeVel.Garage;
-using WelbeVel.Ranks;
 using WelbeVel.MiniGames.Treasury;
-using WelbeVel.MiniGames.Missions;
+using UnlockType = WelbeVel.Garage.UnlockType;
 using WelbeVel.UI;
 using System;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WelbeVel.Missions;
 using WelbeVel;
 using WelbeVel.Quests;
 
@@ -52,12 +51,12 @@ public class StoryMission : Mission
     {
 
         ObjectiveConditionData data = null;
-        // If several DestroyAmount conditions exist, only the last one found is updated.
+        // If several DestroyTargets conditions exist, only the last one found is updated.
         for (int i1 = 0; i1 < Objectives.Count; i1++)
         {
             for (int i2 = 0; i2 < Objectives[i1].ObjectiveConditionData.Count; i2++)
             {
-                if(Objectives[i1].ObjectiveConditionData[i2].ConditionType == MissionObjectiveConditionType.DestroyAmount)
+                if(Objectives[i1].ObjectiveConditionData[i2].ConditionType == ConditionType.DestroyTargets)
                 {
                     data = Objectives[i1].ObjectiveConditionData[i2];
                 }

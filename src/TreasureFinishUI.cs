@@ -83,7 +83,7 @@ public class TreasureFinishUI : MonoBehaviour
         var gold = Array.Find(data.Rewards, x => x.Type == ItemType.None);
         var goldAmount = (gold != null) ? (int)gold.Amount : 0;
         Account.Instance.HardCurrency += goldAmount;
-        Items[0].SetGoldReward(gold);
+        Items[0].SetGoldReward(goldAmount);
 
         var rewardsLength = data.Rewards.Length;
 

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using WelbeVel.UI.Transitions;
 
 public class WhatsNewMenu : MonoBehaviour
 {

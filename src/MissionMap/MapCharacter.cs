@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.AI;
-using Database;
+using static Database;
 using WelbeVel.Utility;
 using WelbeVel;
 using DG.Tweening;
@@ -112,7 +112,7 @@ namespace MissionMap
 
             if (shipMesh == null)
             {
-                Ship ship = Singleton<Database>.Instance.GetShip(shipId);
+                Database.Ship ship = Singleton<Database>.Instance.GetShip(shipId);
 
                 if (ship != null)
                 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using WelbeVel.UI;
 using WelbeVel;
 using WelbeVel.Hub;
-using Database;
+using static Database;
 
 namespace MissionMap
 {

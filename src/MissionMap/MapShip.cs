@@ -1,6 +1,6 @@
 using UnityEngine;
 using WelbeVel.Quests;
-using Database;
+using static Database;
 using WelbeVel;
 using WelbeVel.Utility;
 using DG.Tweening;
@@ -201,7 +201,7 @@ namespace MissionMap
             RelationType relation = NationsManager.GetRelationshipType(NationsManager.GetAffinity(ShipData.Faction, 0.5f));
             // Only when at war and granted a pursuer slot does a ship pursue; AlwaysPersue
             // overrides both. Handlers are assigned with = so a reused ship drops the old ones.
-            if (AlwaysPersue || (relation == RelationType.War && MissionMapEvents.RequestPersuingEnemy()))
+            if (AlwaysPersue || (relation == RelationType.AtWarWith && MissionMapEvents.RequestPersuingEnemy()))
             {
                 persueIcon.enabled = true;
                 persueIcon.color = idleColor;

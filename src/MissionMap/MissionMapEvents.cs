@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
-using EventManager;
-using Database;
+using static EventManager;
+using static Database;
 using WelbeVel.Quests;
 using WelbeVel.Hub;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Database;
+using static Database;
 using WelbeVel.Hub;
 using WelbeVel.Quests;
 using UnityEngine.UI;

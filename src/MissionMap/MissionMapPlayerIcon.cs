@@ -92,7 +92,7 @@ namespace MissionMap
 			Vector3 actualPos = new Vector2(0, 0);
 			Vector3 viewportPos;
 			// While the camera shows a location, the player marker is neither moved nor shown.
-			if (cameraTarget != CameraTarget.Location)
+			if (cameraTarget != CameraTarget.MoveToTarget)
 			{
 				viewportPos = mainCam.WorldToViewportPoint(playerTransform.position);
                 // Points behind the camera project mirrored, so flipping the sign keeps the arrow
@@ -251,7 +251,7 @@ namespace MissionMap
 		private void OnCameraTargetChanged(CameraTarget target)
 		{
 			cameraTarget = target;
-			if (cameraTarget == CameraTarget.Location)
+			if (cameraTarget == CameraTarget.MoveToTarget)
 			{
                 IconOffScreen.SetActive(false);
                 IconOnScreen.SetActive(false);

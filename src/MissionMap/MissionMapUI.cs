@@ -2,7 +2,6 @@ namespace MissionMap
 {
     using UnityEngine;
     using WelbeVel;
-    using WelbeVel.FlyThrough;
     using WelbeVel.Quests;
     using WelbeVel.UI;
 

@@ -2,15 +2,12 @@ using UnityEngine;
 using UnityEngine.AI;
 using System.Collections.Generic;
 
-using WelbeVel.Database;
+using static Database;
 using WelbeVel.Audio;
 using System.Collections;
 using WelbeVel;
-using WelbeVel.Timeline.UI;
-using WelbeVel.EndlessOcean;
 using WelbeVel.UI;
 using WelbeVel.Hub;
-using WelbeVel.Analytics.Tracking;
 
 namespace MissionMap
 {

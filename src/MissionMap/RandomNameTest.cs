@@ -1,5 +1,4 @@
 using UnityEngine;
-using WelbeVel.QuestManagement;
 
 namespace MissionMap
 {

@@ -1,4 +1,4 @@
-// Stand-in for Behavior Designer (BehaviorDesigner.Runtime.Tasks, .Tasks.Movement): src imports these namespaces (GameManager, Player, NetworkArena) and names no type in them.
+// Stand-in for Behavior Designer (BehaviorDesigner.Runtime.Tasks, .Tasks.Movement): src imports these namespaces (GameManager, Player, NetworkArena); NetworkArena keeps a NavMeshMovement task field.
 namespace BehaviorDesigner.Runtime.Tasks
 {
     internal static class TasksNamespace
@@ -8,7 +8,8 @@ namespace BehaviorDesigner.Runtime.Tasks
 
 namespace BehaviorDesigner.Runtime.Tasks.Movement
 {
-    internal static class MovementNamespace
+    // A movement task of a behaviour tree; the stand-in runs no tree.
+    public class NavMeshMovement
     {
     }
 }

@@ -1,4 +1,3 @@
-using BattleShip.UI.Garage;
 using UnityEngine;
 using WelbeVel;
 using WelbeVel.Garage;

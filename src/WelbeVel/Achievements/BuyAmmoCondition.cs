@@ -44,7 +44,7 @@ namespace WelbeVel.Achievements
 				{
 					// Non-standard generation uses the stored maxAmount rolled in
 					// FirstTimeCreated; standard generation reads the fixed Amount.
-					if(buyAmmoData.GenerateType != GenerateType.Standard)
+					if(buyAmmoData.GenerateType != GenerateType.None)
 						return maxAmount;
 					else
 						return buyAmmoData.Amount;

@@ -43,7 +43,7 @@ namespace WelbeVel.Achievements
 				CollectingResourcesData collectResource = data as CollectingResourcesData;
 				if(collectResource != null)
 				{
-					if(collectResource.GenerateType != GenerateType.Standard)
+					if(collectResource.GenerateType != GenerateType.None)
 						return maxAmount;
 					else
 						return collectResource.Amount;
@@ -68,7 +68,7 @@ namespace WelbeVel.Achievements
 		protected virtual void EventManager_OnItemAmountChanged(InventoryType type, InventoryItem item)
 		{
 			// Gold is excluded, so only other resource items add to progress.
-			if(item.Type != Tools.ResourceItem.GOLD)
+			if(item.Type != ItemType.None)
 			{
 				// Fractional item amounts are rounded to the nearest whole number before they are
 				// added.

@@ -1,6 +1,4 @@
 using System;
-using WelbeVel.BoltTools;
-using WelbeVel.Menus;
 using WelbeVel.Serialize;
 using WelbeVel.TimeTools;
 using WelbeVel.Utility;

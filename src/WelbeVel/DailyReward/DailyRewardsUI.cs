@@ -296,7 +296,7 @@ namespace WelbeVel.DailyReward
 
                 _effectWaitButton = index;
                 // The event name uses the cycle's start day, not the slot's day.
-                AnalyticsManager.CreateEvent("DailyLogin_Day_" + _saveData.Day + "_ItemName_" + reward.GetName(rewardSaveData));
+                AnalyticsManager.CreateEvent("DailyLogin_Day_" + _saveData.Day + "_ItemName_" + reward.GetName(rewardSaveData), null);
             }
         }
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel;
 using WelbeVel.UI;
-using WelbeVel.Sound;
 using WelbeVel.Garage;
 
 namespace WelbeVel.Garage {

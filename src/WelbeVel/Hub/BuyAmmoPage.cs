@@ -90,9 +90,9 @@ namespace WelbeVel.Hub
 
 			// Grants the ammo, refreshes the row and notifies listeners only after the currency
 			// purchase succeeds.
-			if (WelbeVel.Singleton<WelbeVel.Hub.Account>.Instance.HardCurrencyProperty.PurchaseItem(listItem.price, listItem.BuyButton.transform.position, projectileData.Type.ToString()))
+			if (WelbeVel.Singleton<Account>.Instance.HardCurrencyProperty.PurchaseItem(listItem.price, listItem.BuyButton.transform.position, projectileData.Type.ToString()))
 			{
-                WelbeVel.Singleton<WelbeVel.Hub.Account>.Instance.AddAddAmmo(projectileData.Type, 1);
+                WelbeVel.Singleton<Account>.Instance.AddAddAmmo(projectileData.Type, 1);
 				SetListdata(listItem, projectileData, index);
 
                 if (OnBuyAmmo != null) { OnBuyAmmo(projectileData.Type); }

@@ -45,7 +45,7 @@ namespace WelbeVel.Hub
             // Returns false before the first jump or once the tween has completed or been killed.
             return _jumpTween != null && _jumpTween.IsPlaying();
         }
-        public virtual Tween DoJumpFx(Transform endPos, float duration)
+        public virtual Tween DoJumpFx(Transform endPos, float duration = 1f)
         {
             Vector3 startPos = GemImage.transform.position;
             if (_jumpTween != null)

@@ -267,7 +267,7 @@ namespace WelbeVel.Hub
 			var itemStats = item.Stats;
 			var marketItem = _marketTab.GetMarketItem(itemStats.ItemType);
 
-			var stateType = marketItem.LockedLvl > MenuData.GetLevel() ? MarketResourceItem.StateType.Locked : MarketResourceItem.StateType.None;
+			var stateType = marketItem.LockedLvl > MenuData.GetLevel() ? MarketResourceItem.StateType.Locked : MarketResourceItem.StateType.UnLocked;
 			var totalPrice = CalcItemPrice(itemStats, marketItem);
 			var ownedResourceAmount = Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(_currentInventoryItems, itemStats.ItemType));
 			var stackMaxSize = _marketTab.GetMaxStackSize(_inventoryType);
@@ -326,7 +326,7 @@ namespace WelbeVel.Hub
 		{
 			// Outside a faction settlement, or for Nations, prices ignore affinity; otherwise
 			// faction affinity, with 0.5 as the fallback, scales the price.
-			if (_settlementAddon == null || _settlementAddon.Faction == Faction.Nations)
+			if (_settlementAddon == null || _settlementAddon.Faction == FactionType.None)
 			{
 				return Mathf.RoundToInt(itemStats.BuyPrice * marketItem.Multiplier * _marketTab.OverallMultiplier);
 			}

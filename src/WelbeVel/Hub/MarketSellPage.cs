@@ -102,7 +102,7 @@ namespace WelbeVel.Hub
         /// </summary>
         protected override int CalcItemPrice(ItemStats itemStats, MarketBuyTab.MarketItem marketItem)
         {
-            if (_settlementAddon == null || _settlementAddon.Faction == Faction.None)
+            if (_settlementAddon == null || _settlementAddon.Faction == FactionType.None)
             {
                 return Mathf.RoundToInt(itemStats.BuyPrice * marketItem.Multiplier * _marketTab.OverallMultiplier);
             }

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using WelbeVel.BoltTools;
 using WelbeVel.Quests;
 using WelbeVel.Serialize;
 using WelbeVel.TimeTools;

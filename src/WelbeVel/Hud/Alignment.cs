@@ -1,4 +1,3 @@
-using WelbeVel.Services.Core;
 
 namespace WelbeVel.Hud
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using WelbeVel.Phone;
 namespace WelbeVel.Hud {
 	public class ObjectiveIcon : MonoBehaviour {
 		public UnityEngine.UI.Image UIIconPrefab;

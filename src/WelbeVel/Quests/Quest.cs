@@ -1,5 +1,4 @@
 using System;
-using WelbeVel.Economy;
 
 namespace WelbeVel.Quests
 {

@@ -83,7 +83,7 @@ namespace WelbeVel.Quests
             int combatLevel = Singleton<Account>.Instance.Level;
             int exp = RewardManager.GetExperienceFromQuestLevel(combatLevel);
             // Only the first reward item is used.
-            InventoryItem reward = RewardManager.GetReward(exp)[0];
+            InventoryItem reward = RewardManager.GetReward(exp, 1)[0];
 
             // An active BetterQuests power-up treats every quest as daily, tripling rewards and
             // targets.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using WelbeVel;
-using Account = WelbeVel.Account;
 using I2.Loc;
 
 namespace WelbeVel.Quests

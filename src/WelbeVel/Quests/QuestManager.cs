@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using WelbeVel.Tutorials;
 using WelbeVel.Analytics;
 using WelbeVel.SocialPlatforms;
 

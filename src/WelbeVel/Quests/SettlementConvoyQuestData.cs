@@ -44,7 +44,7 @@ namespace WelbeVel.Quests
                 return I2.Loc.ScriptLocalization.Get("Quests/Claim reward");
 
             SettlementConvoyQuest convoy = SettlementQuestData as SettlementConvoyQuest;
-            return I2.Loc.ScriptLocalization.Get("Quests/Convoy Description Structure").Replace("%{LOCATION_NAME}", convoy.DeliveryLocation.GetLocationName());
+            return I2.Loc.ScriptLocalization.Get("Quests/Convoy Description Structure").Replace("%{LOCATION_NAME}", GetGameplayNames.GetLocationName(convoy.DeliveryLocation));
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace WelbeVel.Quests
                     int index = Mathf.Clamp(DescriptionIndex, 0, DeliverLocations.Length - 1);
                     return I2.Loc.ScriptLocalization.Get("Quests/Deliver Description Structure").Replace("%{ITEM_AMOUNT}", DeliverLocations[index].Amount.ToString()).
                 Replace("%{ITEM_TYPE_SINGULAR_PLURAL}", I2.Loc.ScriptLocalization.Get("Resources/Item_" + DeliverLocations[index].ItemType.ToString() + (DeliverLocations[index].Amount > 1 ? "_plural" : "_singular"))).
-                Replace("%{LOCATION_NAME}", DeliverLocations[index].DeleverLocation.GetLocationName());
+                Replace("%{LOCATION_NAME}", GetGameplayNames.GetLocationName(DeliverLocations[index].DeleverLocation));
                 }
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using WelbeVel.Utility;
+using WelbeVel.UI;
 using XmlIgnore = System.Xml.Serialization.XmlIgnoreAttribute;
 
 namespace WelbeVel.Quests
@@ -64,7 +65,7 @@ namespace WelbeVel.Quests
 
             return I2.Loc.ScriptLocalization.Get("Quests/Deliver Description Structure").Replace("%{ITEM_AMOUNT}", Amount.ToString()).
                 Replace("%{ITEM_TYPE_SINGULAR_PLURAL}", I2.Loc.ScriptLocalization.Get("Resources/Item_" + ItemType.ToString() + (Amount > 1 ? "_plural" : "_singular"))).
-                Replace("%{LOCATION_NAME}", LocationID.GetLocationName());
+                Replace("%{LOCATION_NAME}", GetGameplayNames.GetLocationName(LocationID));
         }
 
         /// <summary>

@@ -228,7 +228,7 @@ namespace WelbeVel.SocialPlatforms {
         /// <summary>
         /// Each progress change saves the whole achievement set immediately.
         /// </summary>
-        public void IncrementProgress(string name, int amount) {
+        public void IncrementProgress(string name, int amount = 1) {
             DispatchProgress(name, amount, AddToProgress);
             SaveData();
         }
@@ -243,7 +243,7 @@ namespace WelbeVel.SocialPlatforms {
             SaveData();
         }
 
-        public void IncrementCollection(string collectionName, int amount) {
+        public void IncrementCollection(string collectionName, int amount = 1) {
             if (achievementProps == null) {
                 return;
             }

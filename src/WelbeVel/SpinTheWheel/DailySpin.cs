@@ -3,7 +3,6 @@ using DG.Tweening;
 using I2.Loc;
 using UnityEngine;
 using WelbeVel;
-using WelbeVel.Missions;
 using WelbeVel.UI;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -277,34 +277,11 @@ namespace WelbeVel.Tutorial
                 currentMenu = menu;
                 menu.MenuState = menuState;
 
-                switch (menuState)
-                {
-                    case MenuState.Close:
-                        InvokeMenuState(menu.MenuClosed);
-                        menu.Holder.gameObject.SetActive(false);
-                        this.FunctionCall<IMenuClose>(menu.Holder.gameObject, "MenuClose");
-                        break;
-
-                    case MenuState.Disable:
-                        InvokeMenuState(menu.MenuDisable);
-                        menu.Holder.gameObject.SetActive(false);
-                        this.FunctionCall<IMenuDisable>(menu.Holder.gameObject, "MenuDisable");
-                        break;
-
-                    // Activated before the events run so listeners see an active holder.
-                    case MenuState.Open:
-                        menu.Holder.gameObject.SetActive(true);
-                        InvokeMenuState(menu.MenuOpen);
-                        this.FunctionCall<IMenuOpen>(menu.Holder.gameObject, "MenuOpen");
-                        break;
-                }
+                // Shared with MenuManager: the holder is shown before the Open event runs, so
+                // listeners see an active holder, and hidden after the others.
+                UnityEngine.Events.UnityEvent stateEvent = menuState == MenuState.Open ? menu.MenuOpen : menuState == MenuState.Disable ? menu.MenuDisable : menu.MenuClosed;
+                MenuUtilitys.SetMenuState(menu.Holder.gameObject, menuState, stateEvent);
             }
-        }
-
-        protected void InvokeMenuState(UnityEngine.Events.UnityEvent unityEvent)
-        {
-            if (unityEvent != null)
-                unityEvent.Invoke();
         }
 
         protected void MenuChanged(TutorialInfo menu)
@@ -312,33 +289,6 @@ namespace WelbeVel.Tutorial
             if (OnMenuChanged != null)
                 OnMenuChanged(menu);
         }
-
-        #region FunctionCall
-        /// <summary>
-        /// Call a function of a component in a GameObject
-        /// </summary>
-        /// <typeparam name="T">Component type</typeparam>
-        /// <param name="menu">Game object to perform the function call</param>
-        /// <param name="methodName">Method name of the function to be invoked</param>
-        /// <param name="paratmeters">The invoked methods parameters</param>
-        protected void FunctionCall<T>(GameObject menu, string methodName, object[] paratmeters = null) where T : class
-        {
-            T[] scripts = menu.GetComponents<T>();
-            if (scripts == null)
-            {
-                return;
-            }
-
-            MethodInfo methodInfo = typeof(T).GetMethod(methodName);
-            foreach (var script in scripts)
-            {
-                if (scripts != null)
-                {
-                    methodInfo.Invoke(script, paratmeters);
-                }
-            }
-        }
-        #endregion
 
         #endregion
 

@@ -197,7 +197,7 @@ namespace UnityEngine
             return other.FirstOrDefault(t => t.FullName.Replace('+', '.') == name) ?? (other.Length == 1 ? other[0] : Type.GetType(name, false));
         }
 
-        // The asset's type: the requested one, or the "$type" named in the data when it is one of those.
+        // The asset's type: the "$type" named in the data, else the requested one (Fit then checks it against the request).
         static Type TypeOf(JObject jo, Type requested)
         {
             string named = (string)jo["$type"];
@@ -206,12 +206,12 @@ namespace UnityEngine
                 return requested;
             }
             Type t = FindType(named);
-            if (t == null)
+            if (t == null || !typeof(Object).IsAssignableFrom(t))
             {
                 Debug.LogError("Asset data: unknown or ambiguous type \"" + named + "\"");
                 return requested;
             }
-            return requested.IsAssignableFrom(t) || typeof(Component).IsAssignableFrom(requested) ? t : requested;
+            return t;
         }
 
         // One load, with the assets it reaches; loaded ScriptableObjects get Awake/OnEnable once the outermost load ends.
@@ -242,7 +242,7 @@ namespace UnityEngine
         {
             Type t = TypeOf(jo, requested);
             bool prefab = typeof(GameObject).IsAssignableFrom(t) || typeof(Component).IsAssignableFrom(t)
-                || (t == typeof(Object) && (jo["components"] != null || jo["children"] != null));
+                || jo["components"] != null || jo["children"] != null;
             if (prefab)
             {
                 return BuildPrefab(jo, name, key, path);
@@ -257,7 +257,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            asset.name = name;
+            asset.name = name ?? t.Name;
             if (key != null)
             {
                 cache[key] = asset;
@@ -336,7 +336,7 @@ namespace UnityEngine
 
         static GameObject BuildNode(JObject jo, string name, Transform parent, List<KeyValuePair<Component, JObject>> fill, List<GameObject> inactive)
         {
-            GameObject go = new GameObject((string)jo["name"] ?? name);
+            GameObject go = new GameObject((string)jo["name"] ?? name ?? "GameObject");
             if (parent != null)
             {
                 go.transform.SetParent(parent, false);
@@ -455,7 +455,7 @@ namespace UnityEngine
 
         internal static Object Inline(JObject jo, Type type)
         {
-            return Fit(Build(jo, type, (string)jo["name"] ?? type.Name, null, null), type);
+            return Fit(Build(jo, type, (string)jo["name"], null, null), type);
         }
     }
 

@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using WelbeVel.IAP.Products;
 using WelbeVel.UI;
-using IAP;
 using UnityEngine.Purchasing;
 
 namespace WelbeVel.IAP.UI

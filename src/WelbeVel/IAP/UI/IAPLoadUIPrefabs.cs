@@ -79,7 +79,7 @@ namespace WelbeVel.IAP.UI
                     {
                         products.Add(defaultProduct);
                     }
-                    else if (TypesArray.Contains(product.GetType()))
+                    else if (System.Array.IndexOf(TypesArray, product.GetType()) >= 0)
                     {
                         products.Add(defaultProduct);
                     }

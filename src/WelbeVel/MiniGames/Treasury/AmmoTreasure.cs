@@ -1,5 +1,4 @@
 using UnityEngine;
-using WelbeVel.AudioSystem;
 using I2.Loc;
 
 namespace WelbeVel.MiniGames.Treasury

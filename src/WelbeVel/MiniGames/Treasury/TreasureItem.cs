@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using UnityEngine;
-using WelbeVel.AudioSystem;
 using WelbeVel.Garage;
 using I2.Loc;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using WelbeVel.AudioSystem;
 using WelbeVel.Garage;
-using WelbeVel.PowerUps;
 
 namespace WelbeVel.MiniGames.Treasury
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using WelbeVel.Services.Core;
 using WelbeVel.Utility;
 
 namespace WelbeVel.GamerServices.DailyReward.Service

@@ -3,7 +3,6 @@ using WelbeVel.IAP.UI;
 using UnityEngine.UI;
 using WelbeVel.IAP.Products;
 using System.Text;
-using IAP;
 using System;
 using WelbeVel.Analytics;
 using UnityEngine.Purchasing;

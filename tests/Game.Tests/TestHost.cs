@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+// The engine stand-in keeps static state (objects, time, PlayerPrefs): tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The host's part for a test: a fresh engine on a fresh save folder, with the repo's data files (Assets/).
+public static class TestHost
+{
+    public static string NewSave()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
+        Restart();
+        return dir;
+    }
+
+    // A restart of the game on the same save folder.
+    public static void Restart()
+    {
+        Engine.Reset();
+        Time.timeScale = 1f;
+    }
+
+    public static T Add<T>(string name = null) where T : Component
+    {
+        return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+    }
+
+    // A tap as the input module sends it: down, up, click.
+    public static void Tap(GameObject target)
+    {
+        if (EventSystem.current == null)
+        {
+            Add<EventSystem>();
+        }
+        var data = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+    }
+}
