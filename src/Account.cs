@@ -305,7 +305,7 @@ public class Account : Singleton<Account>
         {
             if (_noAds == -1)
             {
-                long gameTimeSeconds = PlayerStatsManager.Instance.GetStat("game_time");
+                long gameTimeSeconds = PlayerStatsManager.Instance.GetStat(PlayerStatsUpdater.Game_Time);
                 _noAds = (!MadePurchase && (gameTimeSeconds > adCooldown)) ? 0 : 1;
             }
             return _noAds == 0 ? false : true;

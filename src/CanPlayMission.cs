@@ -215,8 +215,7 @@ public class CanPlayMission : MonoBehaviour
                 }
             }
 
-            // Compares the difficulty with the mission index, not with the stored difficulty.
-            if(newSelectedDifficulty != (int)index)
+            if(newSelectedDifficulty != Singleton<LoadInScenes>.Instance.Difficulty)
             {
                 Singleton<LoadInScenes>.Instance.Difficulty = newSelectedDifficulty;
                 DifficultyToggleGroup.SelectedIndex = newSelectedDifficulty;

@@ -20,6 +20,7 @@ public class EnemyHealth : Health
         base.Death();
 
         EventManager.EnemyKilled(transform);
+        EventManager.DropPickup(transform.position);
         SinkShip();
 
         // Removes the visibility component so a sinking ship is no longer treated as visible.

@@ -662,6 +662,18 @@ public class EventManager {
         if (OnFireSpecial != null)
             OnFireSpecial();
     }
+
+    public static void SpecialClick(SpecialType type, int amount)
+    {
+        if (OnSpecialClick != null)
+            OnSpecialClick(type, amount);
+    }
+
+    public static void SpecialUsed(SpecialType type, int amount)
+    {
+        if (OnSpecialUsed != null)
+            OnSpecialUsed(type, amount);
+    }
     #endregion
     #region Mission Methods
 

@@ -6,8 +6,8 @@ using WelbeVel.Analytics;
 using WelbeVel.Utility;
 
 /// <summary>
-/// Paged flag shop; each flag costs 20 hard currency and owned IDs are stored as one
-/// space-separated string.
+/// Paged flag shop; each flag costs 20 hard currency. Owned IDs are the XML list under
+/// "FlagUnlocks" and the chosen flag is the current ship's FlagId, as on the other flag pages.
 /// </summary>
 public class FlagShop : MonoBehaviour
 {
@@ -44,7 +44,7 @@ public class FlagShop : MonoBehaviour
 
     private void GetCurrentFlag()
     {
-        string Key = SecurePlayerPrefs.GetString("CurrentFlag", "Default");
+        string Key = string.IsNullOrEmpty(Account.Instance.CurrentShipSaveData.FlagId) ? "Default" : Account.Instance.CurrentShipSaveData.FlagId;
         CurrentFlagImage.sprite = Database.Instance.GetFlag(Key).Icon;
         Flag flag = FindObjectOfType<Flag>();
         if (flag != null)
@@ -60,9 +60,9 @@ public class FlagShop : MonoBehaviour
 
     private void DeSerializeLocks()
     {
-        // An empty stored string splits into one empty entry, which marks a first run; Default is
-        // then granted and saved.
-        string[] Keys = SecurePlayerPrefs.GetString("FlagUnlocks", string.Empty).Split(' ');
+        // The XML list the flag pages share; none stored gives one empty entry, which marks a first
+        // run; Default is then granted and saved.
+        string[] Keys = (WelbeVel.Serialize.SerializeToString.XmlDeserializeFromString<List<string>>(SecurePlayerPrefs.GetString("FlagUnlocks", string.Empty)) ?? new List<string> { string.Empty }).DefaultIfEmpty(string.Empty).ToArray();
         if (!string.IsNullOrEmpty(Keys[0]))
         {
             for (int i = 0; i < Keys.Length; i++)
@@ -79,17 +79,7 @@ public class FlagShop : MonoBehaviour
 
     private void Serialize()
     {
-        string newEntry = string.Empty;
-        foreach (string val in unlocked)
-        {
-            // IDs are space-joined, so an ID containing a space would split into two on the next
-            // load.
-            newEntry += val + " ";
-        }
-        // Drops the trailing space; unlocked always holds at least Default here, so the string is
-        // never empty.
-        newEntry = newEntry.Remove(newEntry.Length - 1);
-        SecurePlayerPrefs.SetString("FlagUnlocks", newEntry);
+        SecurePlayerPrefs.SetString("FlagUnlocks", WelbeVel.Serialize.SerializeToString.XmlSerializeToString(unlocked.ToList()));
     }
 
     public void Purchase(int Index)
@@ -107,14 +97,14 @@ public class FlagShop : MonoBehaviour
                 Serialize();
                 // Redraws the current page so the bought slot switches from Purchase to Owned.
                 TurnPage(0);
-                SecurePlayerPrefs.SetString("CurrentFlag", flag);
+                Account.Instance.CurrentShipSaveData.FlagId = flag; ShipStats.SaveStats(Account.Instance.CurrentPlayerShipData.name, Account.Instance.CurrentShipSaveData);
                 GetCurrentFlag();
                 AnalyticsManager.CreateEvent("Flags", "Purchased " + flag);
             }
         }
         else
         {
-            SecurePlayerPrefs.SetString("CurrentFlag", flag);
+            Account.Instance.CurrentShipSaveData.FlagId = flag; ShipStats.SaveStats(Account.Instance.CurrentPlayerShipData.name, Account.Instance.CurrentShipSaveData);
             GetCurrentFlag();
         }
     }

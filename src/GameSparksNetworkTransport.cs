@@ -164,8 +164,9 @@ public class GameSparksNetworkTransport : ITransport
       this.onAuthorizedExternalCallback = mAuthCallback;
 
       // The random fallback name falls in 11111..99998, since Random.Next excludes its upper
-      // bound; it is generated on each call and never saved here.
+      // bound; it is generated once and kept as the player's name.
       string displayName = PlayerPrefs.GetString(PlayerDisplayNameKey, "Player#" + new System.Random().Next(11111, 99999));
+      PlayerPrefs.SetString(PlayerDisplayNameKey, displayName);
       Debug.Log("Authenticating as user [" + displayName + "]");
 
       switch (authType)
@@ -725,6 +726,7 @@ public class GameSparksNetworkTransport : ITransport
 			GameSparksLocalUser gsUser = (Social.localUser as GameSparksLocalUser);
 			if(gsUser != null) {
 				gsUser.ChangeUsername(newName);
+				PlayerPrefs.SetString(PlayerDisplayNameKey, newName);
             	Log ("Setting display name to: " + newName);
 			} else {
 				Debug.LogError("GameSparksTransport: Error wrong Social platform in use, it needs to be GameSparksSocialPlatform !");

@@ -170,7 +170,7 @@ public class LevelManager : MonoBehaviour
     UnlockedDifficulty(LoadInScenes.Instance.CurrentMission, (DifficultyType)LoadInScenes.Instance.Difficulty);
 
     // check how often we've done this level, and prompt user to rate game to increment counter
-    PlayerPrefs.SetInt("AskToRate", SecurePlayerPrefs.GetInt("AskToRate") + 1);
+    PlayerPrefs.SetInt("AskToRate", PlayerPrefs.GetInt("AskToRate") + 1);
   }
 
   public void UnlockedDifficulty(int level, DifficultyType difficulty)

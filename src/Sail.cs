@@ -15,7 +15,7 @@ public class Sail : Flag
             }
             else
             {
-                mat.mainTexture = Singleton<Database>.Instance.GetFlag(banner).Texture;
+                mat.mainTexture = Singleton<Database>.Instance.GetSail(banner).Texture;
             }
             rend.material = mat;
         }

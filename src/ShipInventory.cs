@@ -107,9 +107,9 @@ public class ShipInventory : Inventory
 
     protected static void MoveAll(Inventory from, Inventory to)
     {
-        foreach (InventoryItem item in from.GetItems.ToArray())
+        for (int i = 0; i < (int)ItemType.COUNT; i++)
         {
-            if (item != null) Move(from, to, item.Type, Mathf.RoundToInt(item.Amount), false);
+            Move(from, to, (ItemType)i, Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(from.GetItems, (ItemType)i)), false);
         }
         Moved(from, to, ItemType.COUNT);
     }

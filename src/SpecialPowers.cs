@@ -44,8 +44,18 @@ public class SpecialPowers : MonoBehaviour
 		Account.Instance.OnChanged -= OnChanged;
 	}
 	
+	// Spends one charge from the account; the events carry the stock held at the click.
 	void Onclick(SpecialType type)
     {
+		int amount;
+		Account.Instance.SpecialPowerAmounts.Property.TryGetValue(type, out amount);
+		EventManager.SpecialClick(type, amount);
+		if (amount > 0)
+		{
+			Account.Instance.SpecialPowerAmounts.Property[type] = amount - 1;
+			EventManager.SpecialUsed(type, amount);
+			Account.Instance.AccountChanged();
+		}
     }
 	
 	/// <summary>

@@ -261,9 +261,8 @@ public class StartMenu : MonoBehaviour
 
 		PushNotification.RemoveAllLocalNotifications();
 		SecurePlayerPrefs.DeleteAll();
-		Singleton<Account>.Instance.Load();
 
-		// Purchase flags are read after the wipe and Account reload, then replayed through
+		// Purchase flags are read after the wipe, then replayed through
 		// OnProductPurchase to restore owned products.
 		for (int i = 0; i < products.Length; i++)
 		{
@@ -295,6 +294,7 @@ public class StartMenu : MonoBehaviour
 		SecurePlayerPrefs.SetInt("IAPCurrency", Mathf.Max(purchasedIAPCurrency, 5));
 		// Any purchase, product or currency, turns ads off.
 		SecurePlayerPrefs.SetInt("CanShowAd", hasPurchased ? 0 : 1);
+		Singleton<Account>.Instance.Load();
 
 		QuestManager.Initialise();
 	}

@@ -389,7 +389,7 @@ namespace MissionMap
 					if (locationIndex == -1 || Vector3.SqrMagnitude(mapHit.point - mapLocations[locationIndex].transform.position) > SHIP_CLICK_DISTANCE)
 					{
 						NavMeshHit destinationHit;
-						if (!Physics.Raycast(mapRay, out mapHit, float.PositiveInfinity, EnemyLayer) && NavMesh.SamplePosition(mapHit.point, out destinationHit, 1000.0f, NavMesh.AllAreas) && (Vector3.SqrMagnitude(destinationHit.position - _transform.position) > MIN_DESTINATION_DISTANCE))
+						if (!Physics.Raycast(mapRay, float.PositiveInfinity, EnemyLayer) && NavMesh.SamplePosition(mapHit.point, out destinationHit, 1000.0f, NavMesh.AllAreas) && (Vector3.SqrMagnitude(destinationHit.position - _transform.position) > MIN_DESTINATION_DISTANCE))
 						{
 							NavAgentSetActive(true);
 							if (lockedTarget)

@@ -12,9 +12,11 @@ public static class TestHost
 {
     public static string NewSave()
     {
+        // The previous game is ended first: what it saves on its way out stays in its own folder.
+        Restart();
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
-        Restart();
+        PlayerPrefs.ReloadFromDisk();
         return dir;
     }
 

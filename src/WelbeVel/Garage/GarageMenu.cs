@@ -135,11 +135,13 @@ namespace WelbeVel.Garage
         }
 
         /// <summary>
-        /// Announces that the ship at index became owned (bought here, by IAP or as a reward).
+        /// Announces that the ship at index became owned (bought here, by IAP or as a reward); its
+        /// saved stats are read again first.
         /// </summary>
         public void ItemPurchased(int index)
         {
             if (Items == null || index < 0 || index >= Items.Count) return;
+            Items[index].Load();
             if (OnItemPurchased != null) OnItemPurchased(Items[index]);
             if (index == _currentItemIndex || Items[index] == CurrentItem) ItemChanged();
         }

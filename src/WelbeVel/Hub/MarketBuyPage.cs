@@ -79,9 +79,9 @@ namespace WelbeVel.Hub
 			MenuManager.Instance.OnMenuChanged += OnMenuChanged;
 		}
 
-		protected virtual void Destroyed()
+		protected virtual void OnDestroy()
 		{
-			MenuManager.Instance.OnMenuChanged -= OnMenuChanged;
+			if (MenuManager.Instance != null) MenuManager.Instance.OnMenuChanged -= OnMenuChanged;
 		}
 
 		protected override void OnEnable()

@@ -481,6 +481,7 @@ namespace WelbeVel.IAP
 
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
+      FailPurchaseProduct("OnPurchaseFailed: " + failureReason, product == null ? null : System.Array.Find(IAPProductsData.IAPProducts, (IAPProduct p) => p != null && p.GlobalPlatformId == product.definition.id));
     }
 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)

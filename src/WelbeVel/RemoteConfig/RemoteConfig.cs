@@ -73,9 +73,9 @@ namespace WelbeVel.RemoteConfig
             // forced to 0, until fetched values are activated.
             FirebaseRemoteConfig.SetDefaults(configData);
             Task fetchTask = FirebaseRemoteConfig.FetchAsync();
-            // Without a scheduler argument, FetchComplete runs on a thread-pool thread, and so
-            // does anything it triggers.
-            fetchTask.ContinueWith(FetchComplete);
+            // FetchComplete runs where the fetch completes (the frame loop), not on a thread-pool
+            // thread, so what it triggers never races the game.
+            fetchTask.ContinueWith(FetchComplete, TaskContinuationOptions.ExecuteSynchronously);
 
             // Builds handlers from the defaults right away without saving, so queries get answers
             // before the fetch finishes.

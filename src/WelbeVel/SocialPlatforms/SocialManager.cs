@@ -35,9 +35,8 @@ namespace WelbeVel.SocialPlatforms {
         public string TwitterURL { get { return socialInfo.TwitterURL; } }
         public string InstagramURL { get { return socialInfo.InstagramURL; } }
 
-        public string MoreGamesURL {
+        public string RateMeURL {
             get {
-                // MoreGamesURL is built from GetRateMe while RateMeURL is built from GetMoreGames.
                 // Both are null-checked and return an empty string when there is no entry.
                 SocialLinkID more = socialInfo.GetRateMe(Application.platform);
                 if (more == null)
@@ -54,7 +53,7 @@ namespace WelbeVel.SocialPlatforms {
             }
         }
 
-        public string RateMeURL {
+        public string MoreGamesURL {
             get {
                 SocialLinkID rateMe = socialInfo.GetMoreGames(Application.platform);
                 if (rateMe == null)
@@ -74,6 +73,7 @@ namespace WelbeVel.SocialPlatforms {
 
         protected override void Ini() {
             socialInfo = LoadSocialInfo();
+            SocialStatsManager.Register();
         }
 
         public static SocialInfo LoadSocialInfo() {

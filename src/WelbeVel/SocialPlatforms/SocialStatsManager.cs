@@ -30,6 +30,7 @@ namespace WelbeVel.SocialPlatforms {
         }
         public static void Register() {
             SocialManager.OnAuthenticated += Instance.OnAuthentication;
+            Instance.LoadData();
 
         }
         public void OnAuthentication(bool success) {
@@ -81,9 +82,8 @@ namespace WelbeVel.SocialPlatforms {
 
             //[....] LOAD ACHIEVEMENTS
             var deserialized = Serialize.SerializeToString.XmlDeserializeFromString<Achievement[]>(SecurePlayerPrefs.GetString("AchievementStats", string.Empty));
-            // With no saved XML the merge is skipped entirely, so achievementProps stays empty and
-            // later name lookups log "not found".
-            if ((deserialized != null) && (collection != null) && (collection.Achievements != null)) {
+            // With no saved XML (a new player) the collection starts from its own values.
+            if ((collection != null) && (collection.Achievements != null)) {
                 foreach (var saveAch in collection.Achievements) {
                     // Add throws on a duplicate name, so names in the collection asset must be
                     // unique.
@@ -114,7 +114,7 @@ namespace WelbeVel.SocialPlatforms {
 
             //[....] LOAD LEADERBOARDS
             var desLeaderboard = Serialize.SerializeToString.XmlDeserializeFromString<LeaderboardStat[]>(SecurePlayerPrefs.GetString("LeaderboardStats", string.Empty));
-            if (desLeaderboard != null && leaderboardsCollection != null) {
+            if (leaderboardsCollection != null) {
                 foreach (var saveBoard in leaderboardsCollection.Leaderboards) {
                     leaderboardProps.Add(saveBoard.Name, saveBoard);
 
@@ -408,23 +408,21 @@ namespace WelbeVel.SocialPlatforms {
             }
 
             if (Social.localUser.authenticated) {
-                // Here the dictionary keys, which are local names, are sent as IDs, unlike
-                // DispatchProgress, which sends GetID(name).
                 foreach (var data in achievementProps) {
                     Achievement achievement = data.Value;
                     switch (achievement.ProgressType) {
                         case AchievementProgressType.Single:
                             if (achievement.Completed)
-                                ForwardProgress(data.Key, data.Value.Progress);
+                                ForwardProgress(SocialManager.Instance.GetID(data.Key), data.Value.Progress);
                             break;
                         case AchievementProgressType.Step:
-                            ForwardProgress(data.Key, data.Value.Progress);
+                            ForwardProgress(SocialManager.Instance.GetID(data.Key), data.Value.Progress);
                             break;
                     }
                 }
 
                 foreach (var data in leaderboardProps) {
-                    ForwardScore(data.Key, data.Value.Score);
+                    ForwardScore(SocialManager.Instance.GetID(data.Key), data.Value.Score);
                 }
             }
         }

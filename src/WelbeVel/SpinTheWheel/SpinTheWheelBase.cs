@@ -156,7 +156,7 @@ namespace WelbeVel.SpinTheWheel{
         #region Save Load
         public virtual void Save(bool doSaveSpin = true){
             SecurePlayerPrefs.SetInt("SpinTheWheel_LastGenerateItem", _lastGenerateItem);
-            SecurePlayerPrefs.SetInt("SpinTheWheel_GenerateItem", _lastGenerateItem);
+            SecurePlayerPrefs.SetInt("SpinTheWheel_GenerateItem", _generateItem);
             SecurePlayerPrefs.SetInt("SpinTheWheel_ChancesOfWinningCurrentItem", _chancesOfWinningCurrentItem);
             SecurePlayerPrefs.SetString("SpinTheWheel_NextFreeSpin", _NextFreeSpin.ToString());
         }

@@ -59,7 +59,7 @@ namespace WelbeVel.TimeTools
         {
             if (_timeProtectorData == null)
             {
-                _timeProtectorData = SerializeToString.XmlDeserializeFromString<TimeProtectorData>(PlayerPrefs.GetString("ProtectorTimeData",string.Empty));
+                _timeProtectorData = SerializeToString.XmlDeserializeFromString<TimeProtectorData>(SecurePlayerPrefs.GetString("ProtectorTimeData",string.Empty));
                 if (_timeProtectorData == null)
                 {
                     _timeProtectorData = new TimeProtectorData();

@@ -115,6 +115,7 @@ namespace WelbeVel.IAP.SpecialOffers
                 // storage.
                 remoteConfigData.IAPProduct = Singleton<IAPManager>.Instance.GetProduct(remoteConfigData.ProductID);
                 CallNewOfferEvent(this, true);
+                Save();
             }
         }
 

@@ -44,13 +44,9 @@ namespace WelbeVel.SocialPlatforms.UI
 
         protected void OnEnable()
         {
-            if (socialType != SocalType.FacebookAuth)
-            {
-                // The enum name is the saved key; a stored 1 means the reward was already claimed.
-                // FacebookAuth skips this and keeps its field value.
-                interactable = SecurePlayerPrefs.GetInt(socialType.ToString(), 0) == 0;
-                GetComponent<UIButton>().Interactable = interactable;
-            }
+            // The enum name is the saved key; a stored 1 means the reward was already claimed.
+            interactable = SecurePlayerPrefs.GetInt(socialType.ToString(), 0) == 0;
+            GetComponent<UIButton>().Interactable = interactable;
 
             if (socialType == SocalType.SignOut || socialType == SocalType.SignIn)
             {

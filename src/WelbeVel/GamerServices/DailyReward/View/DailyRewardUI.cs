@@ -70,14 +70,14 @@ namespace WelbeVel.GamerServices.DailyReward.View
         }
 
         /// <summary>
-        /// Saves unlocked default stats under ShipName + "_Stats". The "Shop" garage entry is
-        /// marked purchased only if that menu exists and lists the ship.
+        /// Saves unlocked default stats under the ship data's name + "_Stats", where ShipStats reads
+        /// them. The "Shop" garage entry is marked purchased only if that menu exists and lists the ship.
         /// </summary>
         public void FreeShip1(string ShipName)
         {
             ShipStats _shipStats = ShipStats.CreateDefaultShipsStats(true);
             _shipStats.Unlocked = true;
-            SecurePlayerPrefs.SetString(ShipName + "_Stats", Serialize.SerializeToString.XmlSerializeToString(_shipStats));
+            SecurePlayerPrefs.SetString(Database.Instance.GetShipData(ShipName).name + "_Stats", Serialize.SerializeToString.XmlSerializeToString(_shipStats));
 
             GarageMenu _garageMenu = (GarageMenu)ItemSelect<GaragePlayer>.GetInstance("Shop");
 

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using MissionMap;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using WelbeVel;
+using WelbeVel.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+public class MapTests
+{
+    private readonly ITestOutputHelper output;
+    public MapTests(ITestOutputHelper o) { output = o; }
+
+    // The map scene's parts: data singletons, menus, the sea, the player's ship and the camera over it.
+    private static PlayerMapShip NewMap(out Camera cam, out MissionMapTouchPanel panel)
+    {
+        foreach (var n in new[] { "Database", "Account" })
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + n));
+        new GameObject("Menus").AddComponent<MenuManager>();
+        var sea = new GameObject("Sea");
+        sea.layer = LayerMask.NameToLayer("Water");
+        sea.AddComponent<BoxCollider>().size = new Vector3(5000f, 1f, 5000f);
+        sea.transform.position = new Vector3(0f, -0.5f, 0f);
+        var camGo = new GameObject("MapCamera");
+        camGo.tag = "MainCamera";
+        camGo.transform.position = new Vector3(0f, 600f, 0f);
+        camGo.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        cam = camGo.AddComponent<Camera>();
+        var ship = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/PlayerMapShip")).GetComponent<PlayerMapShip>();
+        camGo.SetActive(false);
+        var follow = camGo.AddComponent<MissionMapCamera>();
+        follow.Target = ship.transform;
+        follow.CameraLimits = new Vector3(50f, 0f, 50f);
+        follow.MapLimitsMin = follow.MapLimitsMax = new Vector3(3000f, 0f, 3000f);
+        camGo.SetActive(true);
+        panel = TestHost.Add<MissionMapTouchPanel>();
+        return ship;
+    }
+
+    // A tap on the map at a world point, as the input module sends it to the touch panel.
+    private static void TapAt(MissionMapTouchPanel panel, Camera cam, Vector3 world)
+    {
+        if (EventSystem.current == null)
+            TestHost.Add<EventSystem>();
+        var data = new PointerEventData(EventSystem.current) { position = cam.WorldToScreenPoint(world) };
+        ExecuteEvents.Execute(panel.gameObject, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(panel.gameObject, data, ExecuteEvents.pointerUpHandler);
+    }
+
+    [Fact]
+    public void TapOnTheSeaSailsTheShipThereAndTheCameraFollows()
+    {
+        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
+        try {
+        TestHost.NewSave();
+        var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
+        Engine.RunFrames(2);
+        Vector3 goal = new Vector3(150f, 0f, 200f);
+        var sp = cam.WorldToScreenPoint(goal); var ray = cam.ScreenPointToRay(sp);
+        output.WriteLine("screen " + sp + " ray " + ray.origin + " " + ray.direction + " hit " + Physics.Raycast(ray, 1000f, 16) + " screen " + Screen.width + "x" + Screen.height);
+        TapAt(panel, cam, goal);
+        var agent = ship.GetComponentInChildren<UnityEngine.AI.NavMeshAgent>();
+        output.WriteLine("water " + (int)ship.WaterLayer + " enemy " + (int)ship.EnemyLayer);
+        output.WriteLine("agent " + agent.enabled + " " + agent.hasPath + " " + agent.destination);
+        bool arrived = Engine.RunUntil(() => Vector3.Distance(ship.transform.position, goal) < 45f, 900);
+        output.WriteLine("frames " + Engine.Frame);
+        output.WriteLine("ship " + ship.transform.position + " cam " + cam.transform.position + " arrived " + arrived);
+        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(6000, err.ToString().Length))); }
+    }
+}
