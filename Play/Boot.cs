@@ -36,13 +36,10 @@ namespace Play
         public const int DefaultMaxFrames = 1800;
         public static readonly string[] BuildScenes = { "Boot", "Initialization" };
 
-        // saveFolder: the save store's folder (Application.persistentDataPath); null keeps GAME_DATA_PATH or ./SaveData.
+        // saveFolder: the save store's folder (Application.persistentDataPath, set for the process as GAME_DATA_PATH); null
+        // keeps GAME_DATA_PATH or ./SaveData. Each run starts with Engine.Reset, as a new launch of the game.
         public static BootResult Run(string saveFolder, int maxFrames)
         {
-            if (saveFolder != null)
-            {
-                Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.GetFullPath(saveFolder));
-            }
             BootResult result = new BootResult();
             TextWriter err = Console.Error;
             ErrorCounter counter = new ErrorCounter(err);
@@ -52,10 +49,20 @@ namespace Play
             Action<Scene, LoadSceneMode> onLoaded = (s, m) => result.ScenesLoaded.Add(s.name);
             try
             {
+                // A last run's objects go first, saving where they were loaded from, as at quit.
                 Engine.Reset();
-                Time.timeScale = 1f;
+                if (saveFolder != null)
+                {
+                    Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.GetFullPath(saveFolder));
+                    PlayerPrefs.ReloadFromDisk();
+                }
                 SceneManager.SetBuildScenes(BuildScenes);
-                foreach (SceneRoots scene in Resources.LoadAll<SceneRoots>("Scenes"))
+                SceneRoots[] scenes = Resources.LoadAll<SceneRoots>("Scenes");
+                if (scenes.Length == 0)
+                {
+                    Debug.LogError("Boot: no scene lists in " + Path.Combine(Application.dataPath, "Resources", "Scenes"));
+                }
+                foreach (SceneRoots scene in scenes)
                 {
                     SceneRoots roots = scene;
                     SceneManager.RegisterScene(scene.name, () => Build(roots));

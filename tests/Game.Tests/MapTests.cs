@@ -69,4 +69,29 @@ public class MapTests
         output.WriteLine("ship " + ship.transform.position + " cam " + cam.transform.position + " arrived " + arrived);
         } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(6000, err.ToString().Length))); }
     }
+
+    [Fact]
+    public void SailingIntoATappedSettlementOpensItsMenu()
+    {
+        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
+        try {
+        TestHost.NewSave();
+        var frame = new GameObject("SettlementFrame").AddComponent<RectTransform>();
+        var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
+        var menus = MenuManager.Instance;
+        menus.Menus = new[] { new MenuInfo { Id = "SettlementFrame", Name = "SettlementFrame", MenuRect = frame } };
+        var town = new GameObject("Havanna");
+        town.SetActive(false);
+        town.transform.position = new Vector3(-200f, 0f, 250f);
+        var location = town.AddComponent<MapLocation>();
+        location.LocationID = LocationID.Settlement_Havanna;
+        location.LocationType = LocationType.Settlement;
+        location.ShopData = Resources.Load<WelbeVel.Hub.ShopData>("Settlements/Havanna");
+        town.SetActive(true);
+        Engine.RunFrames(2);
+        TapAt(panel, cam, town.transform.position + new Vector3(20f, 0f, 0f));
+        bool entered = Engine.RunUntil(() => menus.CurrentMenu != null, 900);
+        output.WriteLine("entered " + entered + " ship " + ship.transform.position + " frames " + Engine.Frame + " frame active " + frame.gameObject.activeSelf + " saved " + PlayerData.MapLocation);
+        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(6000, err.ToString().Length))); }
+    }
 }

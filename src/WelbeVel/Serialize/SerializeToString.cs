@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -28,11 +29,46 @@ namespace WelbeVel.Serialize
         public static string XmlSerializeToString<T>(T obj, Type[] extraTypes = null)
         {
             Type type = typeof(T) == typeof(object) || typeof(T).IsInterface ? obj.GetType() : typeof(T);
+            object data = obj;
+            Type entries = EntryListType(type);
+            if (entries != null && obj != null)
+            {
+                IList list = (IList)Activator.CreateInstance(entries);
+                Type entry = entries.GetGenericArguments()[0];
+                foreach (DictionaryEntry pair in (IDictionary)obj)
+                {
+                    object e = Activator.CreateInstance(entry);
+                    entry.GetField("Key").SetValue(e, pair.Key);
+                    entry.GetField("Value").SetValue(e, pair.Value);
+                    list.Add(e);
+                }
+                data = list;
+                type = entries;
+            }
             using (StringWriter writer = new StringWriter())
             {
-                GetXmlSerializer(type, extraTypes).Serialize(writer, obj);
+                GetXmlSerializer(type, extraTypes).Serialize(writer, data);
                 return writer.ToString();
             }
+        }
+
+        /// <summary>
+        /// One pair of a dictionary: XmlSerializer cannot write dictionaries, so they are written
+        /// as a list of these.
+        /// </summary>
+        public class Entry<TKey, TValue>
+        {
+            public TKey Key;
+            public TValue Value;
+        }
+
+        private static Type EntryListType(Type type)
+        {
+            if (!type.IsGenericType || type.GetGenericTypeDefinition() != typeof(Dictionary<,>))
+            {
+                return null;
+            }
+            return typeof(List<>).MakeGenericType(typeof(Entry<,>).MakeGenericType(type.GetGenericArguments()));
         }
 
         public static T XmlDeserializeFromString<T>(string text, Type[] extraTypes = null)
@@ -46,7 +82,18 @@ namespace WelbeVel.Serialize
             {
                 using (StringReader reader = new StringReader(text))
                 {
-                    return (T)GetXmlSerializer(typeof(T), extraTypes).Deserialize(reader);
+                    Type entries = EntryListType(typeof(T));
+                    if (entries == null)
+                    {
+                        return (T)GetXmlSerializer(typeof(T), extraTypes).Deserialize(reader);
+                    }
+                    IDictionary dictionary = (IDictionary)Activator.CreateInstance(typeof(T));
+                    Type entry = entries.GetGenericArguments()[0];
+                    foreach (object e in (IList)GetXmlSerializer(entries, extraTypes).Deserialize(reader))
+                    {
+                        dictionary[entry.GetField("Key").GetValue(e)] = entry.GetField("Value").GetValue(e);
+                    }
+                    return (T)dictionary;
                 }
             }
             catch (Exception e)
