@@ -333,7 +333,7 @@ public class Account : Singleton<Account>
     }
     #endregion
     #region Dynamic Data
-    public ObservableProperty<Dictionary<SpecialType, int>> SpecialPowerAmounts = new ObservableProperty<Dictionary<SpecialType, int>>(new Dictionary<SpecialType, int>());
+    public ObservableProperty<Dictionary<SpecialType, int>> SpecialPowerAmounts = new ObservableProperty<Dictionary<SpecialType, int>>(new Dictionary<SpecialType, int> { { SpecialType.Repair, 0 }, { SpecialType.Torpedo, 0 }, { SpecialType.Missile, 0 }, { SpecialType.Airstrike, 0 } });
     public ObservableProperty<Dictionary<ProjectileType, int>> AmmoAmounts = new ObservableProperty<Dictionary<ProjectileType, int>>(new Dictionary<ProjectileType, int>());
     public ObservableProperty<string> PowerUpsData = new ObservableProperty<string>(string.Empty);
 
@@ -1144,7 +1144,7 @@ public class Account : Singleton<Account>
     /// </summary>
     public void UpdateStats()
     {
-        // Six stat slots, indexed 0 damage, 1 health, 2 speed, and 4 crew. Slot 4 gets no base
+        // Six stat slots, in the order of ShipMaxUpgrade: 0 damage, 1 health, 2 speed, 3 crew. Slot 4 gets no base
         // value from the ship.
         _stats = new float[6];
 
@@ -1219,7 +1219,7 @@ public class Account : Singleton<Account>
                 upgradeCalc = Mathf.Min(15f + _stats[2], 45f);
                 break;
             case UpgradeSlotType.Crew:
-                upgradeCalc = 15f + _stats[4];
+                upgradeCalc = 15f + _stats[3];
                 break;
 
             case UpgradeSlotType.Cargo:

@@ -96,12 +96,11 @@ public class CargoHoldUI : MonoBehaviour
             itemSlot.Initialize(newInventoryItem, 0);
         }
 
-        // Fills blank slots from the item count up to the inventory space. The index advances
-        // before each fetch, so blank slots start one past the last item slot.
+        // Fills blank slots from the item count up to the inventory space.
         for (int i = Account.Instance.GetShipInventorySpace(), count = index; count < i; count++)
         {
-            index++;
             InventorySlot itemSlot = GetHubResourceItem(index);
+            index++;
             itemSlot.Initialize(newInventoryItem, 0);
         }
 

@@ -29,7 +29,7 @@ public class DefeatedShipInventory : ShipInventory
     {
         // The current enemy's cargo replaces any items passed in.
         if(PlayerData.CurrentEnemy != null)
-            items = PlayerData.CurrentEnemy.Cargo;
+            items = System.Array.ConvertAll(PlayerData.CurrentEnemy.Cargo, x => new InventoryItem(x));
 
         base.Initialize(items);
 

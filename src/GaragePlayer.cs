@@ -45,6 +45,12 @@ public class GaragePlayer : CharacterShip, IGarageItem
         get { return true; }
     }
 
+    // The shown ship's own stat, from its data and save stats (the crew page's maximum).
+    public override float CalcUpgrade(UpgradeSlotType slotType)
+    {
+        return RewardManager.CalcUpgrade(slotType, PlayerShipData, ShipSaveStats);
+    }
+
     public PlayerShipData PlayerShipData { get; protected set; }
     public bool IsSailOpen { get; protected set; }
 

@@ -128,7 +128,7 @@ public class Looting : MonoBehaviour
         // Inventories are filled only once, so reopening keeps what the player already moved.
         if(!inventoryInitialized)
         {
-            ShipInventory.Initialize(new List<InventoryItem>(Account.Instance.ShipInventory.Property).ToArray());
+            ShipInventory.Initialize(Account.Instance.ShipInventory.Property.ConvertAll(x => new InventoryItem(x)).ToArray());
             EnemyInventory.Initialize(remainingItems);
 
             inventoryInitialized = true;

@@ -65,8 +65,6 @@ public class MissionQuitButton : MonoBehaviour {
     {
         if (_button.Text != null)
         {
-            // _missionComplete is never set in this class, so only the abandon text is chosen
-            // here.
             if (_missionComplete)
             {
                 _button.Text.text = ScriptLocalization.Get(LeaveAreaLocalized);
@@ -145,6 +143,8 @@ public class MissionQuitButton : MonoBehaviour {
     protected virtual void EventManager_OnPreMissionComplete()
     {
         _state = MissionState.MissionComplete;
+        _missionComplete = true;
+        SetLocalizationText();
     }
 
     protected void PlayPulseFx()

@@ -92,7 +92,7 @@ public class NetworkShipController : CharacterShip, INetworkShipController {
 	}
 	private void SyncRemoteShip() {
 		if (_networkGameObject != null && _networkGameObject.IsOwner()) {
-			_networkGameObject.RpcCallUnreliable("OnSync", (byte)25, _curSteeringInput, _curSailState, Rigidbody.position.x, Rigidbody.position.z, Rigidbody.rotation.eulerAngles.y);
+			_networkGameObject.RpcCallUnreliable("OnSync", _curSteeringInput, _curSailState, Rigidbody.position.x, Rigidbody.position.z, Rigidbody.rotation.eulerAngles.y);
 		}
 	}
 	private void NetworkAwake() {

@@ -368,8 +368,8 @@ public class Player : PlayerShip
         }
         
         // A zero timestamp means the side has never fired. Example: fired at 10s with fireRate 3,
-        // the next shot is allowed after 13s of unscaled time.
-        if (cooldowns[dir] == 0 || cooldowns[dir] + fireRate < Time.unscaledTime)
+        // the next shot is allowed after 13s of unscaled time (11.5s with fast reload).
+        if (cooldowns[dir] == 0 || cooldowns[dir] + (fastReload ? fireRate / 2f : fireRate) < Time.unscaledTime)
         {
             cooldowns[dir] = Time.unscaledTime;
             FireCommand(curFireDirection);

@@ -127,7 +127,7 @@ public class PowerUpsManager : Singleton<PowerUpsManager>
 		// Duration is converted from hours to seconds: 0.5 h gives 1800.
 		powerUp.RemainingTime = (int)(powerUpData[powerUp.PowerUpDataIndex].DurationHours * 3600);
 		powerUp.Active = true;
-		// One charge is used at activation, and the timer takes another when it expires.
+		// One charge is used at activation; expiry takes none.
 		powerUp.Amount = Mathf.Max(0, powerUp.Amount - 1 );		
 		return true;
 	}
@@ -218,7 +218,6 @@ public class PowerUpsManager : Singleton<PowerUpsManager>
 					powerUps[i].RemainingTime-= 1;
 					if (powerUps[i].RemainingTime <= 0)
 					{
-						powerUps[i].Amount = Mathf.Max(0, powerUps[i].Amount - 1);
 						powerUps[i].Active = false;
 						if (OnPowerUpsUpdated != null)
 						{

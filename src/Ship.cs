@@ -121,7 +121,9 @@ public class Ship : MonoBehaviour
     }
 
     /// <summary>
-    /// Advances along the bow by currentSpeed and yaws by currentRotation degrees per second.
+    /// Advances along the bow by currentSpeed and yaws by currentRotation degrees per second. A
+    /// Rigidbody is given the velocity (the physics step moves it; the chase camera and the ram
+    /// hits read it); NetworkPlayerShip integrates by hand instead.
     /// </summary>
     private void Move(Vector3 drift)
     {
@@ -129,7 +131,7 @@ public class Ship : MonoBehaviour
         _rotation = _up * (currentRotation * dt);
         if (Rigidbody != null)
         {
-            Rigidbody.position += (Rigidbody.rotation * Vector3.forward * currentSpeed + drift) * dt;
+            Rigidbody.velocity = Rigidbody.rotation * Vector3.forward * currentSpeed + drift;
             Rigidbody.rotation = Rigidbody.rotation * Quaternion.Euler(_rotation);
         }
         else

@@ -110,7 +110,7 @@ public class StoryAlly : Enemy
             var questData = quest.QuestData as WelbeVel.Quests.SettlementQuestMissionData;
             // Only an exact SettlementConvoyQuest counts; a subclass would fail this check and
             // leave health uninitialised.
-            if (questData != null && questData.GetType() == typeof(WelbeVel.Quests.SettlementConvoyQuest))
+            if (questData != null && questData.SettlementQuestData.GetType() == typeof(WelbeVel.Quests.SettlementConvoyQuest))
             {
                 health = GetComponent<Health>();
                 if (health == null)

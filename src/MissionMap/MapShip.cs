@@ -62,6 +62,8 @@ namespace MissionMap
 
             colliders   = GetComponentsInChildren<Collider>();
             persueIconTransform = persueIcon.transform;
+            // The end of the spawn animation turns the colliders on (the scene wired it in the inspector).
+            ShipSpawnAnim.onComplete.AddListener(() => SetShipActive(true));
 
             // Non-tutorial ships start with colliders off until activated.
             if (!IsTutorialShip)
@@ -352,7 +354,7 @@ namespace MissionMap
 
             persueIcon.color = idleColor;
             navAgent.speed = AgentSpeed;
-            navAgent.angularSpeed = RotationSpeed;
+            navAgent.angularSpeed = AgentAngularSpeed;
 
             // The ship returns to its original path end.
             navAgent.SetDestination(endPoint);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using WelbeVel;
 using WelbeVel.Garage;
@@ -8,6 +9,37 @@ using Xunit;
 
 public class HubTests
 {
+    [Fact]
+    public void InTheHubABuildingButtonOpensItsMenuWithItsData()
+    {
+        Boot(0);
+        MenuBaseData data = Resources.Load<MenuBaseData>("Hub/Shipyard");
+        GarageMenu shop = Inactive<GarageMenu>(true);
+        shop.ID = "Shop";
+        MenuManager menus = MenuManager.Instance;
+        menus.StartupMenu = "Hub";
+        menus.Menus = new[] { Menu("Hub", new GameObject("HubUI", typeof(RectTransform))), Menu("Shipyard", shop.gameObject) };
+        HubMenuButton button = Inactive<HubMenuButton>();
+        button.MenuId = "Shipyard";
+        button.HubMenu = "Hub";
+        button.MenuData = data;
+        button.Button = button.gameObject.AddComponent<UIButton>();
+        button.gameObject.SetActive(true);
+        TestHost.Add<HubManager>();
+        Engine.Step();
+        Assert.Equal(1, SecurePlayerPrefs.GetInt("LoadHub"));
+        Assert.Equal("Hub", menus.CurrentMenuName);
+
+        TestHost.Tap(button.gameObject);
+        Assert.Equal("Shipyard", menus.CurrentMenuName);
+        Assert.True(shop.gameObject.activeSelf);
+        Assert.Same(data, shop.MenuData);
+        Assert.True(Engine.RunUntil(() => !button.gameObject.activeSelf, 60));
+        menus.CloseCurrentMenu();
+        Assert.Equal("Hub", menus.CurrentMenuName);
+        Assert.True(button.gameObject.activeSelf);
+    }
+
     [Fact]
     public void ShipyardBuysAShipWithEnoughGoldOnlyAndSelectsIt()
     {
@@ -52,10 +84,15 @@ public class HubTests
     [Fact]
     public void MarketBuysGoodsIntoTheWarehouseUpToItsStackLimit()
     {
-        Account account = Boot(1000);
+        Account account = Boot(100);
         account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 20));
         MarketBuyPage page = Market<MarketBuyPage>(ItemType.Lumber);
         Assert.Equal(30, page.MarketCurrentItem.Amount);
+        TestHost.Tap(page.BuyButton.gameObject);
+        Assert.Equal(100, account.HardCurrencyProperty.Property);
+        Assert.Equal(20, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+
+        account.HardCurrencyProperty.Property = 1000;
         TestHost.Tap(page.BuyButton.gameObject);
         Assert.Equal(1000 - 30 * 12, account.HardCurrencyProperty.Property);
         Assert.Equal(50, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
@@ -71,6 +108,242 @@ public class HubTests
         TestHost.Tap(page.BuyButton.gameObject);
         Assert.Equal(20 * 6, account.HardCurrencyProperty.Property);
         Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+    }
+
+    [Fact]
+    public void UpgradingTheCargoStatCostsGoldAndEnlargesTheHold()
+    {
+        Account account = Boot(10);
+        GarageMenu shop = Inactive<GarageMenu>();
+        shop.gameObject.SetActive(true);
+        shop.MenuData = Resources.Load<MenuBaseData>("Hub/Shipyard");
+        UpgradeItemUI row = Inactive<UpgradeItemUI>();
+        row.SlotType = UpgradeSlotType.Cargo;
+        row.GarageMenu = shop;
+        row.UIToggleGroup = TestHost.Add<UIToggleGroup>();
+        row.UpgradeBarImages = new UnityEngine.UI.Image[4];
+        for (int i = 0; i < 4; i++) row.UpgradeBarImages[i] = TestHost.Add<UnityEngine.UI.Image>();
+        row.UpgradeText = new UnityEngine.UI.Text[0];
+        row.UpradeButton = TestHost.Add<UIButton>("Upgrade");
+        row.UpradeButton.Text = TestHost.Add<UnityEngine.UI.Text>();
+        row.gameObject.SetActive(true);
+        Engine.Step();
+        float hold = account.CalcUpgrade(UpgradeSlotType.Cargo);
+        Assert.Equal("15", row.UpradeButton.Text.text);
+
+        TestHost.Tap(row.UpradeButton.gameObject);
+        Assert.Equal(10, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().GetUpgrade(UpgradeSlotType.Cargo).Level);
+
+        account.HardCurrencyProperty.Property = 100;
+        TestHost.Tap(row.UpradeButton.gameObject);
+        Assert.Equal(85, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().GetUpgrade(UpgradeSlotType.Cargo).Level);
+        Assert.True(account.CalcUpgrade(UpgradeSlotType.Cargo) > hold);
+    }
+
+    [Fact]
+    public void AFlagIsBoughtWithEnoughGoldOnlyAndFlownOrSwappedBack()
+    {
+        Account account = Boot(4999);
+        GarageMenu shop = Inactive<GarageMenu>();
+        shop.ID = "Shop";
+        shop.gameObject.SetActive(true);
+        FlagsPage page = Inactive<FlagsPage>();
+        page.ListItem = Inactive<FlagListItem>(true);
+        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<UnityEngine.UI.Image>();
+        page.ListItem.BuyButton = TestHost.Add<UIButton>("Buy");
+        page.ListItem.SelectButton = TestHost.Add<UIButton>("Select");
+        page.ListItem.BuyButton.transform.SetParent(page.ListItem.transform);
+        page.ListItem.SelectButton.transform.SetParent(page.ListItem.transform);
+        page.Content = page.transform;
+        page.gameObject.SetActive(true);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Atelier");
+        FlagListItem[] rows = page.GetComponentsInChildren<FlagListItem>();
+        Assert.True(rows[0].Select);
+        Assert.Equal(5000, rows[1].price);
+
+        TestHost.Tap(rows[1].BuyButton.gameObject);
+        Assert.Equal(4999, account.HardCurrencyProperty.Property);
+        account.HardCurrencyProperty.Property = 6000;
+        TestHost.Tap(rows[1].BuyButton.gameObject);
+        Assert.Equal(1000, account.HardCurrencyProperty.Property);
+        Assert.Equal("Flag_Pirate", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);
+        Assert.True(rows[1].Select && !rows[0].Select);
+
+        TestHost.Tap(rows[0].SelectButton.gameObject);
+        Assert.Equal("Default", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);
+        Assert.True(rows[1].SelectButton.gameObject.activeSelf);
+        Assert.Equal(1000, account.HardCurrencyProperty.Property);
+    }
+
+    [Fact]
+    public void AmmoIsBoughtOneShotAtATimeWithEnoughGoldOnly()
+    {
+        Account account = Boot(10);
+        BuyAmmoPage page = Inactive<BuyAmmoPage>();
+        page.UpgradeListItem = Inactive<UpgradeListItem>(true);
+        page.UpgradeListItem.BuyButton = TestHost.Add<UIButton>("Buy");
+        page.UpgradeListItem.BuyButton.transform.SetParent(page.UpgradeListItem.transform);
+        page.Content = page.transform;
+        page.gameObject.SetActive(true);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Blacksmith");
+        UpgradeListItem chain = page.GetComponentsInChildren<UpgradeListItem>()[0];
+        Assert.Equal(15, chain.price);
+
+        TestHost.Tap(chain.BuyButton.gameObject);
+        Assert.Equal(10, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, account.AmmoAmounts.Property[ProjectileType.Chain]);
+        account.HardCurrencyProperty.Property = 100;
+        TestHost.Tap(chain.BuyButton.gameObject);
+        Assert.Equal(85, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, account.AmmoAmounts.Property[ProjectileType.Chain]);
+        Assert.Equal(0, account.AmmoAmounts.Property[ProjectileType.MortarBall]);
+    }
+
+    [Fact]
+    public void CrewIsRecruitedUpToTheShipsMaximumWithEnoughGoldOnly()
+    {
+        Account account = Boot(10);
+        GarageMenu shop = Inactive<GarageMenu>();
+        shop.ID = "Shop";
+        shop.gameObject.SetActive(true);
+        CrewPage page = Inactive<CrewPage>();
+        page.CrewAmmountSlider = TestHost.Add<UnityEngine.UI.Slider>();
+        page.CurrentFill = TestHost.Add<UnityEngine.UI.Image>();
+        page.RecruitButton = TestHost.Add<UIButton>("Recruit");
+        page.gameObject.SetActive(true);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Tavern");
+        page.CrewAmmountSlider.value = 1;
+        Assert.True(page.RecruitButton.Interactable);
+
+        TestHost.Tap(page.RecruitButton.gameObject);
+        Assert.Equal(10, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().CurrentCrew);
+        account.HardCurrencyProperty.Property = 100000;
+        page.CrewAmmountSlider.value = 1;
+        TestHost.Tap(page.RecruitButton.gameObject);
+        int crew = Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().CurrentCrew;
+        Assert.Equal(25, crew);
+        Assert.Equal(100000 - crew * 200, account.HardCurrencyProperty.Property);
+        Assert.False(page.RecruitButton.Interactable);
+    }
+
+    [Fact]
+    public void AFirstMateIsHiredWithEnoughGoldOnlyAndTakesCommand()
+    {
+        Account account = Boot(10);
+        FirstMatesPage page = Inactive<FirstMatesPage>();
+        page.FirstMatesPrefab = Inactive<CommanderUI>(true);
+        page.FirstMatesPrefab.Perks = new[] { page.FirstMatesPrefab.gameObject.AddComponent<UnityEngine.UI.Text>() };
+        page.FirstMatesPrefab.HardCurrencyButton = TestHost.Add<UIButton>("Hire");
+        page.FirstMatesPrefab.SelectButton = TestHost.Add<UIButton>("Select");
+        page.FirstMatesPrefab.LevelRequiredButton = TestHost.Add<UIButton>("Tier");
+        page.FirstMatesPrefab.HardCurrencyButton.transform.SetParent(page.FirstMatesPrefab.transform);
+        page.FirstMatesPrefab.SelectButton.transform.SetParent(page.FirstMatesPrefab.transform);
+        page.FirstMatesPrefab.LevelRequiredButton.transform.SetParent(page.FirstMatesPrefab.transform);
+        page.Content = page.transform;
+        page.gameObject.SetActive(true);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Tavern");
+        CommanderUI[] cards = page.GetComponentsInChildren<CommanderUI>();
+        Assert.True(cards[0].SelectButton.gameObject.activeSelf);
+        Assert.True(cards[1].HardCurrencyButton.gameObject.activeSelf);
+        Assert.True(cards[2].LevelRequiredButton.gameObject.activeSelf);
+
+        TestHost.Tap(cards[1].HardCurrencyButton.gameObject);
+        Assert.Equal(10, account.HardCurrencyProperty.Property);
+        Assert.False(account.CommandorUnlocked(1));
+        account.HardCurrencyProperty.Property = 100;
+        TestHost.Tap(cards[1].HardCurrencyButton.gameObject);
+        Assert.Equal(100 - 24, account.HardCurrencyProperty.Property);
+        Assert.True(account.CommandorUnlocked(1));
+        Assert.Equal("Edward", account.CurrentCommander.Name);
+        Assert.True(cards[1].SelectButton.gameObject.activeSelf);
+        TestHost.Tap(cards[0].SelectButton.gameObject);
+        Assert.Equal("Anne", account.CurrentCommander.Name);
+    }
+
+    [Fact]
+    public void DeliveredGoodsUpgradeTheWarehouseOnceItIsBuilt()
+    {
+        Account account = Boot(0);
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 12));
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Stone, 5));
+        MenuBaseData data = Resources.Load<MenuBaseData>("Hub/Warehouse");
+        WarehouseMenu menu = Inactive<WarehouseMenu>();
+        menu.WarehouseInventory = Slots<WarehouseInventory>(menu.transform, 6);
+        menu.ShipInventory = Slots<ShipInventory>(menu.transform, 6);
+        menu.gameObject.SetActive(true);
+        menu.MenuData = data;
+        Building building = Inactive<Building>();
+        building.menuData = data;
+        typeof(Building).GetField("buildings", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(building, new[] { new GameObject("Shed"), new GameObject("Storehouse") });
+        building.gameObject.SetActive(true);
+        TransferGoodsUI transfer = Inactive<TransferGoodsUI>();
+        transfer.CloseButtons = new UIButton[0];
+        transfer.DeliverButton = TestHost.Add<UIButton>("Deliver");
+        transfer.DeliverSlider = TestHost.Add<UnityEngine.UI.Slider>();
+        transfer.ItemImage = TestHost.Add<UnityEngine.UI.Image>();
+        HubMenuUpgrade upgrade = Inactive<HubMenuUpgrade>();
+        upgrade.ResourceItemPrefab = Inactive<HubResourceItem>();
+        upgrade.ResourceItemPrefab.Button = upgrade.ResourceItemPrefab.gameObject.AddComponent<UIButton>();
+        upgrade.ResourceItemPrefab.ItemIcon = upgrade.ResourceItemPrefab.gameObject.AddComponent<UnityEngine.UI.Image>();
+        upgrade.TransferGoodsUI = transfer;
+        upgrade.UpgradeButton = TestHost.Add<UIButton>("Upgrade");
+        upgrade.gameObject.SetActive(true);
+        upgrade.MenuData = data;
+        Assert.False(upgrade.UpgradeButton.Interactable);
+
+        foreach (HubResourceItem goods in upgrade.GetComponentsInChildren<HubResourceItem>())
+        {
+            TestHost.Tap(goods.Button.gameObject);
+            Assert.True(transfer.gameObject.activeSelf);
+            transfer.DeliverSlider.value = 1;
+            TestHost.Tap(transfer.DeliverButton.gameObject);
+        }
+        Assert.Equal(2, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Stone));
+        Assert.True(upgrade.UpgradeButton.Interactable);
+        TestHost.Tap(upgrade.UpgradeButton.gameObject);
+        Assert.True(data.UpgradeActive());
+        Assert.Equal(0, data.GetLevel());
+        Assert.True(Engine.RunUntil(() => data.GetLevel() == 1, 70 * 30));
+        Assert.Equal(275, account.WarehouseStackSize.Property);
+        Assert.Equal("Storehouse(Clone)", building.transform.GetChild(0).name);
+    }
+
+    [Fact]
+    public void GoodsMoveFromTheHoldToTheWarehouseAndTheCargoListFollows()
+    {
+        Account account = Boot(0);
+        account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Lumber, 10));
+        account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Stone, 5));
+        CargoHoldUI cargo = Inactive<CargoHoldUI>();
+        cargo.InventorySlot = Inactive<InventorySlot>(true);
+        cargo.Content = cargo.transform;
+        cargo.gameObject.SetActive(true);
+        WarehouseMenu menu = Inactive<WarehouseMenu>();
+        menu.WarehouseInventory = Slots<WarehouseInventory>(menu.transform, 6);
+        menu.ShipInventory = Slots<ShipInventory>(menu.transform, 6);
+        menu.gameObject.SetActive(true);
+        menu.MenuData = Resources.Load<MenuBaseData>("Hub/Warehouse");
+        MissionMap.PortUI port = Inactive<MissionMap.PortUI>();
+        port.ButtonTransferAll = TestHost.Add<UIButton>("TransferAll");
+        port.gameObject.SetActive(true);
+        Engine.Step();
+        Assert.Equal(new[] { ItemType.Lumber, ItemType.Stone }, Shown(cargo));
+
+        var stone = menu.ShipInventory.InventorySlotsClone.First(x => x.Type == ItemType.Stone);
+        TestHost.Tap(stone.gameObject);
+        Assert.Equal(5, account.GetItemCount(InventoryType.HubInventory, ItemType.Stone));
+        Assert.Equal(0, account.GetItemCount(InventoryType.ShipInventory, ItemType.Stone));
+        Assert.Equal(new[] { ItemType.Lumber }, Shown(cargo));
+
+        TestHost.Tap(port.ButtonTransferAll.gameObject);
+        Assert.Equal(10, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Empty(account.ShipInventory.Property);
+        Assert.Empty(Shown(cargo));
     }
 
     private static Account Boot(int gold)
@@ -107,6 +380,29 @@ public class HubTests
             TestHost.Tap(page.MarketCurrentItem.AddButton.gameObject);
         }
         return page;
+    }
+
+    private static MenuInfo Menu(string id, GameObject rect)
+    {
+        return new MenuInfo { Id = id, Name = id, MenuRect = rect.GetComponent<RectTransform>() };
+    }
+
+    private static T Slots<T>(Transform parent, int count) where T : Inventory
+    {
+        T inventory = Inactive<T>();
+        inventory.transform.SetParent(parent);
+        inventory.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+        for (int i = 0; i < count; i++)
+        {
+            new GameObject("Slot" + i).AddComponent<InventorySlot>().transform.SetParent(inventory.transform);
+        }
+        inventory.gameObject.SetActive(true);
+        return inventory;
+    }
+
+    private static ItemType[] Shown(CargoHoldUI cargo)
+    {
+        return cargo.GetComponentsInChildren<InventorySlot>().Where(x => x.CurrentAmount > 0).Select(x => x.Type).ToArray();
     }
 
     // A component on an inactive object, so its inspector fields can be set before Awake.

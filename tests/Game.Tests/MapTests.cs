@@ -94,4 +94,86 @@ public class MapTests
         output.WriteLine("entered " + entered + " ship " + ship.transform.position + " frames " + Engine.Frame + " frame active " + frame.gameObject.activeSelf + " saved " + PlayerData.MapLocation);
         } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(6000, err.ToString().Length))); }
     }
+
+    [Fact]
+    public void ChasingAMapShipStartsCombatAndBattleLoadsTheFight()
+    {
+        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
+        try {
+        TestHost.NewSave();
+        UnityEngine.Random.InitState(7);
+        SecurePlayerPrefs.SetInt("Level", 5);
+        var loaded = new System.Collections.Generic.List<string>();
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (sc, m) => loaded.Add(sc.name);
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/LoadInScenes"));
+        var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
+        var ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/MissionMapUI"));
+        foreach (var (id, x) in new[] { (LocationID.Settlement_Havanna, -800f), (LocationID.Settlement_Nassau, 800f) })
+        {
+            var town = new GameObject(id.ToString());
+            town.SetActive(false);
+            town.transform.position = new Vector3(x, 0f, 300f);
+            var l = town.AddComponent<MapLocation>();
+            l.LocationID = id;
+            l.LocationType = LocationType.Settlement;
+            town.SetActive(true);
+        }
+        var mapGo = new GameObject("MissionMap");
+        mapGo.SetActive(false);
+        mapGo.AddComponent<MissionMap.MissionMap>().NPCShipPrefab = Resources.Load<GameObject>("Map/NPCShip");
+        mapGo.SetActive(true);
+        Engine.RunFrames(30);
+        MapShip foe = null;
+        foreach (var m in UnityEngine.Object.FindObjectsOfType<MapShip>())
+            if (m.gameObject.activeInHierarchy && (foe == null || Vector3.Distance(m.transform.position, ship.transform.position) < Vector3.Distance(foe.transform.position, ship.transform.position)))
+                foe = m;
+        output.WriteLine("foe " + (foe != null ? foe.transform.position.ToString() : "none") + " ships " + UnityEngine.Object.FindObjectsOfType<MapShip>().Length);
+        TapAt(panel, cam, foe.transform.position);
+        bool met = Engine.RunUntil(() => Time.timeScale == 0f, 1200);
+        output.WriteLine("met " + met + " frames " + Engine.Frame + " ship " + ship.transform.position + " foe " + foe.transform.position + " enemy " + (PlayerData.CurrentEnemy != null ? PlayerData.CurrentEnemy.Name : "null"));
+        TestHost.Tap(ui.transform.Find("Engage/Battle").gameObject);
+        Engine.RunFrames(30);
+        output.WriteLine("loaded " + string.Join(",", loaded));
+        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
+    }
+
+    [Fact]
+    public void ConvoyAllyFollowsAttackersPursueAndTheDeliveryPortCompletesIt()
+    {
+        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
+        try {
+        TestHost.NewSave();
+        UnityEngine.Random.InitState(7);
+        SecurePlayerPrefs.SetInt("Level", 5);
+        var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
+        foreach (var (id, x) in new[] { (LocationID.Settlement_Nassau, -800f), (LocationID.Settlement_Havanna, 800f) })
+        {
+            var town = new GameObject(id.ToString());
+            town.SetActive(false);
+            town.transform.position = new Vector3(x, 0f, 300f);
+            var l = town.AddComponent<MapLocation>();
+            l.LocationID = id;
+            l.LocationType = LocationType.Settlement;
+            town.SetActive(true);
+        }
+        var mapGo = new GameObject("MissionMap");
+        mapGo.SetActive(false);
+        mapGo.AddComponent<MissionMap.MissionMap>().NPCShipPrefab = Resources.Load<GameObject>("Map/NPCShip");
+        mapGo.SetActive(true);
+        Engine.RunFrames(10);
+        var convoy = Resources.Load<WelbeVel.Quests.SettlementConvoyQuest>("SettlementQuests/Convoy");
+        var data = convoy.CreateNewMissionSaveData();
+        data.LocationID = data.QuestOwner = LocationID.Settlement_Nassau;
+        data.SettlementQuestDataPath = "SettlementQuests/Convoy";
+        convoy.LoadMission(data);
+        WelbeVel.Quests.QuestManager.CreateQuest(new WelbeVel.Quests.Quest(data));
+        Engine.RunFrames(90);
+        var ally = GameObject.Find("AllyShip");
+        output.WriteLine("ally " + (ally != null ? ally.activeSelf + " " + ally.transform.position : "none") + " player " + ship.transform.position);
+        foreach (var m in UnityEngine.Object.FindObjectsOfType<MapShip>())
+            if (m.AlwaysPersue) output.WriteLine("attacker " + m.transform.position);
+        MissionMapEvents.EnterSettlement(LocationID.Settlement_Havanna, null);
+        output.WriteLine("complete " + PlayerData.ConvoyQuestComplete + " ally " + ally.activeSelf + " attackers " + Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.AlwaysPersue).Length);
+        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
+    }
 }

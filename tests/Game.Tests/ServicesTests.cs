@@ -23,7 +23,7 @@ using Xunit;
 public class ServicesTests
 {
     [Fact]
-    public void VolumeAndSteeringChosenInSettingsAreKeptAfterARestart()
+    public void SettingsAreKeptAfterARestartAndTheLanguageIsAskedOnce()
     {
         TestHost.NewSave();
         Boot("Database", "Account");
@@ -41,6 +41,7 @@ public class ServicesTests
         Assert.True(controls.WheelsButton.Selected);
         TestHost.Tap(controls.ArrowsButton.gameObject);
         Assert.True(controls.ArrowsButton.Selected && !controls.WheelsButton.Selected);
+        Assert.True(LanguageMenuOpens());
         Engine.SendApplicationPause(true);
 
         TestHost.Restart();
@@ -48,6 +49,17 @@ public class ServicesTests
         Assert.Equal(0.25f, Singleton<AudioManager>.Instance.GetVolume(SoundType.FX));
         Assert.Equal(0.25f, Singleton<AudioManager>.Instance.GetVolume(SoundType.Voice));
         Assert.Equal(ThrottleType.Arrows, Singleton<Account>.Instance.MovementControls);
+        Assert.False(LanguageMenuOpens());
+    }
+
+    // The language popup of the first start: opens a second after start, once per install.
+    private static bool LanguageMenuOpens()
+    {
+        var menus = Inactive<MenuManager>("Menus");
+        menus.Menus = new[] { new MenuInfo { Id = "Language", Name = "Language", MenuRect = (RectTransform)new GameObject("Language", typeof(RectTransform)).transform } };
+        menus.gameObject.SetActive(true);
+        TestHost.Add<ShowLanguagePopup>().MenuName = "Language";
+        return Engine.RunUntil(() => menus.CurrentMenuName == "Language", 45);
     }
 
     [Fact]
@@ -135,7 +147,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void RatePromptAfterThreeWinsOpensTheStoreOnceAndASocialLinkPaysOnce()
+    public void RatePromptOpensTheStoreASocialLinkPaysOnceAndQuitSaves()
     {
         TestHost.NewSave();
         Boot("Database", "Account");
@@ -166,6 +178,14 @@ public class ServicesTests
         TestHost.Tap(facebook.gameObject);
         TestHost.Tap(facebook.gameObject);
         Assert.Equal(gold + facebook.Reward, Singleton<Account>.Instance.HardCurrencyProperty.Property);
+
+        var quit = Inactive<QuitGameButton>("Quit");
+        quit.gameObject.AddComponent<UIButton>();
+        quit.gameObject.SetActive(true);
+        TestHost.Tap(quit.gameObject);
+        Assert.True(Engine.QuitRequested);
+        TestHost.Restart();
+        Assert.Equal(1, SecurePlayerPrefs.GetInt("Facebook"));
     }
 
     [Fact]
@@ -183,9 +203,9 @@ public class ServicesTests
         Assert.Equal(-1, PushNotification.ScheduleLocalNotification("Too close", TimeSpan.FromDays(2).Add(TimeSpan.FromHours(1))));
 
         Boot("Database", "Account");
-        int gems = Singleton<Account>.Instance.IapCurrencyProperty.Property;
+        int gold = Singleton<Account>.Instance.HardCurrencyProperty.Property;
         var data = ScriptableObject.CreateInstance<PushRewardData>();
-        data.Rewards = new QuestReward[] { ScriptableObject.CreateInstance<GemReward>() };
+        data.Rewards = new QuestReward[] { ScriptableObject.CreateInstance<GemReward>(), ScriptableObject.CreateInstance<MoneyReward>() };
         var ui = Inactive<PushRewardUI>("PushReward");
         Set(ui, "_claimButton", TestHost.Add<UIButton>("Claim"));
         Set(ui, "_amountText", TestHost.Add<Text>("Amount"));
@@ -196,17 +216,17 @@ public class ServicesTests
         menus.gameObject.SetActive(true);
         Engine.Step();
         var gift = new FirebaseMessage();
-        gift.Data["Gem"] = "5";
+        gift.Data["Gold"] = "500";
         var receiver = Singleton<PushNotificationReward>.Instance;
         receiver.PushRewardData = data;
         receiver.OnMessageReceived(null, new MessageReceivedEventArgs(gift));
         Assert.Equal("PushNotificationReward", menus.CurrentMenuName);
-        Assert.Equal("X5", ((Text)Get(ui, "_amountText")).text);
+        Assert.Equal("X500", ((Text)Get(ui, "_amountText")).text);
 
         TestHost.Tap(((UIButton)Get(ui, "_claimButton")).gameObject);
         TestHost.Tap(((UIButton)Get(ui, "_claimButton")).gameObject);
         Assert.True(Engine.RunUntil(() => menus.CurrentMenuName == null, 60));
-        Assert.Equal(gems + 5, Singleton<Account>.Instance.IapCurrencyProperty.Property);
+        Assert.Equal(gold + 500, Singleton<Account>.Instance.HardCurrencyProperty.Property);
         receiver.OnMessageReceived(null, new MessageReceivedEventArgs(new FirebaseMessage()));
         Assert.Empty(PushNotificationReward.RewardData);
     }

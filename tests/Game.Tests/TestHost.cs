@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -20,11 +23,49 @@ public static class TestHost
         return dir;
     }
 
-    // A restart of the game on the same save folder.
+    // A restart of the game on the same save folder: a new launch, so static fields are back at their launch values.
     public static void Restart()
     {
         Engine.Reset();
+        RestoreStatics();
         Time.timeScale = 1f;
+    }
+
+    static List<KeyValuePair<FieldInfo, object>> launchValues;
+
+    static void RestoreStatics()
+    {
+        if (launchValues == null)
+        {
+            launchValues = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (Type type in typeof(Engine).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                {
+                    continue;
+                }
+                try
+                {
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                }
+                catch (TypeInitializationException)
+                {
+                    continue;
+                }
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsInitOnly && !f.IsLiteral)
+                    {
+                        launchValues.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+                    }
+                }
+            }
+            return;
+        }
+        foreach (KeyValuePair<FieldInfo, object> launch in launchValues)
+        {
+            launch.Key.SetValue(null, launch.Value);
+        }
     }
 
     public static T Add<T>(string name = null) where T : Component

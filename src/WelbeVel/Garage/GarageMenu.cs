@@ -48,7 +48,7 @@ namespace WelbeVel.Garage
         }
 
         /// <summary>
-        /// Starts on the account's current ship.
+        /// Starts on the account's current ship and shares its save stats with the account.
         /// </summary>
         protected override void Awake()
         {
@@ -56,6 +56,9 @@ namespace WelbeVel.Garage
             if (Items != null && _currentItemIndex < 0)
             {
                 _currentItemIndex = Mathf.Max(Items.FindIndex(x => x.ShipID == Account.Instance.CurrentShipId.Property), 0);
+                // The account reads the sailing ship's stats from the shown one, so upgrades made here count at once.
+                GaragePlayer current = GetItem(Account.Instance.CurrentShipId.Property);
+                if (current != null) Account.Instance.CurrentShipSaveData = current.ShipSaveStats;
             }
         }
 

@@ -53,14 +53,12 @@ namespace WelbeVel.Quests
 
         public override void ClaimReward(UnityEngine.Vector3 UILocation, Action onComplete)
         {
-            // The amount argument is ignored by the overload below, which always recomputes
-            // GetAmount.
-            ClaimReward(UILocation, _amount, string.Empty, onComplete);
+            ClaimReward(UILocation, GetAmount(), string.Empty, onComplete);
         }
 
         public override void ClaimReward(Vector3 UILocation, int amount, string key = "", Action onComplete = null)
         {
-            Account.Instance.HardCurrencyProperty.AddCurrency(GetAmount(), UILocation);
+            Account.Instance.HardCurrencyProperty.AddCurrency(amount, UILocation);
             if (onComplete != null)
             {
                 // SetUpdate(true) runs the delay on unscaled time so it still fires while the game

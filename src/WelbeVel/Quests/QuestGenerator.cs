@@ -285,6 +285,7 @@ namespace WelbeVel.Quests
                 genQuests.Location = location;
                 genQuests.NoCollect = noCollect;
                 genQuests.IsDaily = isDaily;
+                genQuests.Faction = faction;
                 GeneratedQuestData.Add(genQuests);
             }
 

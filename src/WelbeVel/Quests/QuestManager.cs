@@ -264,13 +264,13 @@ namespace WelbeVel.Quests
                 if (quest.QuestType == QuestType.Collect)
                 {
                     int amount = account.GetItemCount(InventoryType.HubInventory, quest.ItemType);
-                    // When the hub holds too little, the hub amount is taken from the reward
-                    // inventory and the rest from the ship. For example, needing 10 with 6 in the
+                    // When the hub holds too little, the hub amount is taken from the hub and
+                    // the rest from the ship. For example, needing 10 with 6 in the
                     // hub removes 6, then 4 from the ship.
                     if (amount < quest.Amount)
                     {
                         var remaindingItemsRequired = quest.Amount - amount;
-                        account.RemoveInventoryItem(quest.RewardInventory, new InventoryItem(quest.ItemType, amount));
+                        account.RemoveInventoryItem(InventoryType.HubInventory, new InventoryItem(quest.ItemType, amount));
                         account.RemoveInventoryItem(InventoryType.ShipInventory, new InventoryItem(quest.ItemType, remaindingItemsRequired));
                     }
                     else

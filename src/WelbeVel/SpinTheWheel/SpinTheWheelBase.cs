@@ -82,7 +82,7 @@ namespace WelbeVel.SpinTheWheel{
         /// item after a reload.
         /// </summary>
         protected virtual int GetGenerateItem(){
-            if(_generateItem > 0){
+            if(_generateItem >= 0){
                 return _generateItem;
             }
 

@@ -46,13 +46,13 @@ namespace WelbeVel.GamerServices.DailyReward.View
 
         public void OnClick(int index, RewardModel reward, Transform trans)
         {
-            // The claim is recorded before the payout. Money pays nothing here. Gold flies from
+            // The claim is recorded before the payout. Money pays gold like Gold; gold flies from
             // the card's position, Gems from this view's position.
             model.ClaimReward(index);
 
             switch (reward.RewardType)
             {
-                case RewardType.Money:break;
+                case RewardType.Money:
                 case RewardType.Gold:
                     Singleton<Account>.Instance
                       .HardCurrencyProperty
