@@ -46,6 +46,9 @@ namespace UnityEngine
             Time._sinceLevel += Time._delta;
             Time._frames++;
 
+            // Loads asked for during the last end-of-frame pass (a scene's Awake, sceneLoaded) or between frames land
+            // before this frame's updates, as Unity's next-frame load does.
+            SceneManager.ProcessPending();
             RunStarts();
             int guard = 0;
             while (FixedStep > 0f && Time._fixedTime + FixedStep <= Time._time + 1e-7 && guard++ < 1000)

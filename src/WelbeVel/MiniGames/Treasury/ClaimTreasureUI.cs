@@ -381,8 +381,8 @@ namespace WelbeVel.MiniGames.Treasury
         }
 
         /// <summary>
-        /// Instant unlock: RemainingTime -1 marks the chest as ready to open. Nothing calls Save
-        /// here, so the change is persisted only by a later save.
+        /// Instant unlock: RemainingTime -1 marks the chest as ready to open; the save raises
+        /// OnChanged.
         /// </summary>
         protected virtual void UnlockTreasure(TreasureInfoSaveData treasure, bool unclaimed = true, bool ad = true)
         {
@@ -390,7 +390,7 @@ namespace WelbeVel.MiniGames.Treasury
             {
                 treasure.Unlocking = true;
                 treasure.RemainingTime = -1;
-                OnChanged();
+                Data.Save();
             }
 
             UpdateSlotsUI();

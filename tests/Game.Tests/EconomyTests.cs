@@ -1,0 +1,437 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using WelbeVel.Hub;
+using WelbeVel.GemMine;
+using WelbeVel.MiniGames.Treasury;
+using WelbeVel.Quests;
+using WelbeVel.SpinTheWheel;
+using WelbeVel.GamerServices.DailyReward.Model;
+using WelbeVel.GamerServices.DailyReward.View;
+using WelbeVel.DailyReward;
+using RewardState = WelbeVel.DailyReward.RewardState;
+using WelbeVel.TimeTools;
+using WelbeVel;
+using WelbeVel.IAP;
+using WelbeVel.IAP.Products;
+using WelbeVel.UI;
+using Xunit;
+
+public class EconomyTests
+{
+    // The boot managers the economy screens reach: database and account on a fresh save, and a menu manager
+    // with the Okay message window.
+    private static Account Boot(int level = 0)
+    {
+        TestHost.NewSave();
+        SecurePlayerPrefs.SetInt("Level", level);
+        Object.Instantiate(Resources.Load<GameObject>("Boot/Database"));
+        Object.Instantiate(Resources.Load<GameObject>("Boot/Account"));
+        var message = new GameObject("Message");
+        message.SetActive(false);
+        var box = message.AddComponent<MessageMenu>();
+        box.MessageType = MessageType.Okay;
+        box.MessageText = Child<Text>(message);
+        var menus = new GameObject("Menus");
+        menus.SetActive(false);
+        menus.AddComponent<MenuManager>().Menus = new[] { new MenuInfo { Id = "Message", Name = "Message", MenuRect = message.AddComponent<RectTransform>() } };
+        menus.SetActive(true);
+        return Singleton<Account>.Instance;
+    }
+
+    // A component as a scene holds it: its inspector fields set before it wakes.
+    private static T Make<T>(params object[] fields) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            Set(c, (string)fields[i], fields[i + 1]);
+        }
+        go.SetActive(true);
+        return c;
+    }
+
+    private static void Set(object o, string name, object value)
+    {
+        for (System.Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (f != null)
+            {
+                f.SetValue(o, value);
+                return;
+            }
+        }
+        throw new System.MissingFieldException(o.GetType().Name, name);
+    }
+
+    private static T Get<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    private static T Ui<T>() where T : Component
+    {
+        return TestHost.Add<T>();
+    }
+
+    [Fact]
+    public void RepairWithGoldTakesTheCostAndHealsTheShip()
+    {
+        Account account = Boot();
+        account.HardCurrencyProperty.Property = 1000;
+        PlayerData.SetHealthModifier(0.4f);
+        var button = Ui<UIButton>();
+        var cost = Ui<Text>();
+        var ui = Make<ShipHealthUI>("PayWith", PayWith.Money, "shipHealthBar", Ui<Image>(), "repairShipButton", button,
+            "shipRepairCostText", cost, "GoldLocation", new GameObject().transform, "canvasGroup", Ui<CanvasGroup>());
+        int price = int.Parse(cost.text);
+        Assert.True(price >= 10 && button.Interactable);
+        TestHost.Tap(button.gameObject);
+        Assert.Equal(1000 - price, account.HardCurrencyProperty.Property);
+        Assert.Equal(1f, PlayerData.GetHealthModifier());
+        Assert.False(button.Interactable);
+
+        account.HardCurrencyProperty.Property = 0;
+        PlayerData.SetHealthModifier(0.5f);
+        TestHost.Tap(button.gameObject);
+        Assert.Equal(0.5f, PlayerData.GetHealthModifier());
+    }
+
+    private static GemItemUI Gem(int value)
+    {
+        var gem = Ui<RectTransform>().gameObject.AddComponent<GemItemUI>();
+        gem.Value = value;
+        gem.GemImage = Ui<Image>();
+        return gem;
+    }
+
+    [Fact]
+    public void GemMineCollectPaysTheMinedGemsAndStopsTheMine()
+    {
+        Account account = Boot();
+        int gems = account.IAPCurrency;
+        GemMineSaveData.Save(new GemMineSaveData { Active = true, Time = ProtectedTime.GetUTCTime().AddHours(-1).Ticks, Gems = new[] { 0, 1, 2, 0, 1 } });
+        UIButton collect = Ui<UIButton>(), buy = Ui<UIButton>();
+        var mine = Make<GemMineUI>("ProductId", "gem_mine", "GemsPrefabs", new[] { Gem(1), Gem(2), Gem(3) },
+            "Cart", Ui<RectTransform>(), "StartPoint", Ui<RectTransform>(), "EndPoint", Ui<RectTransform>(),
+            "CartGems", new[] { Ui<RectTransform>() }, "GemImageSpawn", Ui<RectTransform>(), "CollectGemsButton", collect, "BuyButton", buy);
+        mine.MenuData = Resources.Load<MenuBaseData>("Hub/GemMine");
+        Assert.True(Engine.RunUntil(() => collect.Interactable, 200));
+        Assert.True(collect.gameObject.activeSelf);
+        Assert.False(buy.gameObject.activeSelf);
+
+        TestHost.Tap(collect.gameObject);
+        Assert.Equal(gems + 9, account.IAPCurrency);
+        Assert.False(GemMineSaveData.Load().Active);
+        Assert.True(buy.gameObject.activeSelf);
+        Assert.False(collect.gameObject.activeSelf);
+    }
+
+    private static T Child<T>(GameObject parent) where T : Component
+    {
+        var c = Ui<T>();
+        c.transform.SetParent(parent.transform);
+        return c;
+    }
+
+    private static DailyRewardCollectButton RewardButton()
+    {
+        var go = new GameObject("RewardButton");
+        go.SetActive(false);
+        var b = go.AddComponent<DailyRewardCollectButton>();
+        b.Animator = go.AddComponent<Animator>();
+        b.Icon = Child<Image>(go);
+        b.Buttons = new[] { Child<UIButton>(go) };
+        go.SetActive(true);
+        return b;
+    }
+
+    [Fact]
+    public void DailyRewardClaimPaysTheFirstDayOnceAndTheNextWaitsADay()
+    {
+        Account account = Boot();
+        var parent = new GameObject("Days").transform;
+        Make<DailyRewardsUI>("DailyRewardsData", Resources.Load<DailyRewardsData>("Data/DailyRewards"), "CollectButtonPrefab", RewardButton(),
+            "SpawnParent", parent, "FinalCollectButton", RewardButton());
+        var days = parent.GetComponentsInChildren<DailyRewardCollectButton>();
+        Assert.Equal(new[] { RewardState.UnLocked, RewardState.Locked }, new[] { days[0].CurrentState, days[1].CurrentState });
+
+        TestHost.Tap(days[1].Buttons[0].gameObject);
+        TestHost.Tap(days[0].Buttons[0].gameObject);
+        TestHost.Tap(days[0].Buttons[0].gameObject);
+        Assert.True(Engine.RunUntil(() => days[0].CurrentState == RewardState.Collected, 120));
+        int gold = account.HardCurrencyProperty.Property;
+        Assert.InRange(gold, 100, 199);
+        Engine.RunFrames(60);
+        Assert.Equal(gold, account.HardCurrencyProperty.Property);
+        Assert.Equal(RewardState.Locked, days[1].CurrentState);
+        Assert.Contains("day1_gold", SecurePlayerPrefs.GetString("DailyRewardsUI"));
+    }
+
+    [Fact]
+    public void DailyCardClaimPaysItsRewardAndTheNextDayStaysLocked()
+    {
+        Account account = Boot();
+        var go = new GameObject("DailyRewards");
+        go.SetActive(false);
+        var cards = new DailyCard[3];
+        for (int i = 0; i < cards.Length; i++)
+        {
+            cards[i] = Child<DailyCard>(go);
+            cards[i].CurrentButton = Child<UIButton>(cards[i].gameObject);
+            cards[i].LockedCard = new GameObject("Locked");
+        }
+        go.AddComponent<DailyRewardUI>().dailyCards = cards;
+        go.AddComponent<DailyRewardMediator>().Rewards = new[]
+        {
+            new RewardModel { Name = "Money", Amount = 100, RewardType = RewardType.Money },
+            new RewardModel { Name = "Gems", Amount = 3, RewardType = RewardType.Gems },
+            new RewardModel { Name = "Gold", Amount = 50, RewardType = RewardType.Gold },
+        };
+        go.SetActive(true);
+        Assert.False(cards[0].LockedCard.activeSelf);
+        Assert.True(cards[1].LockedCard.activeSelf);
+
+        TestHost.Tap(cards[0].CurrentButton.gameObject);
+        Assert.Equal(100, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, PlayerPrefs.GetInt("REWARDED_DAY_PREFIX"));
+        Assert.Contains("true", SecurePlayerPrefs.GetString("claimedRewards"));
+    }
+
+    [Fact]
+    public void WatchingAnAdWithNoAdGrantsNothingAndTellsThePlayer()
+    {
+        Account account = Boot();
+        var money = TestHost.Add<FreeMoneyButton>();
+        money.currencyType = CurrencyType.HardCurrency;
+        var watch = TestHost.Add<WatchAdButton>();
+        bool finished = false;
+        watch.OnAdFinished.AddListener(() => finished = true);
+        Engine.Step();
+
+        TestHost.Tap(money.gameObject);
+        TestHost.Tap(watch.gameObject);
+        Engine.RunFrames(5);
+        Assert.Equal(0, account.HardCurrencyProperty.Property);
+        Assert.False(finished);
+        Assert.Equal("Message", MenuManager.Instance.CurrentMenuName);
+        Assert.StartsWith("The reward video is loading", MenuManager.Instance.GetMenuInfo("Message").MenuRect.GetComponent<MessageMenu>().Message);
+    }
+
+    private static T Wheel<T>(params uint[] chances) where T : DailySpin
+    {
+        var items = new WheelItemBase[chances.Length];
+        for (int i = 0; i < items.Length; i++)
+        {
+            items[i] = Ui<HardCurrencyWheelItem>();
+            items[i].ChancesOfWinning = chances[i];
+        }
+        return Make<T>("WheelItems", items, "Wheel", new GameObject("Wheel"), "WheelImage", Ui<Image>(), "SpinButton", Ui<UIButton>(), "duration", 2f);
+    }
+
+    [Fact]
+    public void ASpinPaysTheWonItemOnceAndLandsOnTheResultLeftFromAnInterruptedSpin()
+    {
+        Account account = Boot();
+        SecurePlayerPrefs.SetInt("SpinTheWheel_GenerateItem", 0);
+        DailySpin wheel = Wheel<DailySpin>(1, 1000);
+        Assert.Equal(3, wheel.SpinCount);
+        TestHost.Tap(wheel.SpinButton.gameObject);
+        TestHost.Tap(wheel.SpinButton.gameObject);
+        Assert.True(Engine.RunUntil(() => wheel.SpinCount == 2, 200));
+        Engine.RunFrames(60);
+        Assert.Equal(0, wheel.CurrentItem);
+        Assert.Equal(((HardCurrencyWheelItem)wheel.WheelItems[0]).Amount, account.HardCurrencyProperty.Property);
+        Assert.Equal(2, SecurePlayerPrefs.GetInt("SpinTheWheel_SpinCount"));
+        Assert.Equal(-1, SecurePlayerPrefs.GetInt("SpinTheWheel_GenerateItem"));
+    }
+
+    [Fact]
+    public void PremiumSpinsComeOnlyFromAnApprovedPurchaseAndOnce()
+    {
+        Boot();
+        Engine.RunFrames(5);
+        PaidSpin wheel = Wheel<PaidSpin>(1, 1);
+        Engine.RunFrames(5);
+        int spins = wheel.SpinCount;
+        wheel.BuySpins(3);
+        Engine.RunFrames(5);
+        Assert.Equal(spins, wheel.SpinCount);
+
+        StandardPurchasingModule.TestApproveNextPurchase();
+        wheel.BuySpins(3);
+        Engine.RunFrames(5);
+        wheel.BuySpins(3);
+        Engine.RunFrames(5);
+        Assert.Equal(spins + 3, wheel.SpinCount);
+        Assert.Equal(spins + 3, SecurePlayerPrefs.GetInt("SpinTheWheel_IAPSpins"));
+    }
+
+    [Fact]
+    public void APowerUpUsesOneChargeForItsWholeRun()
+    {
+        Account account = Boot();
+        Object.Instantiate(Resources.Load<GameObject>("Boot/PowerUpsManager"));
+        PowerUpsManager powers = Singleton<PowerUpsManager>.Instance;
+        powers.AddPowerUp(PowerUpType.DoubleDamage);
+        powers.AddPowerUp(PowerUpType.DoubleDamage);
+        var template = Ui<UIButton>().gameObject.AddComponent<PowerUpItem>();
+        template.Icon = Child<Image>(template.gameObject);
+        template.Title = Child<Text>(template.gameObject);
+        template.Amount = Child<Text>(template.gameObject);
+        template.Timer = Child<Text>(template.gameObject);
+        var content = new GameObject("Content").transform;
+        Make<PowerUpsUI>("Content", content, "Prefab", template);
+        Engine.Step();
+        PowerUpItem item = content.GetChild((int)PowerUpType.DoubleDamage).GetComponent<PowerUpItem>();
+        Assert.Equal("2", item.Amount.text);
+
+        TestHost.Tap(item.gameObject);
+        Assert.True(powers.HasActivePowerUp(PowerUpType.DoubleDamage));
+        Assert.Equal("1", item.Amount.text);
+        powers.GetPowerUp(PowerUpType.DoubleDamage).RemainingTime = 3; // half an hour later
+        Assert.True(Engine.RunUntil(() => !powers.HasActivePowerUp(PowerUpType.DoubleDamage), 150));
+        Assert.Equal("1", item.Amount.text);
+        Assert.True(item.GetComponent<UIButton>().Interactable);
+        Assert.Contains("<Amount>1</Amount>", account.PowerUpsData.Property);
+    }
+
+    private static T GiftPage<T>(params object[] more) where T : ChristmasTreePage
+    {
+        var gift = ScriptableObject.CreateInstance<ChestReward>();
+        Set(gift, "_name", "Wooden");
+        var available = new GameObject("GiftAvailable");
+        var claim = Child<UIButton>(available);
+        var fields = new List<object> { "newGiftRate", new Vector3(0, 20, 0), "CountdownTimerText", Ui<Text>(), "ClaimGiftButton", claim,
+            "GiftAvailableGroup", available, "GiftNotAvailableGroup", new GameObject("GiftNotAvailable"), "GiftReward", gift };
+        fields.AddRange(more);
+        return Make<T>(fields.ToArray());
+    }
+
+    [Fact]
+    public void TheChristmasGiftOpensAChestOnceADayAndTheSubscriberGiftNeedsTheSubscription()
+    {
+        Boot(5);
+        Make<TreasureSceneLoaderUI>("Window", new GameObject("TreasureWindow"));
+        var tree = GiftPage<ChristmasTreePage>();
+        GameObject available = Get<GameObject>(tree, "GiftAvailableGroup");
+        Assert.True(available.activeSelf);
+
+        TestHost.Tap(Get<UIButton>(tree, "ClaimGiftButton").gameObject);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("TreasureRoom").isLoaded, 10));
+        Assert.False(available.activeSelf);
+        Assert.True(Get<GameObject>(tree, "GiftNotAvailableGroup").activeSelf);
+        Assert.Matches("^(20:00|19:59):", Get<Text>(tree, "CountdownTimerText").text);
+
+        var noSubscription = new GameObject("NoSubscription");
+        var subscriber = GiftPage<ChristmasGiftSubscription>("ProductId", "christmas_subscription", "NoSubscriptionGroup", noSubscription);
+        Engine.RunFrames(5);
+        IAPManager.Instance.BuyProduct(subscriber.ProductId);
+        Engine.RunFrames(40);
+        Assert.True(noSubscription.activeSelf);
+        Assert.False(Get<GameObject>(subscriber, "GiftAvailableGroup").activeSelf);
+    }
+
+    private static UIButton Btn(GameObject parent = null)
+    {
+        UIButton b = parent == null ? Ui<UIButton>() : Child<UIButton>(parent);
+        b.Text = Child<Text>(b.gameObject);
+        return b;
+    }
+
+    [Fact]
+    public void AChestIsUnlockedSpedUpWithGemsAndOpenedOnce()
+    {
+        Account account = Boot(5);
+        account.IapCurrencyProperty.Property = 3;
+        var data = Resources.Load<TreasuryItemsData>("Data/TreasuryItems");
+        data.Load();
+        data.TreasureSaveData.Add(data.GetNewFixed("Golden", true));
+        data.Save();
+        Make<TreasureSceneLoaderUI>("Window", new GameObject("TreasureWindow"));
+        var slot = Ui<RectTransform>().gameObject.AddComponent<TreasurySlotItem>();
+        slot.Button = Btn(slot.gameObject);
+        slot.OpenButton = Btn(slot.gameObject);
+        slot.GemUnlockButton = Btn(slot.gameObject);
+        slot.AdButton = Btn(slot.gameObject);
+        UIButton unlock = Btn(), open = Btn(), gems = Btn(), timer = Btn();
+        Make<TreasureInventoryUI>("Data", data, "TreasurySlotPrefab", slot, "SlotParent", new GameObject("Slots").transform,
+            "TreasuryParent", new GameObject("Chests").transform, "RotationPivot", new GameObject("Pivot").transform,
+            "UnlockButton", unlock, "OpenButton", open, "InstantUnlockButton", gems, "AdButton", Btn(), "UnlockInProgressButton", Btn(),
+            "TimerButton", timer, "ReduceTime", Btn(), "BuyChests", Btn());
+        Engine.Step();
+        Assert.True(unlock.gameObject.activeSelf && gems.gameObject.activeSelf);
+        Assert.Equal("4", gems.Text.text);
+
+        TestHost.Tap(unlock.gameObject);
+        Assert.True(timer.gameObject.activeSelf);
+        TestHost.Tap(gems.gameObject);
+        Assert.Equal(3, account.IAPCurrency);
+        account.IapCurrencyProperty.Property = 10;
+        TestHost.Tap(gems.gameObject);
+        Assert.Equal(6, account.IAPCurrency);
+        Assert.True(open.gameObject.activeSelf);
+        Assert.Equal(-1, data.Load()[0].RemainingTime);
+
+        TestHost.Tap(open.gameObject);
+        Assert.Empty(data.Load());
+        Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("TreasureRoom").isLoaded, 10));
+    }
+
+    [Fact]
+    public void ASlotChestUnlockedWithGemsAfterAFightStaysUnlocked()
+    {
+        Account account = Boot(5);
+        account.IapCurrencyProperty.Property = 10;
+        var data = Resources.Load<TreasuryItemsData>("Data/TreasuryItems");
+        data.Load();
+        data.TreasureSaveData.Add(data.GetNewFixed("Golden", true));
+        data.Save();
+        var slot = Ui<RectTransform>().gameObject.AddComponent<TreasurySlotItem>();
+        slot.Button = Btn(slot.gameObject);
+        slot.OpenButton = Btn(slot.gameObject);
+        slot.GemUnlockButton = Btn(slot.gameObject);
+        slot.AdButton = Btn(slot.gameObject);
+        var slots = new GameObject("Slots").transform;
+        var claim = Make<ClaimTreasureUI>("Data", data, "TreasurySlotPrefab", slot, "SlotParent", slots, "ClaimButton", Btn(),
+            "SlotsFull", new GameObject("SlotsFull"), "GemUnlockButton", Btn(), "AdUnlockButton", Btn());
+        Engine.Step();
+        TestHost.Tap(slots.GetChild(0).GetComponent<TreasurySlotItem>().GemUnlockButton.gameObject);
+        Assert.Equal(6, account.IAPCurrency);
+
+        claim.gameObject.SetActive(false);
+        TreasureInfoSaveData chest = data.Load()[0];
+        Assert.True(chest.Unlocking);
+        Assert.Equal(-1, chest.RemainingTime);
+    }
+
+    [Fact]
+    public void StorePurchaseAttemptGrantsNothing()
+    {
+        Account account = Boot();
+        IAPManager store = IAPManager.Instance;
+        var fails = new List<string>();
+        store.OnFail.AddListener((msg, p) => fails.Add(msg));
+        Engine.RunFrames(5);
+        int gems = account.IAPCurrency;
+        store.BuyProduct("gems_small");
+        store.BuyProduct("ship_charlatans_lust");
+        Engine.RunFrames(5);
+        Assert.Equal(gems, account.IAPCurrency);
+        Assert.False(store.GetProduct("ship_charlatans_lust").IsPurchased);
+        Assert.Equal(2, fails.Count);
+        Assert.All(fails, m => Assert.Contains("PaymentDeclined", m));
+
+        StandardPurchasingModule.TestApproveNextPurchase();
+        store.BuyProduct("gems_small");
+        Engine.RunFrames(5);
+        Assert.Equal(gems + 50, account.IAPCurrency);
+    }
+}
