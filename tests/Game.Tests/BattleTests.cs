@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using WelbeVel;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BattleTests
 {
-    private readonly ITestOutputHelper output;
-    public BattleTests(ITestOutputHelper o) { output = o; }
-
     // The battle scenes' shared part: data singletons, camera, pools, the game manager and the player's ship.
     private static Player NewBattle()
     {
@@ -63,66 +58,7 @@ public class BattleTests
         return input;
     }
 
-    [Fact]
-    public void Explore2()
-    {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
-        TestHost.NewSave();
-        var player = NewBattle();
-        var input = NewControls(out QuickTurn turn);
-        Engine.RunFrames(5);
-        input.Sail1Toggle(true);
-        input.Sail2Toggle(true);
-        Engine.RunFrames(150);
-        output.WriteLine("speed " + player.CurrentSpeed + "/" + player.Speed + " pos " + player.transform.position + " yaw " + player.transform.eulerAngles.y);
-        input.ToggleRight(true);
-        Engine.RunFrames(30);
-        input.ToggleRight(false);
-        output.WriteLine("after right yaw " + player.transform.eulerAngles.y + " cam " + Camera.main.transform.eulerAngles.y);
-        TestHost.Tap(turn.DirectionButtons[(int)SlotType.Right].gameObject);
-        Engine.RunFrames(90);
-        var cone = player.GetComponentInChildren<FiringConeFx>();
-        output.WriteLine("cam " + Camera.main.transform.eulerAngles.y + " player " + player.transform.eulerAngles.y + " right cone " + cone.RightCone.gameObject.activeSelf + " left " + cone.LeftCone.gameObject.activeSelf);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
-    }
 
-    [Fact]
-    public void Explore3()
-    {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
-        TestHost.NewSave();
-        var player = NewBattle();
-        Singleton<PowerUpsManager>.Instance.AddPowerUp(PowerUpType.FasterReload);
-        Singleton<PowerUpsManager>.Instance.ActivatePowerUp(PowerUpType.FasterReload);
-        output.WriteLine("fast " + Singleton<PowerUpsManager>.Instance.HasActivePowerUp(PowerUpType.FasterReload));
-        var input = NewControls(out QuickTurn turn);
-        var foe = NewFoe(new Vector3(0f, 0f, 120f));
-        var hull = foe.GetComponent<EnemyHealth>();
-        bool targeted = Engine.RunUntil(() => GameManager.Instance.Target == foe.transform, 120);
-        output.WriteLine("targeted " + targeted + " frame " + Engine.Frame + " hascone " + player.HasTarget + " foe hp " + hull.CurrentHealth);
-        Engine.RunFrames(10);
-        var cone = player.GetComponentInChildren<FiringConeFx>();
-        output.WriteLine("left cone " + cone.FrontCone.gameObject.activeInHierarchy + " at " + cone.LeftCone.position + " hascone " + player.HasTarget + " foe hull " + foe.GetComponentInChildren<ShipInfo>().transform.position + " layer " + foe.GetComponentInChildren<ShipInfo>().gameObject.layer);
-        foreach (var f in player.GetComponents<PlayerFireable>()) output.WriteLine("pf " + f.SlotType + " " + f.ProjectileType + " guns " + f.Guns.Count + " can " + f.CanAttack());
-        output.WriteLine("first t " + Time.time + " unscaled " + Time.unscaledTime);
-        input.PressFire();
-        Engine.RunFrames(5);
-        output.WriteLine("shells " + UnityEngine.Object.FindObjectsOfType<StraightShell>().Length + " fireing " + Array.Find(player.GetComponents<PlayerFireable>(), f => f.SlotType == SlotType.Front).fireing);
-        Engine.RunFrames(60);
-        output.WriteLine("foe hp " + hull.CurrentHealth + "/" + hull.StartHealth + " shells " + UnityEngine.Object.FindObjectsOfType<StraightShell>().Length);
-        float reload = Singleton<Account>.Instance.CalcUpgrade(UpgradeSlotType.Reload);
-        output.WriteLine("reload " + reload + " t " + Time.unscaledTime);
-        Engine.RunUntil(() => false, (int)(reload * 0.6f * 30));
-        float hp = hull.CurrentHealth;
-        output.WriteLine("before second t " + Time.time + " unscaled " + Time.unscaledTime + " can " + Array.Find(player.GetComponents<PlayerFireable>(), f => f.SlotType == SlotType.Front).CanAttack());
-        input.PressFire();
-        output.WriteLine("fireing " + Array.Find(player.GetComponents<PlayerFireable>(), f => f.SlotType == SlotType.Front).fireing);
-        Engine.RunFrames(30);
-        output.WriteLine("second volley hp " + hp + " -> " + hull.CurrentHealth + " t " + Time.unscaledTime);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
-    }
 
     // A shore fort as a settlement battle holds it: guns from the enemy data, health, and a range trigger wired to it.
     private static GroundEnemySettlement NewFort(Vector3 at, float range)
@@ -143,43 +79,7 @@ public class BattleTests
         return fort;
     }
 
-    [Fact]
-    public void Explore4()
-    {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
-        TestHost.NewSave();
-        var player = NewBattle();
-        var foe = NewFoe(new Vector3(-90f, 0f, 0f));
-        var ph = player.GetComponent<PlayerHealth>();
-        Engine.RunFrames(3);
-        foe.OnPlayerEnteredCone((int)SlotType.Right);
-        bool hit = Engine.RunUntil(() => ph.CurrentHealth < ph.StartHealth, 90);
-        output.WriteLine("ship hit " + hit + " frames " + Engine.Frame + " hp " + ph.CurrentHealth);
-        ph.ResetHealth();
-        var fort = NewFort(new Vector3(0f, 0f, -150f), 200f);
-        hit = Engine.RunUntil(() => ph.CurrentHealth < ph.StartHealth, 150);
-        output.WriteLine("fort hit " + hit + " frames " + Engine.Frame + " hp " + ph.CurrentHealth);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
-    }
 
-    [Fact]
-    public void Explore()
-    {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
-        TestHost.NewSave();
-        var player = NewBattle();
-        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(5, FactionType.Pirate, "Black Gull", ShipType.HMS_Draver, false, true);
-        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
-        mission.PlayerSpawner = player.transform;
-        Engine.RunFrames(5);
-        var foe = UnityEngine.Object.FindObjectOfType<Enemy>();
-        output.WriteLine("foe " + foe.transform.position + " type " + foe.ShipType + " faction " + foe.Faction + " level " + foe.Level + " hp " + foe.GetComponent<EnemyHealth>().StartHealth + " player " + player.transform.position + " fwd " + player.transform.forward);
-        output.WriteLine("targets " + mission.DynamicDestructibles.DestructibleItems.Length + " target " + GameManager.Instance.Target);
-        foreach (var f in foe.GetComponents<Fireable>()) output.WriteLine("foe fireable " + f.SlotType + " guns " + f.Guns.Count);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
-    }
     private class ThrottledShip : Ship
     {
         public void Set(float throttle, float steer) { throttleInput = throttle; steerInput = steer; }
@@ -274,5 +174,101 @@ public class BattleTests
         Engine.RunFrames(3);
         Assert.Equal(1, enter);
         Assert.Equal(1, empty);
+    }
+
+    [Fact]
+    public void MissionSpawnsTheMapFoeOneNodeAwayAndBothShipsWithTheirGuns()
+    {
+        TestHost.NewSave();
+        UnityEngine.Random.InitState(5);
+        var player = NewBattle();
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(5, FactionType.Pirate, "Black Gull", ShipType.HMS_Draver, false, true);
+        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
+        mission.PlayerSpawner = player.transform;
+        Engine.RunFrames(3);
+
+        var foe = UnityEngine.Object.FindObjectOfType<Enemy>();
+        Assert.True(Vector3.Distance(foe.transform.position, new Vector3(150f, 0f, 0f)) < 5f);
+        Assert.Equal("Black Gull", foe.Name);
+        Assert.Equal(FactionType.Pirate, foe.Faction);
+        Assert.Equal(new[] { 3, 3, 1 }, Array.ConvertAll(foe.GetComponents<EnemyFireable>(), f => f.Guns.Count));
+        Assert.Equal(new Vector3(-150f, 0f, 0f), player.transform.position);
+        Assert.True(Vector3.Dot(player.transform.forward, Vector3.right) > 0.99f);
+        Assert.Equal(new[] { 2, 2, 1 }, Array.ConvertAll(player.GetComponents<PlayerFireable>(), f => f.Guns.Count));
+        Assert.Equal(Singleton<Account>.Instance.CalcUpgrade(UpgradeSlotType.Hull), player.GetComponent<PlayerHealth>().StartHealth);
+        Assert.Equal(new[] { foe.transform }, mission.DynamicDestructibles.DestructibleItems);
+        Assert.Equal(foe.transform, GameManager.Instance.Target);
+    }
+
+    [Fact]
+    public void SailsAndHelmDriveTheShipAndQuickTurnSwingsTheAimToThatSide()
+    {
+        TestHost.NewSave();
+        var player = NewBattle();
+        var input = NewControls(out QuickTurn turn);
+        Engine.RunFrames(3);
+        input.Sail1Toggle(true);
+        Engine.RunFrames(120);
+        Assert.Equal(player.Speed / 2f, player.CurrentSpeed, 3);
+        input.Sail2Toggle(true);
+        Engine.RunFrames(90);
+        Assert.Equal(player.Speed, player.CurrentSpeed, 3);
+        Assert.True(player.transform.position.z > 40f);
+
+        input.ToggleRight(true);
+        Engine.RunFrames(30);
+        input.ToggleRight(false);
+        Assert.InRange(player.transform.eulerAngles.y, 5f, 90f);
+
+        var cone = player.GetComponentInChildren<FiringConeFx>();
+        Assert.True(cone.FrontCone.gameObject.activeSelf);
+        TestHost.Tap(turn.DirectionButtons[(int)SlotType.Right].gameObject);
+        Assert.True(Engine.RunUntil(() => cone.RightCone.gameObject.activeSelf, 120));
+        Assert.False(cone.FrontCone.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void FireSendsTheVolleyAtTheTargetedShipAndFastReloadHalvesTheWait()
+    {
+        TestHost.NewSave();
+        var player = NewBattle();
+        Singleton<PowerUpsManager>.Instance.AddPowerUp(PowerUpType.FasterReload);
+        Singleton<PowerUpsManager>.Instance.ActivatePowerUp(PowerUpType.FasterReload);
+        var input = NewControls(out QuickTurn turn);
+        var foe = NewFoe(new Vector3(0f, 0f, 120f));
+        var hull = foe.GetComponent<EnemyHealth>();
+        Assert.True(Engine.RunUntil(() => GameManager.Instance.Target == foe.transform && player.HasTarget, 60));
+
+        input.PressFire();
+        int fired = Engine.Frame;
+        Assert.True(Engine.RunUntil(() => hull.CurrentHealth < hull.StartHealth, 30));
+        float afterFirst = hull.CurrentHealth;
+        // Reload takes CalcUpgrade(Reload) seconds, half of it under the power-up: fire again in between.
+        float reload = Singleton<Account>.Instance.CalcUpgrade(UpgradeSlotType.Reload);
+        Engine.RunFrames((int)(reload * 0.65f / Engine.FrameStep) - (Engine.Frame - fired));
+        input.PressFire();
+        Assert.True(Engine.RunUntil(() => hull.CurrentHealth < afterFirst, 30));
+    }
+
+    [Fact]
+    public void ShoreFortFoeBroadsideAndAllyEachHitTheirTarget()
+    {
+        TestHost.NewSave();
+        var player = NewBattle();
+        var hit = player.GetComponent<PlayerHealth>();
+        var fort = NewFort(new Vector3(30f, 0f, -150f), 200f);
+        Assert.True(Engine.RunUntil(() => hit.lastAttacker == fort.transform, 150));
+        UnityEngine.Object.Destroy(fort.gameObject);
+
+        var ally = UnityEngine.Object.Instantiate(Singleton<Database>.Instance.GetEnemy("Ally").Prefab, new Vector3(60f, 0f, 0f), Quaternion.identity);
+        var foe = NewFoe(new Vector3(-90f, 0f, 0f));
+        Engine.RunFrames(30);
+        foe.OnPlayerEnteredCone((int)SlotType.Right);
+        Assert.True(Engine.RunUntil(() => hit.lastAttacker == foe.transform, 90));
+
+        var foeHull = foe.GetComponent<EnemyHealth>();
+        ally.GetComponentInChildren<BehaviorEventListener>().ShipAttack(foe.transform);
+        Assert.True(Engine.RunUntil(() => foeHull.lastAttacker == ally.transform, 90));
+        Assert.True(foeHull.CurrentHealth < foeHull.StartHealth);
     }
 }

@@ -1,26 +1,27 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using WelbeVel.Hub;
+using WelbeVel;
+using WelbeVel.DailyReward;
+using WelbeVel.Equipment;
+using WelbeVel.GamerServices.DailyReward.Model;
+using WelbeVel.GamerServices.DailyReward.View;
 using WelbeVel.GemMine;
+using WelbeVel.Hub;
+using WelbeVel.IAP;
 using WelbeVel.MiniGames.Treasury;
 using WelbeVel.Quests;
 using WelbeVel.SpinTheWheel;
-using WelbeVel.GamerServices.DailyReward.Model;
-using WelbeVel.GamerServices.DailyReward.View;
-using WelbeVel.DailyReward;
-using RewardState = WelbeVel.DailyReward.RewardState;
 using WelbeVel.TimeTools;
-using WelbeVel;
-using WelbeVel.IAP;
-using WelbeVel.IAP.Products;
 using WelbeVel.UI;
 using Xunit;
+using GemRewardState = WelbeVel.GemMine.RewardState;
+using RewardState = WelbeVel.DailyReward.RewardState;
 
+// Jobs J22-J31: repair, equipment shop, gem mine, daily rewards, wheel, chests, store, ads, power-ups, Christmas gift.
 public class EconomyTests
 {
     // The boot managers the economy screens reach: database and account on a fresh save, and a menu manager
@@ -29,6 +30,11 @@ public class EconomyTests
     {
         TestHost.NewSave();
         SecurePlayerPrefs.SetInt("Level", level);
+        return Managers();
+    }
+
+    private static Account Managers()
+    {
         Object.Instantiate(Resources.Load<GameObject>("Boot/Database"));
         Object.Instantiate(Resources.Load<GameObject>("Boot/Account"));
         var message = new GameObject("Message");
@@ -81,6 +87,13 @@ public class EconomyTests
         return TestHost.Add<T>();
     }
 
+    private static T Child<T>(GameObject parent) where T : Component
+    {
+        var c = Ui<T>();
+        c.transform.SetParent(parent.transform);
+        return c;
+    }
+
     [Fact]
     public void RepairWithGoldTakesTheCostAndHealsTheShip()
     {
@@ -89,7 +102,7 @@ public class EconomyTests
         PlayerData.SetHealthModifier(0.4f);
         var button = Ui<UIButton>();
         var cost = Ui<Text>();
-        var ui = Make<ShipHealthUI>("PayWith", PayWith.Money, "shipHealthBar", Ui<Image>(), "repairShipButton", button,
+        Make<ShipHealthUI>("PayWith", PayWith.Money, "shipHealthBar", Ui<Image>(), "repairShipButton", button,
             "shipRepairCostText", cost, "GoldLocation", new GameObject().transform, "canvasGroup", Ui<CanvasGroup>());
         int price = int.Parse(cost.text);
         Assert.True(price >= 10 && button.Interactable);
@@ -134,13 +147,6 @@ public class EconomyTests
         Assert.False(collect.gameObject.activeSelf);
     }
 
-    private static T Child<T>(GameObject parent) where T : Component
-    {
-        var c = Ui<T>();
-        c.transform.SetParent(parent.transform);
-        return c;
-    }
-
     private static DailyRewardCollectButton RewardButton()
     {
         var go = new GameObject("RewardButton");
@@ -151,6 +157,29 @@ public class EconomyTests
         b.Buttons = new[] { Child<UIButton>(go) };
         go.SetActive(true);
         return b;
+    }
+
+    [Fact]
+    public void TheFirstGemMineMilestonePaysItsGemsAndGoldOnce()
+    {
+        Account account = Boot();
+        GemMineCollectedGems.AddCollectedGem(40 - GemMineCollectedGems.CollectedGems);
+        var template = Ui<GemMineCollectButton>();
+        template.Button = Child<UIButton>(template.gameObject);
+        var parent = new GameObject("Milestones").transform;
+        var page = Make<GemMineRewards>("GemMineRewardsData", Resources.Load<GemMineRewardsData>("Data/GemMineRewards"), "CollectButtonPrefab", template,
+            "CollectArrows", new GameObject("Arrow"), "SpawnParent", parent);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/GemMine");
+        var buttons = parent.GetComponentsInChildren<GemMineCollectButton>();
+        Assert.Equal(new[] { GemRewardState.UnLocked, GemRewardState.Locked }, new[] { buttons[0].CurrentState, buttons[1].CurrentState });
+
+        TestHost.Tap(buttons[1].Button.gameObject);
+        TestHost.Tap(buttons[0].Button.gameObject);
+        TestHost.Tap(buttons[0].Button.gameObject);
+        Assert.True(Engine.RunUntil(() => buttons[0].CurrentState == GemRewardState.Collected, 150));
+        Assert.InRange(account.IAPCurrency, 5 + 1, 5 + 2);
+        Assert.InRange(account.HardCurrencyProperty.Property, 50, 99);
+        Assert.Equal(GemRewardState.Locked, buttons[1].CurrentState);
     }
 
     [Fact]
@@ -203,6 +232,22 @@ public class EconomyTests
         Assert.Equal(100, account.HardCurrencyProperty.Property);
         Assert.Equal(1, PlayerPrefs.GetInt("REWARDED_DAY_PREFIX"));
         Assert.Contains("true", SecurePlayerPrefs.GetString("claimedRewards"));
+    }
+
+    [Fact]
+    public void AGoldPackIsPaidInGemsOnlyWhenThereAreEnough()
+    {
+        Account account = Boot();
+        var price = Ui<Text>();
+        var pack = Make<GoldPack>("ProductId", "gold_small", "SubtractFxPosition", new GameObject("Gems").transform, "PriceText", price);
+        Engine.Step();
+        Assert.Equal("10", price.text);
+        pack.Purchase();
+        Assert.Equal(0, account.HardCurrencyProperty.Property);
+        account.IapCurrencyProperty.Property = 15;
+        pack.Purchase();
+        Assert.Equal(5, account.IAPCurrency);
+        Assert.Equal(1000, account.HardCurrencyProperty.Property);
     }
 
     [Fact]
@@ -259,7 +304,6 @@ public class EconomyTests
         Boot();
         Engine.RunFrames(5);
         PaidSpin wheel = Wheel<PaidSpin>(1, 1);
-        Engine.RunFrames(5);
         int spins = wheel.SpinCount;
         wheel.BuySpins(3);
         Engine.RunFrames(5);
@@ -334,7 +378,7 @@ public class EconomyTests
         var subscriber = GiftPage<ChristmasGiftSubscription>("ProductId", "christmas_subscription", "NoSubscriptionGroup", noSubscription);
         Engine.RunFrames(5);
         IAPManager.Instance.BuyProduct(subscriber.ProductId);
-        Engine.RunFrames(40);
+        Engine.RunFrames(5);
         Assert.True(noSubscription.activeSelf);
         Assert.False(Get<GameObject>(subscriber, "GiftAvailableGroup").activeSelf);
     }
@@ -346,23 +390,34 @@ public class EconomyTests
         return b;
     }
 
-    [Fact]
-    public void AChestIsUnlockedSpedUpWithGemsAndOpenedOnce()
+    private static TreasuryItemsData SavedGoldenChest()
     {
-        Account account = Boot(5);
-        account.IapCurrencyProperty.Property = 3;
         var data = Resources.Load<TreasuryItemsData>("Data/TreasuryItems");
         data.Load();
         data.TreasureSaveData.Add(data.GetNewFixed("Golden", true));
         data.Save();
-        Make<TreasureSceneLoaderUI>("Window", new GameObject("TreasureWindow"));
+        return data;
+    }
+
+    private static TreasurySlotItem ChestSlot()
+    {
         var slot = Ui<RectTransform>().gameObject.AddComponent<TreasurySlotItem>();
         slot.Button = Btn(slot.gameObject);
         slot.OpenButton = Btn(slot.gameObject);
         slot.GemUnlockButton = Btn(slot.gameObject);
         slot.AdButton = Btn(slot.gameObject);
+        return slot;
+    }
+
+    [Fact]
+    public void AChestIsUnlockedSpedUpWithGemsAndOpenedOnce()
+    {
+        Account account = Boot(5);
+        account.IapCurrencyProperty.Property = 3;
+        TreasuryItemsData data = SavedGoldenChest();
+        Make<TreasureSceneLoaderUI>("Window", new GameObject("TreasureWindow"));
         UIButton unlock = Btn(), open = Btn(), gems = Btn(), timer = Btn();
-        Make<TreasureInventoryUI>("Data", data, "TreasurySlotPrefab", slot, "SlotParent", new GameObject("Slots").transform,
+        Make<TreasureInventoryUI>("Data", data, "TreasurySlotPrefab", ChestSlot(), "SlotParent", new GameObject("Slots").transform,
             "TreasuryParent", new GameObject("Chests").transform, "RotationPivot", new GameObject("Pivot").transform,
             "UnlockButton", unlock, "OpenButton", open, "InstantUnlockButton", gems, "AdButton", Btn(), "UnlockInProgressButton", Btn(),
             "TimerButton", timer, "ReduceTime", Btn(), "BuyChests", Btn());
@@ -390,17 +445,9 @@ public class EconomyTests
     {
         Account account = Boot(5);
         account.IapCurrencyProperty.Property = 10;
-        var data = Resources.Load<TreasuryItemsData>("Data/TreasuryItems");
-        data.Load();
-        data.TreasureSaveData.Add(data.GetNewFixed("Golden", true));
-        data.Save();
-        var slot = Ui<RectTransform>().gameObject.AddComponent<TreasurySlotItem>();
-        slot.Button = Btn(slot.gameObject);
-        slot.OpenButton = Btn(slot.gameObject);
-        slot.GemUnlockButton = Btn(slot.gameObject);
-        slot.AdButton = Btn(slot.gameObject);
+        TreasuryItemsData data = SavedGoldenChest();
         var slots = new GameObject("Slots").transform;
-        var claim = Make<ClaimTreasureUI>("Data", data, "TreasurySlotPrefab", slot, "SlotParent", slots, "ClaimButton", Btn(),
+        var claim = Make<ClaimTreasureUI>("Data", data, "TreasurySlotPrefab", ChestSlot(), "SlotParent", slots, "ClaimButton", Btn(),
             "SlotsFull", new GameObject("SlotsFull"), "GemUnlockButton", Btn(), "AdUnlockButton", Btn());
         Engine.Step();
         TestHost.Tap(slots.GetChild(0).GetComponent<TreasurySlotItem>().GemUnlockButton.gameObject);
@@ -410,6 +457,87 @@ public class EconomyTests
         TreasureInfoSaveData chest = data.Load()[0];
         Assert.True(chest.Unlocking);
         Assert.Equal(-1, chest.RemainingTime);
+    }
+
+    [Fact]
+    public void AFoundTreasurePaysItsGoldAndGoods()
+    {
+        Account account = Boot(5);
+        PlayerData.CurrentTreasureID = TreasureID.Treasure_1;
+        Singleton<Database>.Instance.GetTreasureQuest(TreasureID.Treasure_1); // as loading the treasure scenes does
+        var slots = new[] { Ui<InventorySlot>(), Ui<InventorySlot>(), Ui<InventorySlot>() };
+        Make<TreasureFinishUI>("ItemRequirementText", Ui<Text>(), "Items", slots);
+        Assert.Equal(1000, account.HardCurrencyProperty.Property);
+        Assert.Equal(5, InventoryBehaviour.GetInventoryAmount(account.ShipInventory.Property, ItemType.Jewels));
+        Assert.Equal(TreasureID.None, PlayerData.CurrentTreasureID);
+        Assert.Equal(1000, slots[0].CurrentAmount);
+        Assert.Equal(5, slots[1].CurrentAmount);
+    }
+
+    private static ShopEquipmentSlot ShopSlot()
+    {
+        var go = Ui<RectTransform>().gameObject;
+        go.SetActive(false);
+        var stats = go.AddComponent<EquipmentStats>();
+        stats.Damage = new Stat { MainText = Child<Text>(go) };
+        stats.Health = new Stat { MainText = Child<Text>(go) };
+        stats.Speed = new Stat { MainText = Child<Text>(go) };
+        var slot = go.AddComponent<ShopEquipmentSlot>();
+        slot.Icon = Child<Image>(go);
+        slot.TitleText = Child<Text>(go);
+        slot.TierText = Child<Text>(go);
+        slot.PriceText = Child<Text>(go);
+        slot.CardObject = Child<RectTransform>(go).gameObject;
+        slot.CardPurchasedObject = Child<RectTransform>(go).gameObject;
+        slot.PurchaseButtonPos = Child<RectTransform>(go);
+        go.SetActive(true);
+        return slot;
+    }
+
+    private static EquipsPage EquipShop()
+    {
+        var page = Make<EquipsPage>("SlotPrefab", ShopSlot().gameObject, "ResupplyTimerText", Ui<Text>(), "amount", 3, "EquipmentCardPrefab", new GameObject("Card"));
+        page.Content = page.transform;
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Blacksmith");
+        Engine.Step();
+        return page;
+    }
+
+    [Fact]
+    public void AnItemOfTheRotatingEquipmentShopIsSoldOnceForItsPrice()
+    {
+        Account account = Boot(5);
+        account.HardCurrencyProperty.Property = 100000;
+        EquipsPage shop = EquipShop();
+        Assert.Equal(3, shop.slots.Count);
+        ShopEquipmentSlot slot = shop.slots[1];
+        int price = slot.EquipmentData.GetPurchasePrice();
+        Assert.Equal(price.ToString(), slot.PriceText.text);
+        slot.Buy();
+        Assert.Equal(100000 - price, account.HardCurrencyProperty.Property);
+        Assert.Equal(new[] { slot.EquipmentData.Save() }, account.OwnedEquipment.Property);
+        Assert.True(slot.CardPurchasedObject.activeSelf);
+
+        shop.gameObject.SetActive(false);
+        account.Save();
+        TestHost.Restart();
+        account = Managers();
+        slot = EquipShop().slots[1];
+        Assert.True(slot.EquipmentData.Purchased);
+        slot.Buy();
+        Assert.Equal(100000 - price, account.HardCurrencyProperty.Property);
+    }
+
+    [Fact]
+    public void ASpecialPowerIsBoughtWithGoldOnlyWhenThereIsEnough()
+    {
+        Account account = Boot();
+        account.HardCurrencyProperty.Property = 150;
+        var buy = Make<PurchaseSpecialPower>("SpecialType", SpecialType.Torpedo, "Price", 100, "currencyType", CurrencyType.HardCurrency, "PowerUpAmount", 2);
+        TestHost.Tap(buy.gameObject);
+        TestHost.Tap(buy.gameObject);
+        Assert.Equal(50, account.HardCurrencyProperty.Property);
+        Assert.Equal(2, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using WelbeVel;
 using WelbeVel.Garage;
 using WelbeVel.Hub;
@@ -46,10 +47,7 @@ public class HubTests
         Account account = Boot(10);
         MenuBaseData data = Resources.Load<MenuBaseData>("Hub/Shipyard");
         data.SaveData.Level = 1;
-        GarageMenu shop = Inactive<GarageMenu>();
-        shop.ID = "Shop";
-        shop.NextButton = TestHost.Add<UIButton>("Next");
-        shop.gameObject.SetActive(true);
+        GarageMenu shop = Shop(TestHost.Add<UIButton>("Next"));
         shop.MenuData = data;
         ShopBuyButton buy = Inactive<ShopBuyButton>();
         buy.gameObject.AddComponent<UIButton>();
@@ -114,18 +112,17 @@ public class HubTests
     public void UpgradingTheCargoStatCostsGoldAndEnlargesTheHold()
     {
         Account account = Boot(10);
-        GarageMenu shop = Inactive<GarageMenu>();
-        shop.gameObject.SetActive(true);
+        GarageMenu shop = Shop();
         shop.MenuData = Resources.Load<MenuBaseData>("Hub/Shipyard");
         UpgradeItemUI row = Inactive<UpgradeItemUI>();
         row.SlotType = UpgradeSlotType.Cargo;
         row.GarageMenu = shop;
         row.UIToggleGroup = TestHost.Add<UIToggleGroup>();
-        row.UpgradeBarImages = new UnityEngine.UI.Image[4];
-        for (int i = 0; i < 4; i++) row.UpgradeBarImages[i] = TestHost.Add<UnityEngine.UI.Image>();
-        row.UpgradeText = new UnityEngine.UI.Text[0];
+        row.UpgradeBarImages = new Image[4];
+        for (int i = 0; i < 4; i++) row.UpgradeBarImages[i] = TestHost.Add<Image>();
+        row.UpgradeText = new Text[0];
         row.UpradeButton = TestHost.Add<UIButton>("Upgrade");
-        row.UpradeButton.Text = TestHost.Add<UnityEngine.UI.Text>();
+        row.UpradeButton.Text = TestHost.Add<Text>();
         row.gameObject.SetActive(true);
         Engine.Step();
         float hold = account.CalcUpgrade(UpgradeSlotType.Cargo);
@@ -146,16 +143,12 @@ public class HubTests
     public void AFlagIsBoughtWithEnoughGoldOnlyAndFlownOrSwappedBack()
     {
         Account account = Boot(4999);
-        GarageMenu shop = Inactive<GarageMenu>();
-        shop.ID = "Shop";
-        shop.gameObject.SetActive(true);
+        Shop();
         FlagsPage page = Inactive<FlagsPage>();
         page.ListItem = Inactive<FlagListItem>(true);
-        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<UnityEngine.UI.Image>();
-        page.ListItem.BuyButton = TestHost.Add<UIButton>("Buy");
-        page.ListItem.SelectButton = TestHost.Add<UIButton>("Select");
-        page.ListItem.BuyButton.transform.SetParent(page.ListItem.transform);
-        page.ListItem.SelectButton.transform.SetParent(page.ListItem.transform);
+        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<Image>();
+        page.ListItem.BuyButton = Button(page.ListItem, "Buy");
+        page.ListItem.SelectButton = Button(page.ListItem, "Select");
         page.Content = page.transform;
         page.gameObject.SetActive(true);
         page.MenuData = Resources.Load<MenuBaseData>("Hub/Atelier");
@@ -183,8 +176,7 @@ public class HubTests
         Account account = Boot(10);
         BuyAmmoPage page = Inactive<BuyAmmoPage>();
         page.UpgradeListItem = Inactive<UpgradeListItem>(true);
-        page.UpgradeListItem.BuyButton = TestHost.Add<UIButton>("Buy");
-        page.UpgradeListItem.BuyButton.transform.SetParent(page.UpgradeListItem.transform);
+        page.UpgradeListItem.BuyButton = Button(page.UpgradeListItem, "Buy");
         page.Content = page.transform;
         page.gameObject.SetActive(true);
         page.MenuData = Resources.Load<MenuBaseData>("Hub/Blacksmith");
@@ -205,12 +197,10 @@ public class HubTests
     public void CrewIsRecruitedUpToTheShipsMaximumWithEnoughGoldOnly()
     {
         Account account = Boot(10);
-        GarageMenu shop = Inactive<GarageMenu>();
-        shop.ID = "Shop";
-        shop.gameObject.SetActive(true);
+        Shop();
         CrewPage page = Inactive<CrewPage>();
-        page.CrewAmmountSlider = TestHost.Add<UnityEngine.UI.Slider>();
-        page.CurrentFill = TestHost.Add<UnityEngine.UI.Image>();
+        page.CrewAmmountSlider = TestHost.Add<Slider>();
+        page.CurrentFill = TestHost.Add<Image>();
         page.RecruitButton = TestHost.Add<UIButton>("Recruit");
         page.gameObject.SetActive(true);
         page.MenuData = Resources.Load<MenuBaseData>("Hub/Tavern");
@@ -235,13 +225,10 @@ public class HubTests
         Account account = Boot(10);
         FirstMatesPage page = Inactive<FirstMatesPage>();
         page.FirstMatesPrefab = Inactive<CommanderUI>(true);
-        page.FirstMatesPrefab.Perks = new[] { page.FirstMatesPrefab.gameObject.AddComponent<UnityEngine.UI.Text>() };
-        page.FirstMatesPrefab.HardCurrencyButton = TestHost.Add<UIButton>("Hire");
-        page.FirstMatesPrefab.SelectButton = TestHost.Add<UIButton>("Select");
-        page.FirstMatesPrefab.LevelRequiredButton = TestHost.Add<UIButton>("Tier");
-        page.FirstMatesPrefab.HardCurrencyButton.transform.SetParent(page.FirstMatesPrefab.transform);
-        page.FirstMatesPrefab.SelectButton.transform.SetParent(page.FirstMatesPrefab.transform);
-        page.FirstMatesPrefab.LevelRequiredButton.transform.SetParent(page.FirstMatesPrefab.transform);
+        page.FirstMatesPrefab.Perks = new[] { page.FirstMatesPrefab.gameObject.AddComponent<Text>() };
+        page.FirstMatesPrefab.HardCurrencyButton = Button(page.FirstMatesPrefab, "Hire");
+        page.FirstMatesPrefab.SelectButton = Button(page.FirstMatesPrefab, "Select");
+        page.FirstMatesPrefab.LevelRequiredButton = Button(page.FirstMatesPrefab, "Tier");
         page.Content = page.transform;
         page.gameObject.SetActive(true);
         page.MenuData = Resources.Load<MenuBaseData>("Hub/Tavern");
@@ -269,12 +256,7 @@ public class HubTests
         Account account = Boot(0);
         account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 12));
         account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Stone, 5));
-        MenuBaseData data = Resources.Load<MenuBaseData>("Hub/Warehouse");
-        WarehouseMenu menu = Inactive<WarehouseMenu>();
-        menu.WarehouseInventory = Slots<WarehouseInventory>(menu.transform, 6);
-        menu.ShipInventory = Slots<ShipInventory>(menu.transform, 6);
-        menu.gameObject.SetActive(true);
-        menu.MenuData = data;
+        MenuBaseData data = Warehouse().MenuData;
         Building building = Inactive<Building>();
         building.menuData = data;
         typeof(Building).GetField("buildings", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -283,12 +265,12 @@ public class HubTests
         TransferGoodsUI transfer = Inactive<TransferGoodsUI>();
         transfer.CloseButtons = new UIButton[0];
         transfer.DeliverButton = TestHost.Add<UIButton>("Deliver");
-        transfer.DeliverSlider = TestHost.Add<UnityEngine.UI.Slider>();
-        transfer.ItemImage = TestHost.Add<UnityEngine.UI.Image>();
+        transfer.DeliverSlider = TestHost.Add<Slider>();
+        transfer.ItemImage = TestHost.Add<Image>();
         HubMenuUpgrade upgrade = Inactive<HubMenuUpgrade>();
         upgrade.ResourceItemPrefab = Inactive<HubResourceItem>();
         upgrade.ResourceItemPrefab.Button = upgrade.ResourceItemPrefab.gameObject.AddComponent<UIButton>();
-        upgrade.ResourceItemPrefab.ItemIcon = upgrade.ResourceItemPrefab.gameObject.AddComponent<UnityEngine.UI.Image>();
+        upgrade.ResourceItemPrefab.ItemIcon = upgrade.ResourceItemPrefab.gameObject.AddComponent<Image>();
         upgrade.TransferGoodsUI = transfer;
         upgrade.UpgradeButton = TestHost.Add<UIButton>("Upgrade");
         upgrade.gameObject.SetActive(true);
@@ -323,11 +305,7 @@ public class HubTests
         cargo.InventorySlot = Inactive<InventorySlot>(true);
         cargo.Content = cargo.transform;
         cargo.gameObject.SetActive(true);
-        WarehouseMenu menu = Inactive<WarehouseMenu>();
-        menu.WarehouseInventory = Slots<WarehouseInventory>(menu.transform, 6);
-        menu.ShipInventory = Slots<ShipInventory>(menu.transform, 6);
-        menu.gameObject.SetActive(true);
-        menu.MenuData = Resources.Load<MenuBaseData>("Hub/Warehouse");
+        WarehouseMenu menu = Warehouse();
         MissionMap.PortUI port = Inactive<MissionMap.PortUI>();
         port.ButtonTransferAll = TestHost.Add<UIButton>("TransferAll");
         port.gameObject.SetActive(true);
@@ -382,16 +360,45 @@ public class HubTests
         return page;
     }
 
+    // The shipyard as the hub holds it, registered under "Shop" for the pages that look it up.
+    private static GarageMenu Shop(UIButton next = null)
+    {
+        GarageMenu shop = Inactive<GarageMenu>();
+        shop.ID = "Shop";
+        shop.NextButton = next;
+        shop.gameObject.SetActive(true);
+        return shop;
+    }
+
+    // A button inside a list row prefab, so each copied row has its own.
+    private static UIButton Button(Component row, string name)
+    {
+        UIButton button = TestHost.Add<UIButton>(name);
+        button.transform.SetParent(row.transform);
+        return button;
+    }
+
     private static MenuInfo Menu(string id, GameObject rect)
     {
         return new MenuInfo { Id = id, Name = id, MenuRect = rect.GetComponent<RectTransform>() };
+    }
+
+    // The warehouse screen: the warehouse's slots beside the hold's, on the Warehouse data.
+    private static WarehouseMenu Warehouse()
+    {
+        WarehouseMenu menu = Inactive<WarehouseMenu>();
+        menu.WarehouseInventory = Slots<WarehouseInventory>(menu.transform, 6);
+        menu.ShipInventory = Slots<ShipInventory>(menu.transform, 6);
+        menu.gameObject.SetActive(true);
+        menu.MenuData = Resources.Load<MenuBaseData>("Hub/Warehouse");
+        return menu;
     }
 
     private static T Slots<T>(Transform parent, int count) where T : Inventory
     {
         T inventory = Inactive<T>();
         inventory.transform.SetParent(parent);
-        inventory.gameObject.AddComponent<UnityEngine.UI.ScrollRect>();
+        inventory.gameObject.AddComponent<ScrollRect>();
         for (int i = 0; i < count; i++)
         {
             new GameObject("Slot" + i).AddComponent<InventorySlot>().transform.SetParent(inventory.transform);

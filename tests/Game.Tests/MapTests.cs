@@ -1,22 +1,20 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using MissionMap;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using WelbeVel;
+using WelbeVel.Quests;
 using WelbeVel.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 public class MapTests
 {
-    private readonly ITestOutputHelper output;
-    public MapTests(ITestOutputHelper o) { output = o; }
-
     // The map scene's parts: data singletons, menus, the sea, the player's ship and the camera over it.
     private static PlayerMapShip NewMap(out Camera cam, out MissionMapTouchPanel panel)
     {
-        foreach (var n in new[] { "Database", "Account" })
+        foreach (var n in new[] { "Database", "Account", "LoadInScenes", "LoadingScreen" })
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + n));
         new GameObject("Menus").AddComponent<MenuManager>();
         var sea = new GameObject("Sea");
@@ -39,6 +37,31 @@ public class MapTests
         return ship;
     }
 
+    private static MapLocation NewTown(LocationID id, Vector3 at)
+    {
+        var town = new GameObject(id.ToString());
+        town.SetActive(false);
+        town.transform.position = at;
+        var location = town.AddComponent<MapLocation>();
+        location.LocationID = id;
+        location.LocationType = LocationType.Settlement;
+        town.SetActive(true);
+        return location;
+    }
+
+    // Two ports with the map's traffic sailing between them (account level 5: every ship it rolls is in the data).
+    private static MissionMap.MissionMap NewTraffic()
+    {
+        NewTown(LocationID.Settlement_Nassau, new Vector3(-800f, 0f, 300f));
+        NewTown(LocationID.Settlement_Havanna, new Vector3(800f, 0f, 300f));
+        var go = new GameObject("MissionMap");
+        go.SetActive(false);
+        var map = go.AddComponent<MissionMap.MissionMap>();
+        map.NPCShipPrefab = Resources.Load<GameObject>("Map/NPCShip");
+        go.SetActive(true);
+        return map;
+    }
+
     // A tap on the map at a world point, as the input module sends it to the touch panel.
     private static void TapAt(MissionMapTouchPanel panel, Camera cam, Vector3 world)
     {
@@ -52,128 +75,99 @@ public class MapTests
     [Fact]
     public void TapOnTheSeaSailsTheShipThereAndTheCameraFollows()
     {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
         TestHost.NewSave();
         var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
         Engine.RunFrames(2);
         Vector3 goal = new Vector3(150f, 0f, 200f);
-        var sp = cam.WorldToScreenPoint(goal); var ray = cam.ScreenPointToRay(sp);
-        output.WriteLine("screen " + sp + " ray " + ray.origin + " " + ray.direction + " hit " + Physics.Raycast(ray, 1000f, 16) + " screen " + Screen.width + "x" + Screen.height);
         TapAt(panel, cam, goal);
-        var agent = ship.GetComponentInChildren<UnityEngine.AI.NavMeshAgent>();
-        output.WriteLine("water " + (int)ship.WaterLayer + " enemy " + (int)ship.EnemyLayer);
-        output.WriteLine("agent " + agent.enabled + " " + agent.hasPath + " " + agent.destination);
-        bool arrived = Engine.RunUntil(() => Vector3.Distance(ship.transform.position, goal) < 45f, 900);
-        output.WriteLine("frames " + Engine.Frame);
-        output.WriteLine("ship " + ship.transform.position + " cam " + cam.transform.position + " arrived " + arrived);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(6000, err.ToString().Length))); }
+        Assert.True(Engine.RunUntil(() => ship.Rigidbody.velocity.sqrMagnitude > 100f, 60));
+        Assert.True(Engine.RunUntil(() => ship.Rigidbody.velocity.sqrMagnitude < 0.05f, 900));
+        Assert.InRange(Vector3.Distance(ship.transform.position, goal), 0f, 45f);
+        Vector3 off = cam.transform.position - ship.transform.position;
+        Assert.InRange(Mathf.Abs(off.x), 0f, 51f);
+        Assert.InRange(Mathf.Abs(off.z), 0f, 51f);
+
+        TapAt(panel, cam, ship.transform.position + new Vector3(20f, 0f, 0f));
+        Engine.RunFrames(30);
+        Assert.True(ship.Rigidbody.velocity.sqrMagnitude < 0.05f);
     }
 
     [Fact]
     public void SailingIntoATappedSettlementOpensItsMenu()
     {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
         TestHost.NewSave();
         var frame = new GameObject("SettlementFrame").AddComponent<RectTransform>();
         var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
-        var menus = MenuManager.Instance;
-        menus.Menus = new[] { new MenuInfo { Id = "SettlementFrame", Name = "SettlementFrame", MenuRect = frame } };
-        var town = new GameObject("Havanna");
-        town.SetActive(false);
-        town.transform.position = new Vector3(-200f, 0f, 250f);
-        var location = town.AddComponent<MapLocation>();
-        location.LocationID = LocationID.Settlement_Havanna;
-        location.LocationType = LocationType.Settlement;
-        location.ShopData = Resources.Load<WelbeVel.Hub.ShopData>("Settlements/Havanna");
-        town.SetActive(true);
+        MenuManager.Instance.Menus = new[] { new MenuInfo { Id = "SettlementFrame", MenuRect = frame } };
+        var town = NewTown(LocationID.Settlement_Havanna, new Vector3(-200f, 0f, 250f));
         Engine.RunFrames(2);
+        Assert.Null(MenuManager.Instance.CurrentMenu);
+
         TapAt(panel, cam, town.transform.position + new Vector3(20f, 0f, 0f));
-        bool entered = Engine.RunUntil(() => menus.CurrentMenu != null, 900);
-        output.WriteLine("entered " + entered + " ship " + ship.transform.position + " frames " + Engine.Frame + " frame active " + frame.gameObject.activeSelf + " saved " + PlayerData.MapLocation);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(6000, err.ToString().Length))); }
+        Assert.True(Engine.RunUntil(() => MenuManager.Instance.CurrentMenu != null, 900));
+        Assert.Equal("SettlementFrame", MenuManager.Instance.CurrentMenu.Id);
+        Assert.True(frame.gameObject.activeSelf);
+        Assert.InRange(Vector3.Distance(ship.transform.position, town.transform.position), 0f, 200f);
+        Assert.InRange(Vector3.Distance(ship.transform.position, PlayerData.MapLocation), 0f, 5f);
     }
 
     [Fact]
     public void ChasingAMapShipStartsCombatAndBattleLoadsTheFight()
     {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
         TestHost.NewSave();
         UnityEngine.Random.InitState(7);
         SecurePlayerPrefs.SetInt("Level", 5);
-        var loaded = new System.Collections.Generic.List<string>();
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (sc, m) => loaded.Add(sc.name);
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/LoadInScenes"));
+        var loaded = new List<string>();
+        SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
         var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
         var ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map/MissionMapUI"));
-        foreach (var (id, x) in new[] { (LocationID.Settlement_Havanna, -800f), (LocationID.Settlement_Nassau, 800f) })
-        {
-            var town = new GameObject(id.ToString());
-            town.SetActive(false);
-            town.transform.position = new Vector3(x, 0f, 300f);
-            var l = town.AddComponent<MapLocation>();
-            l.LocationID = id;
-            l.LocationType = LocationType.Settlement;
-            town.SetActive(true);
-        }
-        var mapGo = new GameObject("MissionMap");
-        mapGo.SetActive(false);
-        mapGo.AddComponent<MissionMap.MissionMap>().NPCShipPrefab = Resources.Load<GameObject>("Map/NPCShip");
-        mapGo.SetActive(true);
+        var map = NewTraffic();
         Engine.RunFrames(30);
-        MapShip foe = null;
-        foreach (var m in UnityEngine.Object.FindObjectsOfType<MapShip>())
-            if (m.gameObject.activeInHierarchy && (foe == null || Vector3.Distance(m.transform.position, ship.transform.position) < Vector3.Distance(foe.transform.position, ship.transform.position)))
-                foe = m;
-        output.WriteLine("foe " + (foe != null ? foe.transform.position.ToString() : "none") + " ships " + UnityEngine.Object.FindObjectsOfType<MapShip>().Length);
+        var ships = Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.gameObject.activeInHierarchy);
+        Assert.Equal(10, ships.Length);
+        Array.Sort(ships, (a, b) => a.transform.position.sqrMagnitude.CompareTo(b.transform.position.sqrMagnitude));
+        MapShip foe = ships[0];
+
         TapAt(panel, cam, foe.transform.position);
-        bool met = Engine.RunUntil(() => Time.timeScale == 0f, 1200);
-        output.WriteLine("met " + met + " frames " + Engine.Frame + " ship " + ship.transform.position + " foe " + foe.transform.position + " enemy " + (PlayerData.CurrentEnemy != null ? PlayerData.CurrentEnemy.Name : "null"));
+        Assert.True(Engine.RunUntil(() => Time.timeScale == 0f, 1200));
+        Assert.Same(foe.ShipData, PlayerData.CurrentEnemy);
+        Assert.Contains(foe.transform, map.shipsInRange);
+        Assert.True(ui.transform.Find("Engage/Panel").gameObject.activeSelf);
+        Assert.Equal(foe.ShipData.Name, ui.transform.Find("Engage/Panel/Name").GetComponent<UnityEngine.UI.Text>().text);
+
         TestHost.Tap(ui.transform.Find("Engage/Battle").gameObject);
-        Engine.RunFrames(30);
-        output.WriteLine("loaded " + string.Join(",", loaded));
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
+        Assert.True(Engine.RunUntil(() => loaded.Count > 0, 60));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Contains("Essentials", loaded);
     }
 
     [Fact]
-    public void ConvoyAllyFollowsAttackersPursueAndTheDeliveryPortCompletesIt()
+    public void ConvoyAllyFollowsAttackersComeFromThePortAndDeliveringCompletesIt()
     {
-        var err = new StringWriter(); var old = Console.Error; Console.SetError(err);
-        try {
         TestHost.NewSave();
         UnityEngine.Random.InitState(7);
         SecurePlayerPrefs.SetInt("Level", 5);
         var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
-        foreach (var (id, x) in new[] { (LocationID.Settlement_Nassau, -800f), (LocationID.Settlement_Havanna, 800f) })
-        {
-            var town = new GameObject(id.ToString());
-            town.SetActive(false);
-            town.transform.position = new Vector3(x, 0f, 300f);
-            var l = town.AddComponent<MapLocation>();
-            l.LocationID = id;
-            l.LocationType = LocationType.Settlement;
-            town.SetActive(true);
-        }
-        var mapGo = new GameObject("MissionMap");
-        mapGo.SetActive(false);
-        mapGo.AddComponent<MissionMap.MissionMap>().NPCShipPrefab = Resources.Load<GameObject>("Map/NPCShip");
-        mapGo.SetActive(true);
+        NewTraffic();
         Engine.RunFrames(10);
-        var convoy = Resources.Load<WelbeVel.Quests.SettlementConvoyQuest>("SettlementQuests/Convoy");
+        var convoy = Resources.Load<SettlementConvoyQuest>("SettlementQuests/Convoy");
         var data = convoy.CreateNewMissionSaveData();
         data.LocationID = data.QuestOwner = LocationID.Settlement_Nassau;
         data.SettlementQuestDataPath = "SettlementQuests/Convoy";
         convoy.LoadMission(data);
-        WelbeVel.Quests.QuestManager.CreateQuest(new WelbeVel.Quests.Quest(data));
+        QuestManager.CreateQuest(new Quest(data));
         Engine.RunFrames(90);
+
         var ally = GameObject.Find("AllyShip");
-        output.WriteLine("ally " + (ally != null ? ally.activeSelf + " " + ally.transform.position : "none") + " player " + ship.transform.position);
-        foreach (var m in UnityEngine.Object.FindObjectsOfType<MapShip>())
-            if (m.AlwaysPersue) output.WriteLine("attacker " + m.transform.position);
+        Assert.True(ally.activeSelf);
+        Assert.InRange(Vector3.Distance(ally.transform.position, ship.transform.position), 0f, 150f);
+        var attackers = Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.AlwaysPersue);
+        Assert.Single(attackers);
+        Assert.True(attackers[0].transform.position.x < 800f && attackers[0].transform.position.x > 300f);
+
         MissionMapEvents.EnterSettlement(LocationID.Settlement_Havanna, null);
-        output.WriteLine("complete " + PlayerData.ConvoyQuestComplete + " ally " + ally.activeSelf + " attackers " + Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.AlwaysPersue).Length);
-        } finally { Console.SetError(old); output.WriteLine(err.ToString().Substring(0, Math.Min(8000, err.ToString().Length))); }
+        Assert.True(PlayerData.ConvoyQuestComplete);
+        Assert.False(ally.activeSelf);
+        Assert.Empty(Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.AlwaysPersue));
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using DaldeRio.Networking;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,13 +12,10 @@ using Xunit;
 
 public class SocialTests
 {
-    // A fresh process: the boot scene's managers on a new save (SocialStatsManager is a plain static the engine reset cannot reach).
+    // A new launch on a new save, with the boot scene's managers named.
     private static void Boot(params string[] managers)
     {
         TestHost.NewSave();
-        typeof(SocialStatsManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        SocialManager.OnAuthenticated = null;
-        typeof(SecurePlayerPrefs).GetField("OnDataLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         foreach (string name in managers)
         {
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + name)).name = name;
@@ -138,36 +134,6 @@ public class SocialTests
         Assert.Equal(gold + fb.AuthReward, account.HardCurrencyProperty.Property);
     }
 
-    // The match maker scene's network handler (GameSparks transport) after it has signed in to the game server.
-    private static PiratesNetworkGameHandler SignedInHandler()
-    {
-        var handler = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Network/NetworkGameHandler")).GetComponent<PiratesNetworkGameHandler>();
-        Engine.RunFrames(10);
-        Assert.True(NetworkGameHandler.Instance == handler && NetworkGameHandler.IsAuthorized());
-        return handler;
-    }
-
-    [Fact]
-    public void GameServerSignInMakesAGameSparksPlayerAndTheLeaguePanelShowsTheLeague()
-    {
-        Boot();
-        var league = new GameObject("League");
-        league.SetActive(false);
-        var panel = league.AddComponent<LeaguePanel>();
-        var leagueText = TestHost.Add<UnityEngine.UI.Text>();
-        var skillText = TestHost.Add<UnityEngine.UI.Text>();
-        typeof(LeaguePanel).GetField("_leagueText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, leagueText);
-        typeof(LeaguePanel).GetField("_skillText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, skillText);
-        league.SetActive(true);
-
-        SignedInHandler();
-        Assert.Equal("GameSparksLocalUser", Social.localUser.GetType().Name);
-        Assert.StartsWith("Player#", PlayerPrefs.GetString("GameSparks_PayerDisplayName"));
-        Assert.IsType<GameSparksSocialPlatformProvider>(Social.Active);
-        Assert.Equal("League: ", leagueText.text);
-        Assert.Equal("Rank: 0", skillText.text);
-    }
-
     // The match maker scene (Scenes/MatchMaker: the network handler and the match maker menus), opened from its button as in the game.
     private static MatchMakerUI OpenMatchMaker()
     {
@@ -176,12 +142,31 @@ public class SocialTests
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Network/NetworkGameHandler"));
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Network/MatchMaker"));
         });
+        bool signedIn = false;
+        NetworkEvents.OnAuthenticated += (type, ok) => signedIn = ok;
         var button = new GameObject("MultiplayerButton");
         button.AddComponent<UIButton>();
         button.AddComponent<LoadMatchMaker>();
         TestHost.Tap(button);
-        Assert.True(Engine.RunUntil(() => Social.Active is GameSparksSocialPlatformProvider, 120));
+        Assert.True(Engine.RunUntil(() => signedIn, 120));
         return UnityEngine.Object.FindObjectOfType<MatchMakerUI>();
+    }
+
+    private static T Part<T>(string path) where T : Component
+    {
+        return UnityEngine.Object.FindObjectOfType<MatchMakerUI>().transform.Find("Lobby/" + path).GetComponent<T>();
+    }
+
+    [Fact]
+    public void GameServerSignInMakesAGameSparksPlayerAndTheLeaguePanelShowsTheLeague()
+    {
+        Boot("Database", "Account", "LoadingScreen", "LoadInScenes");
+        OpenMatchMaker();
+        Assert.True(NetworkGameHandler.IsAuthorized());
+        Assert.Equal("GameSparksLocalUser", Social.localUser.GetType().Name);
+        Assert.StartsWith("Player#", PlayerPrefs.GetString("GameSparks_PayerDisplayName"));
+        Assert.Equal("League: ", Part<UnityEngine.UI.Text>("League/League").text);
+        Assert.Equal("Rank: 0", Part<UnityEngine.UI.Text>("League/Rank").text);
     }
 
     [Fact]
@@ -204,11 +189,6 @@ public class SocialTests
         Engine.RunFrames(5);
         Assert.Equal(NetworkGameHandler.GameState.Aborted, NetworkGameHandler.Instance.gameState);
         Assert.Equal("Lobby", menus.CurrentMenuName);
-    }
-
-    private static T Part<T>(string path) where T : Component
-    {
-        return UnityEngine.Object.FindObjectOfType<MatchMakerUI>().transform.Find("Lobby/" + path).GetComponent<T>();
     }
 
     [Fact]

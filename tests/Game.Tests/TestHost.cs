@@ -37,21 +37,25 @@ public static class TestHost
     {
         if (launchValues == null)
         {
+            // Every type is initialised first, since one type's initialiser may subscribe to another's static event.
             launchValues = new List<KeyValuePair<FieldInfo, object>>();
+            List<Type> types = new List<Type>();
             foreach (Type type in typeof(Engine).Assembly.GetTypes())
             {
-                if (type.ContainsGenericParameters)
-                {
-                    continue;
-                }
                 try
                 {
-                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    if (!type.ContainsGenericParameters)
+                    {
+                        RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                        types.Add(type);
+                    }
                 }
                 catch (TypeInitializationException)
                 {
-                    continue;
                 }
+            }
+            foreach (Type type in types)
+            {
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!f.IsInitOnly && !f.IsLiteral)

@@ -256,7 +256,7 @@ namespace WelbeVel.Hub
                 var myLevel = this.MenuData.GetLevel();
                 // Item seeds are generated for levels 0 through the player's level plus one.
                 string seed = EquipmentData.Generate(0, myLevel + 1);
-                EquipmentData curItem = new EquipmentData(seed);
+                EquipmentData curItem = new EquipmentData(seed, true);
                 slot.UpdateItem(curItem);
                 SaveSlot(p_index);
             }
@@ -400,7 +400,7 @@ namespace WelbeVel.Hub
         {
             string seed = SecurePlayerPrefs.GetString(SaveID + p_index, string.Empty);
 
-            EquipmentData curItem = new EquipmentData(seed);
+            EquipmentData curItem = new EquipmentData(seed, true);
 
             int slotsCount = slots.Count;
 
