@@ -395,6 +395,7 @@ public class Account : Singleton<Account>
         EventManager.OnMovementControlSetup += EventManager_OnRequestMovementControls;
         EventManager.OnMovementSetupChanged += EventManager_OnMovementControlsChanged;
         EventManager.OnRequestRotateControlSetup += EventManager_OnRequestRotateControlSetup;
+        EventManager.OnRotateControlSetupChanged += EventManager_OnRotateControlsChanged;
         EventManager.OnPickup += EventManager_OnPickup;
         EventManager.OnRequestAmmoAmounts += EventManager_OnRequestAmmoAmounts;
         EventManager.OnRequestAmmoAmount += EventManager_OnRequestAmmoAmount;
@@ -423,6 +424,7 @@ public class Account : Singleton<Account>
         EventManager.OnMovementControlSetup -= EventManager_OnRequestMovementControls;
         EventManager.OnMovementSetupChanged -= EventManager_OnMovementControlsChanged;
         EventManager.OnRequestRotateControlSetup -= EventManager_OnRequestRotateControlSetup;
+        EventManager.OnRotateControlSetupChanged -= EventManager_OnRotateControlsChanged;
         EventManager.OnPickup -= EventManager_OnPickup;
         EventManager.OnRequestAmmoAmounts -= EventManager_OnRequestAmmoAmounts;
         EventManager.OnRequestAmmoAmount -= EventManager_OnRequestAmmoAmount;
@@ -677,6 +679,12 @@ public class Account : Singleton<Account>
 
     private void EventManager_OnRequestRotateControlSetup(Action<int> cb)
     {
+        cb.Invoke(SecurePlayerPrefs.GetInt("RotateControls", (int)ControlType.Touch));
+    }
+
+    private void EventManager_OnRotateControlsChanged(int item)
+    {
+        SecurePlayerPrefs.SetInt("RotateControls", item);
     }
 
     #endregion
@@ -846,6 +854,7 @@ public class Account : Singleton<Account>
             }
         }
         _movementControls.Property = (ThrottleType)SecurePlayerPrefs.GetInt("MovementControls", 0);
+        foreach (SpecialType special in Enum.GetValues(typeof(SpecialType))) SpecialPowerAmounts.Property[special] = SecurePlayerPrefs.GetInt("Special" + special, 0);
     }
 
     bool shouldSave = false;
@@ -894,6 +903,7 @@ public class Account : Singleton<Account>
         SecurePlayerPrefs.SetString("PlayerMapHealth", PlayerData.GetHealthString());
         SecurePlayerPrefs.SetString("PowerUps", PowerUpsData.Property);
         SaveAmmo();
+        foreach (SpecialType special in Enum.GetValues(typeof(SpecialType))) SecurePlayerPrefs.SetInt("Special" + special, SpecialPowerAmounts.Property[special]);
         SecurePlayerPrefs.SetInt("MovementControls", (int)_movementControls.Property);
         SecurePlayerPrefs.SetInt("CameraZoomDistance", CameraZoomDistance.Property);
 

@@ -339,7 +339,7 @@ public class CharacterShip : Ship
     /// </summary>
     protected virtual void OnTakenDamage()
     {
-        health.GetHealthStates(out float rBoardable, out float rSpeed, out float rHealth);
+        health.GetHealthStates(out float rHealth, out float rSpeed, out float rBoardable);
 
         float newModifier = rSpeed;
         float maxBoardable = Mathf.Clamp01(GetMaxHealthImpactValue() + 0.3f + rBoardable);

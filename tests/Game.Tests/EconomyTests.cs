@@ -410,7 +410,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void AChestIsUnlockedSpedUpWithGemsAndOpenedOnce()
+    public void AChestIsUnlockedSpedUpWithGemsAndOpened()
     {
         Account account = Boot(5);
         account.IapCurrencyProperty.Property = 3;
@@ -529,6 +529,32 @@ public class EconomyTests
     }
 
     [Fact]
+    public void ACannonIsEquippedThenAnotherIsMergedIntoItForGold()
+    {
+        Account account = Boot();
+        account.HardCurrencyProperty.Property = 5000;
+        account.OwnedEquipment.Property = new List<string> { EquipmentData.Generate(0, 1, EquipmentType.Cannon), EquipmentData.Generate(0, 1, EquipmentType.Cannon) };
+        var screen = Object.Instantiate(Resources.Load<GameObject>("Hub/Equipment/EquipmentScreen")).transform;
+        Engine.Step();
+        var items = screen.Find("Scroll").GetComponentsInChildren<PartScrollItem>();
+        Assert.Equal(2, items.Length);
+        TestHost.Tap(items[0].gameObject);
+        TestHost.Tap(screen.Find("Inspector/Equip").gameObject);
+        var cannon = (EquipmentData)screen.Find("Cannons").GetComponentInChildren<EquipmentSlot>().CurItem;
+        Assert.NotNull(cannon);
+
+        TestHost.Tap(screen.Find("Scroll").GetComponentInChildren<PartScrollItem>().gameObject);
+        int price = int.Parse(screen.Find("Inspector/Combine/Price").GetComponent<Text>().text);
+        TestHost.Tap(screen.Find("Inspector/Combine").gameObject);
+        Assert.Equal(5000 - price, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, cannon.Level);
+
+        screen.gameObject.SetActive(false);
+        Assert.Equal(new[] { cannon.Save() }, account.OwnedEquipment.Property);
+        Assert.Equal(cannon.Save(), account.CurrentShipSaveData.Equipment[0]);
+    }
+
+    [Fact]
     public void ASpecialPowerIsBoughtWithGoldOnlyWhenThereIsEnough()
     {
         Account account = Boot();
@@ -538,6 +564,10 @@ public class EconomyTests
         TestHost.Tap(buy.gameObject);
         Assert.Equal(50, account.HardCurrencyProperty.Property);
         Assert.Equal(2, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
+
+        account.Save();
+        TestHost.Restart();
+        Assert.Equal(2, Managers().SpecialPowerAmounts.Property[SpecialType.Torpedo]);
     }
 
     [Fact]

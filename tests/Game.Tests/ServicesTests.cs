@@ -4,11 +4,13 @@ using System.IO;
 using System.Reflection;
 using Firebase.Messaging;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WelbeVel;
 using WelbeVel.Analytics;
 using WelbeVel.Audio;
 using WelbeVel.Audio.UI;
+using WelbeVel.InfoScreens.Impl;
 using WelbeVel.Notification;
 using WelbeVel.Quests;
 using WelbeVel.RemoteConfig;
@@ -41,6 +43,12 @@ public class ServicesTests
         Assert.True(controls.WheelsButton.Selected);
         TestHost.Tap(controls.ArrowsButton.gameObject);
         Assert.True(controls.ArrowsButton.Selected && !controls.WheelsButton.Selected);
+        var picker = Inactive<ControlPicker>("CameraControls");
+        picker.buttonText = TestHost.Add<Text>("CameraLabel");
+        picker.gameObject.SetActive(true);
+        Engine.Step();
+        Assert.Equal("Touch", picker.buttonText.text);
+        picker.SwitchControls();
         Assert.True(LanguageMenuOpens());
         Engine.SendApplicationPause(true);
 
@@ -49,6 +57,9 @@ public class ServicesTests
         Assert.Equal(0.25f, Singleton<AudioManager>.Instance.GetVolume(SoundType.FX));
         Assert.Equal(0.25f, Singleton<AudioManager>.Instance.GetVolume(SoundType.Voice));
         Assert.Equal(ThrottleType.Arrows, Singleton<Account>.Instance.MovementControls);
+        int camera = -1;
+        EventManager.GetCameraControl(c => camera = c);
+        Assert.Equal((int)ControlType.Tilt, camera);
         Assert.False(LanguageMenuOpens());
     }
 
@@ -111,6 +122,103 @@ public class ServicesTests
         Assert.StartsWith("Set sail!<color", text.text);
         Singleton<EscapeHandler>.Instance.Escape();
         Assert.True(done && !panel.activeSelf);
+    }
+
+    [Fact]
+    public void HelpMenuListsTheTopicsAndShowsTheAnswerToTheChosenQuestion()
+    {
+        TestHost.NewSave();
+        var help = Inactive<HelpMenu>("Help");
+        help.topicPanel = new GameObject("Topics");
+        help.questionPanel = new GameObject("Questions");
+        help.awnersPanel = TestHost.Add<Text>("Answer");
+        help.topicButton = help.questionButton = TestHost.Add<Button>("ButtonPrefab");
+        TestHost.Add<Text>("Label").transform.SetParent(help.topicButton.transform);
+        help.gameObject.SetActive(true);
+        Assert.Equal(2, help.topicPanel.transform.childCount);
+        Assert.Equal("2. Port", help.topicPanel.transform.GetChild(1).GetComponentInChildren<Text>().text);
+
+        TestHost.Tap(help.topicPanel.transform.GetChild(1).gameObject);
+        Assert.Equal(2, help.questionPanel.transform.childCount);
+        TestHost.Tap(help.questionPanel.transform.GetChild(1).gameObject);
+        Assert.StartsWith("In the warehouse", help.awnersPanel.text);
+    }
+
+    [Fact]
+    public void TheInfoButtonShowsTheOpenMenusInfoScreenEachTimeAndANewMenuFollowsIt()
+    {
+        TestHost.NewSave();
+        var manager = TestHost.Add<InfoScreenManager>("InfoScreens");
+        InfoScreen first = Overlay("Port");
+        Engine.RunFrames(2);
+        for (int i = 0; i < 2; i++)
+        {
+            manager.Toggle();
+            Assert.True(first.gameObject.activeSelf);
+            manager.Toggle();
+            Assert.False(first.gameObject.activeSelf);
+        }
+
+        manager.Toggle();
+        first.transform.parent.gameObject.SetActive(false);
+        Assert.False(first.gameObject.activeSelf);
+        InfoScreen second = Overlay("Shipyard");
+        Engine.RunFrames(2);
+        Assert.True(second.gameObject.activeSelf);
+        manager.Toggle();
+        Assert.False(second.gameObject.activeSelf);
+    }
+
+    // A menu's info overlay with its (hidden) screen, as a menu holds it.
+    private static InfoScreen Overlay(string menu)
+    {
+        var screen = TestHost.Add<InfoScreen>(menu + "Info");
+        screen.gameObject.SetActive(false);
+        var overlay = Inactive<InfoOverlay>(menu);
+        screen.transform.SetParent(overlay.transform);
+        overlay.Screen = screen;
+        overlay.gameObject.SetActive(true);
+        return screen;
+    }
+
+    [Fact]
+    public void WhatsNewPagesRoundAndOnceSeenTheStartMenuShowsNoBadge()
+    {
+        TestHost.NewSave();
+        Boot("Database", "CloudDatabase", "Account", "LoadInScenes");
+        StartMenu start = NewStartMenu();
+        Assert.True(start.NewMessageNotification.activeSelf);
+        Assert.Equal("2", start.NewMessageAmount.text);
+        TestHost.Tap(start.WhatsNewMenuButton.gameObject);
+        Assert.False(start.NewMessageNotification.activeSelf);
+
+        WhatsNewMenu news = start.WhatsNewMenu;
+        news.gameObject.SetActive(true);
+        Assert.True(news.Screens[0].activeSelf && !news.Screens[1].activeSelf);
+        news.Previous();
+        Assert.True(news.Screens[1].activeSelf && !news.Screens[0].activeSelf);
+        news.Next();
+        Assert.True(news.Screens[0].activeSelf && !news.Screens[1].activeSelf);
+        Engine.SendApplicationPause(true);
+
+        TestHost.Restart();
+        Boot("Database", "CloudDatabase", "Account", "LoadInScenes");
+        Assert.False(NewStartMenu().NewMessageNotification.activeSelf);
+    }
+
+    private static StartMenu NewStartMenu()
+    {
+        StartMenu start = Inactive<StartMenu>("StartMenu");
+        start.Continuebutton = TestHost.Add<Button>("Continue");
+        start.NoCloudDataWarning = new GameObject("NoCloudData");
+        start.NewMessageNotification = new GameObject("Badge");
+        start.NewMessageNotification.SetActive(false);
+        start.NewMessageAmount = TestHost.Add<Text>("BadgeAmount");
+        start.WhatsNewMenu = Inactive<WhatsNewMenu>("WhatsNew");
+        start.WhatsNewMenu.Screens = new[] { new GameObject("News0"), new GameObject("News1") };
+        start.WhatsNewMenuButton = TestHost.Add<UIButton>("WhatsNewButton");
+        start.gameObject.SetActive(true);
+        return start;
     }
 
     [Fact]
@@ -229,6 +337,40 @@ public class ServicesTests
         Assert.Equal(gold + 500, Singleton<Account>.Instance.HardCurrencyProperty.Property);
         receiver.OnMessageReceived(null, new MessageReceivedEventArgs(new FirebaseMessage()));
         Assert.Empty(PushNotificationReward.RewardData);
+    }
+
+    [Fact]
+    public void AGiftThatArrivesBeforeAnyMenuOpensTheRewardMenuInTheNextScene()
+    {
+        TestHost.NewSave();
+        Boot("Database", "Account", "PushNotificationReward");
+        var gift = new FirebaseMessage();
+        gift.Data["Gem"] = "3";
+        var deliver = (EventHandler<MessageReceivedEventArgs>)typeof(FirebaseMessaging)
+            .GetField("MessageReceived", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        deliver(null, new MessageReceivedEventArgs(gift));
+        int gems = Singleton<Account>.Instance.IapCurrencyProperty.Property;
+
+        MenuManager menus = null;
+        PushRewardUI ui = null;
+        SceneManager.RegisterScene("PushGiftPort", () =>
+        {
+            ui = Inactive<PushRewardUI>("PushReward");
+            Set(ui, "_claimButton", TestHost.Add<UIButton>("Claim"));
+            Set(ui, "_amountText", TestHost.Add<Text>("Amount"));
+            Set(ui, "PushRewardData", Resources.Load<PushRewardData>("Data/PushRewardData"));
+            Set(ui, "_menuName", "PushNotificationReward");
+            menus = Inactive<MenuManager>("Menus");
+            menus.Menus = new[] { new MenuInfo { Id = "PushNotificationReward", Name = "PushNotificationReward", MenuRect = ui.gameObject.AddComponent<RectTransform>() } };
+            menus.gameObject.SetActive(true);
+        });
+        SceneManager.LoadScene("PushGiftPort");
+        Engine.Step();
+        Assert.Equal("PushNotificationReward", menus.CurrentMenuName);
+        Assert.Equal("X3", ((Text)Get(ui, "_amountText")).text);
+        TestHost.Tap(((UIButton)Get(ui, "_claimButton")).gameObject);
+        Assert.True(Engine.RunUntil(() => menus.CurrentMenuName == null, 60));
+        Assert.Equal(gems + 3, Singleton<Account>.Instance.IapCurrencyProperty.Property);
     }
 
     [Fact]

@@ -126,7 +126,7 @@ namespace WelbeVel.Quests
                 // Affinity 0..1 is spread over the width: with width 400, affinity 0.25 gives x =
                 // -100.
                 var maxValue = FactionSpawn.rect.width / 2;
-                var localPosition = new Vector3(0, 0, FactionSpawn.localPosition.x);
+                var localPosition = new Vector3(FactionSpawn.localPosition.x, 0, 0);
                 localPosition.x += Mathf.Lerp(-maxValue, maxValue, affinity);
                 info.Rect.localPosition = localPosition;
 

@@ -56,8 +56,8 @@ namespace WelbeVel.InfoScreens.Impl
         public virtual void Hide()
         {
             _isShowing = false;
-            // Hiding is done by switching to a null state.
-            SwitchState((IState)null);
+            // The overlay is exited but stays current, so the next Show re-enters it.
+            if (_currentState != null) _currentState.Exit();
         }
 
         /// <summary>
