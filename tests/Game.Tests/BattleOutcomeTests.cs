@@ -551,4 +551,65 @@ public class BattleOutcomeTests
         Engine.Step();
         Assert.True(enemy == null);
     }
+
+    // The battle HUD's special-power buttons, under the paths the tutorial turns on and off.
+    private static SpecialPowers NewSpecialButtons(params SpecialType[] types)
+    {
+        var powers = new GameObject("Power-Ups").AddComponent<SpecialPowers>();
+        powers.transform.SetParent(new GameObject("NewControls").transform);
+        powers.transform.parent.SetParent(TestHost.Add<GUIInputController>().transform);
+        foreach (var type in types)
+        {
+            powers.Specials.Add(new SpecialPowers.Power { Type = type, Button = new GameObject(type.ToString()).AddComponent<UIButton>(), Label = new GameObject("Label").AddComponent<UnityEngine.UI.Text>() });
+            powers.Specials[powers.Specials.Count - 1].Button.transform.SetParent(powers.transform);
+        }
+        return powers;
+    }
+
+    [Fact]
+    public void ShootingTutorialWalksFireTargetKillSpecialsAndRepairAndTakesBackTheLentCharges()
+    {
+        TestHost.NewSave();
+        Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
+        var rig = new GameObject("CameraRig") { tag = "GameCamera" };
+        rig.AddComponent<GameCamera>().YawCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.SetParent(rig.transform, false);
+        TestHost.Add<SpawnManager>();
+        TestHost.Add<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
+        var hull = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/TutorialPlayer")).GetComponent<PlayerHealth>();
+        SpecialPowers powers = NewSpecialButtons(SpecialType.Torpedo, SpecialType.Repair);
+        var holder = new GameObject("ShootingTutorial");
+        holder.SetActive(false);
+        var tutorial = holder.AddComponent<ShootingTutorial>();
+        tutorial.Pages = Array.ConvertAll(new int[6], i => new GameObject("Page"));
+        holder.SetActive(true);
+        bool complete = false;
+        MissionEvents.Event done = () => complete = true;
+        MissionEvents.OnExternalCompleteMission += done;
+        var account = Singleton<Account>.Instance;
+        Engine.RunFrames(5);
+        Assert.Equal(800f, hull.StartHealth); // the tutorial ship's own upgrade values
+        Assert.Equal(1, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]); // lent for the lesson
+
+        EventManager.FireInput(); // the fire button
+        Assert.True(tutorial.Pages[1].activeSelf);
+        UnityEngine.Object.Instantiate(Singleton<Database>.Instance.GetEnemy("Wanderer").Prefab, new Vector3(0f, 0f, 120f), Quaternion.identity);
+        Assert.True(Engine.RunUntil(() => tutorial.Pages[2].activeSelf, 90));
+        Engine.RunFrames(75); // reloaded (2 s on the tutorial ship)
+        EventManager.FireInput();
+        Assert.True(Engine.RunUntil(() => tutorial.Pages[3].activeSelf, 90));
+        Assert.False(powers.Specials[1].Button.gameObject.activeSelf);
+        for (int i = 0; i < 3; i++)
+            TestHost.Tap(powers.Specials[0].Button.gameObject);
+        Assert.True(tutorial.Pages[4].activeSelf);
+        Assert.Equal(400f, hull.CurrentHealth);
+        TestHost.Tap(powers.Specials[1].Button.gameObject);
+        Assert.Equal(800f, hull.CurrentHealth);
+        Assert.True(Engine.RunUntil(() => complete, 150));
+        MissionEvents.OnExternalCompleteMission -= done;
+        UnityEngine.Object.Destroy(holder);
+        Engine.Step();
+        Assert.Equal(0, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
+        Assert.Equal(0, account.SpecialPowerAmounts.Property[SpecialType.Repair]);
+    }
 }

@@ -9,10 +9,6 @@ public class BattleTests
     // The battle scenes' shared part: data singletons, camera, pools, the game manager and the player's ship.
     private static Player NewBattle()
     {
-        // The project's layer matrix: shells pass through trigger zones (firing cones, gun ranges) and each other.
-        foreach (var fire in new[] { "PlayerFire", "EnemyFire" })
-            foreach (var other in new[] { "PlayerTriggers", "PlayerFire", "EnemyFire" })
-                Physics.IgnoreLayerCollision(LayerMask.NameToLayer(fire), LayerMask.NameToLayer(other));
         foreach (var n in new[] { "Database", "Account", "LoadInScenes", "PowerUpsManager" })
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + n));
         var cam = new GameObject("Camera");
@@ -196,6 +192,7 @@ public class BattleTests
         Assert.True(Vector3.Dot(player.transform.forward, Vector3.right) > 0.99f);
         Assert.Equal(new[] { 2, 2, 1 }, Array.ConvertAll(player.GetComponents<PlayerFireable>(), f => f.Guns.Count));
         Assert.Equal(Singleton<Account>.Instance.CalcUpgrade(UpgradeSlotType.Hull), player.GetComponent<PlayerHealth>().StartHealth);
+        Assert.Equal(40.1f, player.GetComponent<PlayerHealth>().StartHealth, 3); // El Gigante's base hull 40 (its data), +0.1 commander
         Assert.Equal(new[] { foe.transform }, mission.DynamicDestructibles.DestructibleItems);
         Assert.Equal(foe.transform, GameManager.Instance.Target);
     }
@@ -243,11 +240,14 @@ public class BattleTests
         int fired = Engine.Frame;
         Assert.True(Engine.RunUntil(() => hull.CurrentHealth < hull.StartHealth, 30));
         float afterFirst = hull.CurrentHealth;
+        // Only the bow gun bears: El Gigante's damage (base 4 from its data, +0.1 commander) shared by 5 guns, halved on landing.
+        Assert.Equal(hull.StartHealth - 4.1f / 5f / 2f, afterFirst, 3);
         // Reload takes CalcUpgrade(Reload) seconds, half of it under the power-up: fire again in between.
         float reload = Singleton<Account>.Instance.CalcUpgrade(UpgradeSlotType.Reload);
         Engine.RunFrames((int)(reload * 0.65f / Engine.FrameStep) - (Engine.Frame - fired));
         input.PressFire();
         Assert.True(Engine.RunUntil(() => hull.CurrentHealth < afterFirst, 30));
+        Assert.Equal(afterFirst - 4.1f / 5f / 2f, hull.CurrentHealth, 3);
     }
 
     [Fact]

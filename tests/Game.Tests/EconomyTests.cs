@@ -552,6 +552,18 @@ public class EconomyTests
         screen.gameObject.SetActive(false);
         Assert.Equal(new[] { cannon.Save() }, account.OwnedEquipment.Property);
         Assert.Equal(cannon.Save(), account.CurrentShipSaveData.Equipment[0]);
+
+        screen.gameObject.SetActive(true); // back on the screen: the cannon is taken off the ship
+        Engine.Step();
+        var damage = screen.Find("Stats/Damage").GetComponent<Text>();
+        int withCannon = int.Parse(damage.text);
+        TestHost.Tap(screen.Find("Cannons").GetComponentInChildren<EquipmentSlot>().gameObject);
+        TestHost.Tap(screen.Find("Inspector/Unequip").gameObject);
+        Assert.Equal(withCannon - cannon.Damage, int.Parse(damage.text));
+        Assert.Single(screen.Find("Scroll").GetComponentsInChildren<PartScrollItem>());
+        screen.gameObject.SetActive(false);
+        Assert.True(string.IsNullOrEmpty(account.CurrentShipSaveData.Equipment[0]));
+        Assert.Single(account.OwnedEquipment.Property);
     }
 
     [Fact]

@@ -49,7 +49,7 @@ public class MapTests
         return location;
     }
 
-    // Two ports with the map's traffic sailing between them (account level 5: every ship it rolls is in the data).
+    // Two ports with the map's traffic sailing between them.
     private static MissionMap.MissionMap NewTraffic()
     {
         NewTown(LocationID.Settlement_Nassau, new Vector3(-800f, 0f, 300f));
@@ -116,7 +116,6 @@ public class MapTests
     {
         TestHost.NewSave();
         UnityEngine.Random.InitState(7);
-        SecurePlayerPrefs.SetInt("Level", 5);
         var loaded = new List<string>();
         SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
         var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
@@ -146,7 +145,6 @@ public class MapTests
     {
         TestHost.NewSave();
         UnityEngine.Random.InitState(7);
-        SecurePlayerPrefs.SetInt("Level", 5);
         var ship = NewMap(out Camera cam, out MissionMapTouchPanel panel);
         NewTraffic();
         Engine.RunFrames(10);

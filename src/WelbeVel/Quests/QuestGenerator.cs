@@ -186,8 +186,8 @@ namespace WelbeVel.Quests
 
         /// <summary>
         /// Spends a budget of round(1 + 0.25 * level) on ships, the ship at index i costing
-        /// 2^(i+1), taking the costliest first and at most 3 ships. Level 12 gives budget 4: one
-        /// index 1 ship.
+        /// 2^i, taking the costliest first and at most 3 ships. Level 12 gives budget 4: one
+        /// index 2 ship.
         /// </summary>
         public static System.Collections.Generic.List<ShipType> GetEnemies(int combatLevel, bool LowerTier)
         {

@@ -126,9 +126,13 @@ namespace WelbeVel.Utility
             return amount.ToString("N0", CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// Powers of two counted from 1: 1 gives 1, 2 gives 2, 3 gives 4. QuestGenerator.GetEnemies prices
+        /// its cheapest ship at TwoToThePowerOf(1) and a level 0 or 1 budget of 1 must buy it.
+        /// </summary>
         public static int TwoToThePowerOf(int power)
         {
-            return 1 << power;
+            return 1 << (power - 1);
         }
 
         /// <summary>

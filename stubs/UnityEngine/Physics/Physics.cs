@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Physics, RaycastHit, QueryTriggerInteraction): rigidbody steps, queries against collider shapes, trigger and collision messages (GameObject.SendMessage); written for this project's callers.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -57,12 +59,35 @@ namespace UnityEngine
             hooked = true;
             Engine.OnFixedStep += Step;
             Engine.OnReset += Reset;
+            LoadSettings();
+        }
+
+        // The project's physics settings (Unity keeps them in ProjectSettings): Assets/Settings/Physics.json,
+        // {"IgnoreLayerCollision": {"Layer": ["Other", ...], ...}} -- the layer pairs that never meet.
+        static void LoadSettings()
+        {
+            string path = Path.Combine(Application.dataPath, "Settings", "Physics.json");
+            if (!File.Exists(path))
+                return;
+            JObject pairs = JObject.Parse(File.ReadAllText(path))["IgnoreLayerCollision"] as JObject;
+            if (pairs == null)
+                return;
+            foreach (JProperty layer in pairs.Properties())
+                foreach (JToken other in (JArray)layer.Value)
+                {
+                    int a = LayerMask.NameToLayer(layer.Name), b = LayerMask.NameToLayer((string)other);
+                    if (a < 0 || b < 0)
+                        Debug.LogWarning("Physics settings: unknown layer in " + layer.Name + "/" + other);
+                    else
+                        IgnoreLayerCollision(a, b);
+                }
         }
 
         static void Reset()
         {
             contacts.Clear();
             Array.Clear(ignoreMask, 0, 32);
+            LoadSettings();
             gravity = new Vector3(0f, -9.81f, 0f);
             queriesHitTriggers = true;
         }
