@@ -1,4 +1,4 @@
-// Helper of the outside-service stand-ins (Firebase, Facebook): a service's answer arrives later, on the main thread at the next frame's Engine.OnUpdate; pending answers are dropped on Engine.Reset.
+// Helper of the outside-service stand-ins (Firebase, Facebook, store, social platforms, game server): a service's answer arrives later, on the main thread at the next frame's Engine.OnUpdate; pending answers are dropped on Engine.Reset.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

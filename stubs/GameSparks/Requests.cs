@@ -34,7 +34,7 @@ namespace GameSparks.Core
             });
             data.BaseData["@class"] = "." + typeof(TResponse).Name;
             response.data = data;
-            StandInCallbacks.Post(() =>
+            StandIns.ServiceQueue.Post(() =>
             {
                 Action<TResponse> callback = response.HasErrors ? errorCallback : successCallback;
                 if (callback != null)
@@ -101,7 +101,7 @@ namespace GameSparks.Api.Requests
                 { "matchShortCode", request.GetString("matchShortCode") },
                 { "matchGroup", request.GetString("matchGroup") }
             });
-            StandInCallbacks.Post(() =>
+            StandIns.ServiceQueue.Post(() =>
             {
                 if (MatchNotFoundMessage.Listener != null)
                     MatchNotFoundMessage.Listener(new MatchNotFoundMessage(message.JSON));

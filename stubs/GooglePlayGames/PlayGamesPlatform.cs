@@ -55,7 +55,7 @@ namespace GooglePlayGames
         public void GetStats(Action<CommonStatusCodes, PlayerStats> callback)
         {
             if (callback != null)
-                StandInCallbacks.Post(() => callback(CommonStatusCodes.SignInRequired, null));
+                StandIns.ServiceQueue.Post(() => callback(CommonStatusCodes.SignInRequired, null));
         }
     }
 

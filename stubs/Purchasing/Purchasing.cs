@@ -95,7 +95,7 @@ namespace UnityEngine.Purchasing
         /// <summary>On the next frame: OnInitialized with the builder's products, or NoProductsAvailable when there are none.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            StandInCallbacks.Post(() =>
+            StandIns.ServiceQueue.Post(() =>
             {
                 if (builder.products.Count == 0)
                 {
@@ -125,11 +125,11 @@ namespace UnityEngine.Purchasing
             if (StandardPurchasingModule.TakeApproval() && product != null)
             {
                 product.receipt = CrossPlatformValidator.Issue(product.definition.id);
-                StandInCallbacks.Post(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
+                StandIns.ServiceQueue.Post(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
             }
             else
             {
-                StandInCallbacks.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
+                StandIns.ServiceQueue.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
         }
 
@@ -139,7 +139,7 @@ namespace UnityEngine.Purchasing
         public void RestoreTransactions(Action<bool> callback)
         {
             if (callback != null)
-                StandInCallbacks.Post(() => callback(true));
+                StandIns.ServiceQueue.Post(() => callback(true));
         }
     }
 

@@ -29,7 +29,7 @@ namespace UnityEngine.SocialPlatforms
         public void Authenticate(ILocalUser user, Action<bool, string> callback)
         {
             if (callback != null)
-                StandInCallbacks.Post(() => callback(false, "Sign-in is not available"));
+                StandIns.ServiceQueue.Post(() => callback(false, "Sign-in is not available"));
         }
 
         public void LoadFriends(ILocalUser user, Action<bool> callback) { Answer(callback, false); }
@@ -39,7 +39,7 @@ namespace UnityEngine.SocialPlatforms
         internal static void Answer<T>(Action<T> callback, T value)
         {
             if (callback != null)
-                StandInCallbacks.Post(() => callback(value));
+                StandIns.ServiceQueue.Post(() => callback(value));
         }
 
         class EmptyLeaderboard : ILeaderboard

@@ -8,28 +8,6 @@ using Xunit;
 
 public class BattleOutcomeTests
 {
-    private static void Boot(params string[] names)
-    {
-        foreach (var n in names)
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + n)).name = n;
-    }
-
-    // An enemy ship as a battle holds it: hull collider, health, death and the ship body.
-    private static EnemyHealth NewEnemy(Vector3 at, float hull)
-    {
-        var go = new GameObject("Enemy");
-        go.transform.position = at;
-        var body = go.AddComponent<Rigidbody>();
-        body.isKinematic = true;
-        body.useGravity = false;
-        go.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
-        go.AddComponent<CharacterShip>();
-        var health = go.AddComponent<EnemyHealth>();
-        health.StartHealth = hull;
-        go.AddComponent<Death>();
-        return health;
-    }
-
     // A cannonball fired from origin at the target, as a gun hands it its shot.
     private static void Fire(Transform origin, Transform target, float damage)
     {
@@ -57,11 +35,11 @@ public class BattleOutcomeTests
     public void SunkEnemyDropsAPickupThatPaysGoldWhenSailedInto()
     {
         TestHost.NewSave();
-        Boot("Database", "Account");
+        TestHost.Boot("Database", "Account");
         TestHost.Add<PickupManager>();
         int gold = Singleton<Account>.Instance.HardCurrency;
         Transform player = NewPlayerHull(new Vector3(0f, 0f, -50f));
-        EnemyHealth enemy = NewEnemy(new Vector3(0f, 0f, 30f), 10f);
+        EnemyHealth enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 30f), 10f);
         Engine.Step();
 
         UnityEngine.Random.InitState(16); // a seed whose roll drops gold (24% chance of a drop)
@@ -75,7 +53,7 @@ public class BattleOutcomeTests
         Assert.True(Engine.RunUntil(() => pickup == null, 30));
         Assert.Equal(gold + 5, Singleton<Account>.Instance.HardCurrency);
 
-        enemy = NewEnemy(new Vector3(0f, 0f, 90f), 10f);
+        enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 90f), 10f);
         UnityEngine.Random.InitState(35); // this roll drops a repair kit
         Fire(player, enemy.transform, 40f);
         Assert.True(Engine.RunUntil(() => enemy == null, 60));
@@ -114,7 +92,7 @@ public class BattleOutcomeTests
     public void FinishingEpisodeOneOpensMissionFourAndHarderDifficultiesOnlyWhereUnlocked()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "LoadInScenes");
+        TestHost.Boot("Database", "Account", "LoadInScenes");
         TestHost.Add<LevelManager>();
         Engine.Step();
         EventManager.SetDifficulty(1);
@@ -157,11 +135,11 @@ public class BattleOutcomeTests
     public void ObjectivesRunInTurnAndTheLastOneLetsThePlayerLeaveForTheMap()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "LoadInScenes", "LoadingScreen");
+        TestHost.Boot("Database", "Account", "LoadInScenes", "LoadingScreen");
         var loaded = new List<string>();
         Action<Scene, LoadSceneMode> onLoad = (scene, mode) => loaded.Add(scene.name);
         SceneManager.sceneLoaded += onLoad;
-        EnemyHealth enemy = NewEnemy(new Vector3(0f, 0f, 60f), 50f);
+        EnemyHealth enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 60f), 50f);
         var group = TestHost.Add<MissionDestructibles>();
         group.SetDestructibles(new List<Transform> { enemy.transform });
         var harbour = new GameObject("Harbour");
@@ -234,7 +212,7 @@ public class BattleOutcomeTests
     public void LootTakenFromTheSunkShipAndItsGoldArePaidOnceTheWinScreenShows()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
         UnityEngine.Random.InitState(1);
         PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(5, false);
         PlayerData.CurrentEnemy.SetTutorial(); // cargo: 5 lumber
@@ -259,7 +237,7 @@ public class BattleOutcomeTests
         MissionFinishUI result = NewWinScreens(out events);
         Transform player = NewPlayerHull(Vector3.zero);
         var hull = player.gameObject.AddComponent<PlayerHealth>();
-        EnemyHealth enemy = NewEnemy(new Vector3(0f, 0f, 40f), 50f);
+        EnemyHealth enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 40f), 50f);
         Engine.Step();
         hull.ResetHealth(); // as the ship's stats set it (Player.SetShipStats)
         EventManager.RegisterPlayer(player);
@@ -284,9 +262,9 @@ public class BattleOutcomeTests
     public void PlayerSinksOnceTheKillIsConfirmedAndTheMissionIsLost()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
         new GameObject("GameManager").AddComponent<GameManager>();
-        EnemyHealth enemy = NewEnemy(new Vector3(0f, 0f, 60f), 50f);
+        EnemyHealth enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 60f), 50f);
         var group = TestHost.Add<MissionDestructibles>();
         group.SetDestructibles(new List<Transform> { enemy.transform });
         var holder = new GameObject("Mission");
@@ -321,12 +299,12 @@ public class BattleOutcomeTests
     public void EndlessWavesCountKillsAndTheRunsEndPostsTheKillsForTheLeaderboard()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
         PlayerData.CurrentEnemy = null;
         TestHost.Add<SpawnManager>();
         TestHost.Add<MenuManager>();
         new GameObject("GameManager").AddComponent<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
-        GameObject template = NewEnemy(new Vector3(0f, 0f, 1000f), 50f).gameObject;
+        GameObject template = TestHost.NewEnemy(new Vector3(0f, 0f, 1000f), 50f).gameObject;
         var spawn = new GameObject("Spawn").transform;
         spawn.position = new Vector3(0f, 0f, 40f);
         var waveComplete = new GameObject("WaveComplete");
@@ -396,7 +374,7 @@ public class BattleOutcomeTests
     public void TreasureSignalGrowsAsThePlayerClosesInAndCollectingItEndsTheMission()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "AudioManager", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "AudioManager", "PowerUpsManager");
         PlayerData.CurrentTreasureID = TreasureID.Treasure_2;
         var account = Singleton<Account>.Instance;
         account.ActiveTreasureMaps.Property.Add(TreasureID.Treasure_2);
@@ -448,7 +426,7 @@ public class BattleOutcomeTests
     public void SteeringTutorialRevealsTheTargetAfterSailingAndTurningTheView()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "PowerUpsManager");
         Player player = NewPlayer(Vector3.zero);
         player.Speed = 60f;
         var gui = TestHost.Add<GUIInputController>();
@@ -484,7 +462,7 @@ public class BattleOutcomeTests
     public void RepairSpecialMendsTheHullAndSpendsACharge()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "PowerUpsManager");
         var account = Singleton<Account>.Instance;
         account.SpecialPowerAmounts.Property[SpecialType.Repair] = 1;
         Transform player = NewPlayerHull(Vector3.zero);
@@ -514,7 +492,7 @@ public class BattleOutcomeTests
     public void BoardingWonByTheLargerCrewLetsThePlayerSendThePrizeToDock()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "PowerUpsManager");
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         var go = new GameObject("Boarding");
         go.SetActive(false);
@@ -530,7 +508,7 @@ public class BattleOutcomeTests
         go.SetActive(true);
         Transform player = NewPlayerHull(Vector3.zero);
         var crew = player.gameObject.AddComponent<PlayerHealth>();
-        EnemyHealth enemy = NewEnemy(new Vector3(0f, 0f, 20f), 50f);
+        EnemyHealth enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 20f), 50f);
         bool complete = false;
         MissionEvents.Event done = () => complete = true;
         MissionEvents.OnMissionComplete += done;
@@ -570,7 +548,7 @@ public class BattleOutcomeTests
     public void ShootingTutorialWalksFireTargetKillSpecialsAndRepairAndTakesBackTheLentCharges()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
+        TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
         var rig = new GameObject("CameraRig") { tag = "GameCamera" };
         rig.AddComponent<GameCamera>().YawCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.SetParent(rig.transform, false);

@@ -9,8 +9,7 @@ public class BattleTests
     // The battle scenes' shared part: data singletons, camera, pools, the game manager and the player's ship.
     private static Player NewBattle()
     {
-        foreach (var n in new[] { "Database", "Account", "LoadInScenes", "PowerUpsManager" })
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + n));
+        TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
         var cam = new GameObject("Camera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
@@ -81,21 +80,6 @@ public class BattleTests
         public void Set(float throttle, float steer) { throttleInput = throttle; steerInput = steer; }
     }
 
-    // An enemy ship as a battle holds it: hull collider, health, death and the ship body.
-    private static Transform NewEnemy(Vector3 at, float hull)
-    {
-        var go = new GameObject("Enemy");
-        go.transform.position = at;
-        var body = go.AddComponent<Rigidbody>();
-        body.isKinematic = true;
-        body.useGravity = false;
-        go.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
-        go.AddComponent<CharacterShip>();
-        go.AddComponent<EnemyHealth>().StartHealth = hull;
-        go.AddComponent<Death>();
-        return go.transform;
-    }
-
     private static void Fire(Transform target, float damage)
     {
         var origin = new GameObject("Gun");
@@ -111,7 +95,7 @@ public class BattleTests
     public void ShellHitTakesHullAndTheKillSinksAndCounts()
     {
         TestHost.NewSave();
-        Transform enemy = NewEnemy(new Vector3(0f, 0f, 20f), 100f);
+        Transform enemy = TestHost.NewEnemy(new Vector3(0f, 0f, 20f), 100f).transform;
         var targets = TestHost.Add<MissionDestructibles>();
         targets.SetDestructibles(new List<Transform> { enemy });
         var health = enemy.GetComponent<EnemyHealth>();

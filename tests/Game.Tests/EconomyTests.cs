@@ -35,8 +35,7 @@ public class EconomyTests
 
     private static Account Managers()
     {
-        Object.Instantiate(Resources.Load<GameObject>("Boot/Database"));
-        Object.Instantiate(Resources.Load<GameObject>("Boot/Account"));
+        TestHost.Boot("Database", "Account");
         var message = new GameObject("Message");
         message.SetActive(false);
         var box = message.AddComponent<MessageMenu>();
@@ -322,7 +321,7 @@ public class EconomyTests
     public void APowerUpUsesOneChargeForItsWholeRun()
     {
         Account account = Boot();
-        Object.Instantiate(Resources.Load<GameObject>("Boot/PowerUpsManager"));
+        TestHost.Boot("PowerUpsManager");
         PowerUpsManager powers = Singleton<PowerUpsManager>.Instance;
         powers.AddPowerUp(PowerUpType.DoubleDamage);
         powers.AddPowerUp(PowerUpType.DoubleDamage);

@@ -327,8 +327,7 @@ public class HubTests
     private static Account Boot(int gold)
     {
         TestHost.NewSave();
-        Object.Instantiate(Resources.Load<GameObject>("Boot/Database"));
-        Object.Instantiate(Resources.Load<GameObject>("Boot/Account"));
+        TestHost.Boot("Database", "Account");
         TestHost.Add<MenuManager>();
         Account account = Singleton<Account>.Instance;
         account.HardCurrencyProperty.Property = gold;

@@ -14,8 +14,7 @@ public class MapTests
     // The map scene's parts: data singletons, menus, the sea, the player's ship and the camera over it.
     private static PlayerMapShip NewMap(out Camera cam, out MissionMapTouchPanel panel)
     {
-        foreach (var n in new[] { "Database", "Account", "LoadInScenes", "LoadingScreen" })
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + n));
+        TestHost.Boot("Database", "Account", "LoadInScenes", "LoadingScreen");
         new GameObject("Menus").AddComponent<MenuManager>();
         var sea = new GameObject("Sea");
         sea.layer = LayerMask.NameToLayer("Water");

@@ -14,10 +14,7 @@ public class QuestsTests
     private static Account Boot()
     {
         TestHost.NewSave();
-        foreach (string name in new[] { "Database", "Account" })
-        {
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + name)).name = name;
-        }
+        TestHost.Boot("Database", "Account");
         QuestGenerator.GeneratedQuestData.Clear();
         UnityEngine.Random.InitState(7);
         QuestManager.Initialise();
@@ -233,7 +230,7 @@ public class QuestsTests
     public void ShipsSunkInBattleFillTheAchievementWhichPaysOnceAndMovesToItsNextStar()
     {
         var account = Boot();
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/AchievementManager"));
+        TestHost.Boot("AchievementManager");
         Enter("Essentials");
         for (int i = 0; i < 6; i++)
             EventManager.EnemyKilled(new GameObject("Foe").transform);
@@ -259,7 +256,7 @@ public class QuestsTests
     public void DailyAchievementsShowTodaysSetWithItsCountdownAndKeepItOverARestart()
     {
         Boot();
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/AchievementManager"));
+        TestHost.Boot("AchievementManager");
         var board = Page<DailyAchievementsUI>("DailyAchievementBoard", Menu("Hub/Achievements"));
         var rows = board.GetComponentsInChildren<AchievementItemUI>();
         Assert.Equal(3, rows.Length);
@@ -268,8 +265,7 @@ public class QuestsTests
         Assert.Equal(rows.Select(r => r.TitleText.text), AchievementManager.GetDailyAchievementsCondition().Select(c => c.Title));
 
         TestHost.Restart();
-        foreach (string name in new[] { "Database", "Account", "AchievementManager" })
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + name));
+        TestHost.Boot("Database", "Account", "AchievementManager");
         Assert.Equal(today, AchievementManager.GetDailyAchievementsCondition().Select(c => c.AchievementId));
     }
 }

@@ -28,7 +28,7 @@ public class ServicesTests
     public void SettingsAreKeptAfterARestartAndTheLanguageIsAskedOnce()
     {
         TestHost.NewSave();
-        Boot("Database", "Account");
+        TestHost.Boot("Database", "Account");
         var slider = new GameObject("FX").AddComponent<Slider>();
         var audio = Inactive<AudioSettingsUI>("AudioSettings");
         audio.AudioSliders = new[] { new AudioSettingsUI.AudioSlider { SoundType = SoundType.FX, Slider = slider } };
@@ -53,7 +53,7 @@ public class ServicesTests
         Engine.SendApplicationPause(true);
 
         TestHost.Restart();
-        Boot("Database", "Account");
+        TestHost.Boot("Database", "Account");
         Assert.Equal(0.25f, Singleton<AudioManager>.Instance.GetVolume(SoundType.FX));
         Assert.Equal(0.25f, Singleton<AudioManager>.Instance.GetVolume(SoundType.Voice));
         Assert.Equal(ThrottleType.Arrows, Singleton<Account>.Instance.MovementControls);
@@ -185,7 +185,7 @@ public class ServicesTests
     public void WhatsNewPagesRoundAndOnceSeenTheStartMenuShowsNoBadge()
     {
         TestHost.NewSave();
-        Boot("Database", "CloudDatabase", "Account", "LoadInScenes");
+        TestHost.Boot("Database", "CloudDatabase", "Account", "LoadInScenes");
         StartMenu start = NewStartMenu();
         Assert.True(start.NewMessageNotification.activeSelf);
         Assert.Equal("2", start.NewMessageAmount.text);
@@ -202,7 +202,7 @@ public class ServicesTests
         Engine.SendApplicationPause(true);
 
         TestHost.Restart();
-        Boot("Database", "CloudDatabase", "Account", "LoadInScenes");
+        TestHost.Boot("Database", "CloudDatabase", "Account", "LoadInScenes");
         Assert.False(NewStartMenu().NewMessageNotification.activeSelf);
     }
 
@@ -226,7 +226,7 @@ public class ServicesTests
     {
         TestHost.NewSave();
         SecurePlayerPrefs.SetInt("Level", 3);
-        Boot("Database", "Account");
+        TestHost.Boot("Database", "Account");
         Account account = Singleton<Account>.Instance;
         int gems = account.IapCurrencyProperty.Property;
         var handler = Inactive<LevelUpHandler>("LevelUp");
@@ -258,7 +258,7 @@ public class ServicesTests
     public void RatePromptOpensTheStoreASocialLinkPaysOnceAndQuitSaves()
     {
         TestHost.NewSave();
-        Boot("Database", "Account");
+        TestHost.Boot("Database", "Account");
         PlayerPrefs.SetInt("AskToRate", 3);
         MessageMenu message = Inactive<MessageMenu>("RateMessage");
         message.MessageType = MessageType.RateMe;
@@ -310,7 +310,7 @@ public class ServicesTests
         Assert.Equal((int)TimeSpan.FromDays(2).TotalSeconds, scheduled[0].Time);
         Assert.Equal(-1, PushNotification.ScheduleLocalNotification("Too close", TimeSpan.FromDays(2).Add(TimeSpan.FromHours(1))));
 
-        Boot("Database", "Account");
+        TestHost.Boot("Database", "Account");
         int gold = Singleton<Account>.Instance.HardCurrencyProperty.Property;
         var data = ScriptableObject.CreateInstance<PushRewardData>();
         data.Rewards = new QuestReward[] { ScriptableObject.CreateInstance<GemReward>(), ScriptableObject.CreateInstance<MoneyReward>() };
@@ -343,7 +343,7 @@ public class ServicesTests
     public void AGiftThatArrivesBeforeAnyMenuOpensTheRewardMenuInTheNextScene()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "PushNotificationReward");
+        TestHost.Boot("Database", "Account", "PushNotificationReward");
         var gift = new FirebaseMessage();
         gift.Data["Gem"] = "3";
         var deliver = (EventHandler<MessageReceivedEventArgs>)typeof(FirebaseMessaging)
@@ -401,7 +401,7 @@ public class ServicesTests
     public void RemoteConfigAnswersEnabledKeysKeepsFetchedValuesAndLevelUpIsReported()
     {
         TestHost.NewSave();
-        Boot("Database", "Account", "RemoteConfig");
+        TestHost.Boot("Database", "Account", "RemoteConfig");
         Engine.Step();
         object adsValue = null;
         bool houseAdsOff = false;
@@ -417,14 +417,6 @@ public class ServicesTests
         Singleton<Account>.Instance.Load();
         string log = Logged(() => AnalyticsManager.CreateEvent(AnalyticsEventType.LevelUp));
         Assert.Contains("LogEvent level_up level=2", log);
-    }
-
-    private static void Boot(params string[] names)
-    {
-        foreach (string name in names)
-        {
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + name)).name = name;
-        }
     }
 
     // A component on an inactive object, so its inspector fields can be set before Awake/OnEnable.

@@ -16,10 +16,7 @@ public class SocialTests
     private static void Boot(params string[] managers)
     {
         TestHost.NewSave();
-        foreach (string name in managers)
-        {
-            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + name)).name = name;
-        }
+        TestHost.Boot(managers);
     }
 
     private static Achievement Saved(string name)

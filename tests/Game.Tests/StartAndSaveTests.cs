@@ -82,10 +82,7 @@ public class StartAndSaveTests
     // The persistent managers of the Boot scene, as the data files hold them; returns the scenes loaded from now on.
     private static List<string> Boot()
     {
-        foreach (string name in new[] { "Database", "CloudDatabase", "Account", "RemoteConfig", "IAPManager", "LoadingScreen", "LoadInScenes" })
-        {
-            Object.Instantiate(Resources.Load<GameObject>("Boot/" + name)).name = name;
-        }
+        TestHost.Boot("Database", "CloudDatabase", "Account", "RemoteConfig", "IAPManager", "LoadingScreen", "LoadInScenes");
         var scenes = new List<string>();
         SceneManager.sceneLoaded += (s, m) => scenes.Add(s.name);
         return scenes;

@@ -72,6 +72,31 @@ public static class TestHost
         }
     }
 
+    // The boot scene's managers (Boot/<name>), each named as the boot scene holds it.
+    public static void Boot(params string[] names)
+    {
+        foreach (string name in names)
+        {
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Boot/" + name)).name = name;
+        }
+    }
+
+    // An enemy ship as a battle holds it: hull collider, health, death and the ship body.
+    public static EnemyHealth NewEnemy(Vector3 at, float hull)
+    {
+        var go = new GameObject("Enemy");
+        go.transform.position = at;
+        var body = go.AddComponent<Rigidbody>();
+        body.isKinematic = true;
+        body.useGravity = false;
+        go.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 10f);
+        go.AddComponent<CharacterShip>();
+        var health = go.AddComponent<EnemyHealth>();
+        health.StartHealth = hull;
+        go.AddComponent<Death>();
+        return health;
+    }
+
     public static T Add<T>(string name = null) where T : Component
     {
         return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
