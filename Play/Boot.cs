@@ -64,8 +64,7 @@ namespace Play
                 }
                 foreach (SceneRoots scene in scenes)
                 {
-                    SceneRoots roots = scene;
-                    SceneManager.RegisterScene(scene.name, () => Build(roots));
+                    SceneManager.RegisterScene(scene.name, () => Build(scene));
                 }
                 SceneManager.sceneLoaded += onLoaded;
                 LoadInScenes.OnDoneHandler += onDone;

@@ -1,6 +1,5 @@
 // Stand-in for the game's Android permission plugin (com.dalderio.androidpermissions.PermissionManager): a device on which
 // every permission is granted; replies go back as UnitySendMessage does, to the "PermissionManager" object, on the next frame.
-using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -36,17 +35,14 @@ namespace AndroidPermissions
         // UnitySendMessage("PermissionManager", callback, "PERMISSION_GRANTED") from the plugin's thread: delivered on the next frame.
         static void Reply(string callback)
         {
-            Action send = null;
-            send = () =>
+            StandIns.ServiceQueue.Post(() =>
             {
-                Engine.OnUpdate -= send;
                 GameObject go = GameObject.Find("PermissionManager");
                 if (go != null)
                 {
                     go.SendMessage(callback, Granted, SendMessageOptions.DontRequireReceiver);
                 }
-            };
-            Engine.OnUpdate += send;
+            });
         }
     }
 }

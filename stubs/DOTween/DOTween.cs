@@ -19,7 +19,7 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return ShortcutExtensions.Make<float>(null, () => getter(), v => setter(v), endValue, duration, ShortcutExtensions.LerpF, ShortcutExtensions.AddF);
+            return ShortcutExtensions.MakeF(null, () => getter(), v => setter(v), endValue, duration);
         }
 
         public static int KillAll(bool complete = false)

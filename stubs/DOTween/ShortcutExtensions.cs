@@ -8,18 +8,11 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        internal static float LerpF(float a, float b, float p) { return a + (b - a) * p; }
-        internal static float AddF(float a, float b) { return a + b; }
-        internal static Vector3 LerpV(Vector3 a, Vector3 b, float p) { return new Vector3(LerpF(a.x, b.x, p), LerpF(a.y, b.y, p), LerpF(a.z, b.z, p)); }
-        internal static Vector3 AddV(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-        internal static Color LerpC(Color a, Color b, float p) { return new Color(LerpF(a.r, b.r, p), LerpF(a.g, b.g, p), LerpF(a.b, b.b, p), LerpF(a.a, b.a, p)); }
-        internal static Color AddC(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
         static float Snap(float v, bool snap) { return snap ? (float)Math.Round(v) : v; }
         static Vector3 Snap(Vector3 v, bool snap) { return snap ? new Vector3(Snap(v.x, true), Snap(v.y, true), Snap(v.z, true)) : v; }
-        static float Clamp01(float v) { return v < 0f ? 0f : v > 1f ? 1f : v; }
 
         // A tween from the value read at start-up to end; relative/from are set by DOTweenAnimation.
-        internal static Tweener Make<T>(object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
+        static Tweener Make<T>(object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
         {
             Tweener t = new Tweener(target, duration);
             T start = default(T);
@@ -40,17 +33,17 @@ namespace DG.Tweening
 
         static Tweener MakeV(object target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, bool snap)
         {
-            return Make(target, get, v => set(Snap(v, snap)), end, duration, LerpV, AddV);
+            return Make(target, get, v => set(Snap(v, snap)), end, duration, Vector3.LerpUnclamped, (a, b) => a + b);
         }
 
-        static Tweener MakeF(object target, Func<float> get, Action<float> set, float end, float duration)
+        internal static Tweener MakeF(object target, Func<float> get, Action<float> set, float end, float duration)
         {
-            return Make(target, get, set, end, duration, LerpF, AddF);
+            return Make(target, get, set, end, duration, Mathf.LerpUnclamped, (a, b) => a + b);
         }
 
         static Tweener MakeC(object target, Func<Color> get, Action<Color> set, Color end, float duration)
         {
-            return Make(target, get, set, end, duration, LerpC, AddC);
+            return Make(target, get, set, end, duration, Color.LerpUnclamped, (a, b) => a + b);
         }
 
         static Color WithAlpha(Color c, float a)
@@ -130,19 +123,19 @@ namespace DG.Tweening
             t.startup = () =>
             {
                 start = local ? target.localEulerAngles : target.eulerAngles;
-                Vector3 to = t.relative ? AddV(start, end) : end;
+                Vector3 to = t.relative ? start + end : end;
                 if (t.from)
                 {
                     Vector3 s = start;
                     start = to;
                     to = s;
                 }
-                change = new Vector3(to.x - start.x, to.y - start.y, to.z - start.z);
+                change = to - start;
                 if (mode == RotateMode.Fast) change = new Vector3(Wrap180(change.x), Wrap180(change.y), Wrap180(change.z));
             };
             t.apply = p =>
             {
-                Vector3 v = new Vector3(start.x + change.x * p, start.y + change.y * p, start.z + change.z * p);
+                Vector3 v = start + change * p;
                 if (local) target.localEulerAngles = v;
                 else target.eulerAngles = v;
             };
@@ -158,9 +151,9 @@ namespace DG.Tweening
             t.startup = () => start = get();
             t.apply = p =>
             {
-                float k = Clamp01(p) * (offsets.Count - 1);
+                float k = Mathf.Clamp01(p) * (offsets.Count - 1);
                 int i = Math.Min((int)k, offsets.Count - 2);
-                set(Snap(AddV(start, LerpV(offsets[i], offsets[i + 1], k - i)), snap));
+                set(Snap(start + Vector3.LerpUnclamped(offsets[i], offsets[i + 1], k - i), snap));
             };
             return t;
         }
@@ -170,8 +163,8 @@ namespace DG.Tweening
             for (int i = 0; i < 8; i++)
             {
                 Vector3 v = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
-                float m = (float)Math.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z);
-                if (m > 0.01f) return new Vector3(v.x / m, v.y / m, v.z / m);
+                float m = v.magnitude;
+                if (m > 0.01f) return v / m;
             }
             return new Vector3(1f, 0f, 0f);
         }
@@ -179,7 +172,7 @@ namespace DG.Tweening
         public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
         {
             int n = Math.Max(2, (int)(vibrato * duration));
-            float r = Clamp01(randomness / 180f);
+            float r = Mathf.Clamp01(randomness / 180f);
             List<Vector3> offsets = new List<Vector3> { new Vector3(0f, 0f, 0f) };
             Vector3 dir = RandomDirection();
             for (int i = 0; i < n - 1; i++)
@@ -187,12 +180,12 @@ namespace DG.Tweening
                 if (i > 0)
                 {
                     Vector3 rnd = RandomDirection();
-                    dir = new Vector3(-dir.x * (1f - r) + rnd.x * r, -dir.y * (1f - r) + rnd.y * r, -dir.z * (1f - r) + rnd.z * r);
-                    float m = (float)Math.Sqrt(dir.x * dir.x + dir.y * dir.y + dir.z * dir.z);
-                    dir = m > 0.0001f ? new Vector3(dir.x / m, dir.y / m, dir.z / m) : RandomDirection();
+                    dir = -dir * (1f - r) + rnd * r;
+                    float m = dir.magnitude;
+                    dir = m > 0.0001f ? dir / m : RandomDirection();
                 }
                 float mag = strength * (fadeOut ? (float)(n - i) / n : 1f);
-                offsets.Add(new Vector3(dir.x * mag, dir.y * mag, dir.z * mag));
+                offsets.Add(dir * mag);
             }
             offsets.Add(new Vector3(0f, 0f, 0f));
             return Offsets(target, () => target.localPosition, v => target.localPosition = v, offsets, duration, snapping);
@@ -204,8 +197,8 @@ namespace DG.Tweening
             List<Vector3> offsets = new List<Vector3> { new Vector3(0f, 0f, 0f) };
             for (int i = 0; i < n; i++)
             {
-                float k = (float)(n - i) / n * ((i & 1) == 0 ? 1f : -Clamp01(elasticity));
-                offsets.Add(new Vector3(punch.x * k, punch.y * k, punch.z * k));
+                float k = (float)(n - i) / n * ((i & 1) == 0 ? 1f : -Mathf.Clamp01(elasticity));
+                offsets.Add(punch * k);
             }
             offsets.Add(new Vector3(0f, 0f, 0f));
             return Offsets(target, () => target.localScale, v => target.localScale = v, offsets, duration, false);
@@ -234,23 +227,22 @@ namespace DG.Tweening
                     for (int k = 1; k <= res; k++)
                     {
                         Vector3 q = res == 1 ? p2 : CatmullRom(p0, p1, p2, p3, (float)k / res);
-                        Vector3 d = new Vector3(q.x - pts[pts.Count - 1].x, q.y - pts[pts.Count - 1].y, q.z - pts[pts.Count - 1].z);
-                        dist.Add(dist[dist.Count - 1] + (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z));
+                        dist.Add(dist[dist.Count - 1] + (q - pts[pts.Count - 1]).magnitude);
                         pts.Add(q);
                     }
                 }
             };
             t.apply = p =>
             {
-                p = Clamp01(p);
+                p = Mathf.Clamp01(p);
                 Vector3 pos = Sample(pts, dist, p);
                 target.position = pos;
                 if (t.lookAhead <= 0f || pts.Count < 2) return;
                 Vector3 a = p + t.lookAhead <= 1f ? pos : Sample(pts, dist, Math.Max(0f, p - t.lookAhead));
                 Vector3 b = p + t.lookAhead <= 1f ? Sample(pts, dist, p + t.lookAhead) : pos;
-                Vector3 dir = new Vector3(b.x - a.x, b.y - a.y, b.z - a.z);
+                Vector3 dir = b - a;
                 if (pathMode == PathMode.TopDown2D) dir.y = 0f;
-                if (dir.x * dir.x + dir.y * dir.y + dir.z * dir.z > 1e-10f) target.rotation = Quaternion.LookRotation(dir);
+                if (dir.sqrMagnitude > 1e-10f) target.rotation = Quaternion.LookRotation(dir);
             };
             return t;
         }
@@ -272,7 +264,7 @@ namespace DG.Tweening
             int i = 1;
             while (i < dist.Count - 1 && dist[i] < d) i++;
             float seg = dist[i] - dist[i - 1];
-            return LerpV(pts[i - 1], pts[i], seg > 0f ? (d - dist[i - 1]) / seg : 1f);
+            return Vector3.LerpUnclamped(pts[i - 1], pts[i], seg > 0f ? (d - dist[i - 1]) / seg : 1f);
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
@@ -287,7 +279,7 @@ namespace DG.Tweening
 
         public static Tweener DOFillAmount(this Image target, float endValue, float duration)
         {
-            return MakeF(target, () => target.fillAmount, v => target.fillAmount = v, Clamp01(endValue), duration);
+            return MakeF(target, () => target.fillAmount, v => target.fillAmount = v, Mathf.Clamp01(endValue), duration);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
@@ -302,7 +294,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration)
         {
-            return MakeF(target, () => target.volume, v => target.volume = v, Clamp01(endValue), duration);
+            return MakeF(target, () => target.volume, v => target.volume = v, Mathf.Clamp01(endValue), duration);
         }
 
         public static Tweener DOFloat(this Material target, float endValue, string property, float duration)

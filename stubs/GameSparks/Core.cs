@@ -18,7 +18,6 @@ namespace GameSparks.Core
         {
             Engine.OnReset += () =>
             {
-                Available = false;
                 GameSparksAvailable = null;
                 displayName = null;
             };
@@ -26,14 +25,10 @@ namespace GameSparks.Core
 
         public static Action<bool> GameSparksAvailable;
 
-        /// <summary>True once GameSparksUnity has started.</summary>
-        public static bool Available { get; private set; }
-
         static string displayName;
 
         internal static void SetAvailable(bool available)
         {
-            Available = available;
             if (GameSparksAvailable != null)
                 GameSparksAvailable(available);
         }

@@ -21,11 +21,6 @@ public static class TimeServer
     /// </summary>
     public static Func<DateTime> Clock = () => DateTime.UtcNow;
 
-    public static bool Running
-    {
-        get { return listener != null; }
-    }
-
     /// <summary>
     /// Starts listening on 127.0.0.1 and returns the port (port 0 picks a free one).
     /// </summary>

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine stand-in keeps static state (objects, time, PlayerPrefs): tests run one at a time.
@@ -17,6 +18,7 @@ public static class TestHost
     {
         // The previous game is ended first: what it saves on its way out stays in its own folder.
         Restart();
+        SceneManager.ClearScenes();
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dir);
         PlayerPrefs.ReloadFromDisk();
@@ -60,7 +62,7 @@ public static class TestHost
                 {
                     if (!f.IsInitOnly && !f.IsLiteral)
                     {
-                        launchValues.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+                        launchValues.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
                     }
                 }
             }
@@ -68,8 +70,38 @@ public static class TestHost
         }
         foreach (KeyValuePair<FieldInfo, object> launch in launchValues)
         {
-            launch.Key.SetValue(null, launch.Value);
+            launch.Key.SetValue(null, Copy(launch.Value));
         }
+    }
+
+    // A list, dictionary or array is kept and put back as a copy: the game may fill the one it holds.
+    static object Copy(object value)
+    {
+        if (value is Array array)
+        {
+            return array.Clone();
+        }
+        Type type = value == null ? null : value.GetType();
+        if ((value is System.Collections.IList || value is System.Collections.IDictionary) && type.GetConstructor(Type.EmptyTypes) != null)
+        {
+            object copy = Activator.CreateInstance(type);
+            if (value is System.Collections.IDictionary dictionary)
+            {
+                foreach (System.Collections.DictionaryEntry entry in dictionary)
+                {
+                    ((System.Collections.IDictionary)copy).Add(entry.Key, entry.Value);
+                }
+            }
+            else
+            {
+                foreach (object item in (System.Collections.IList)value)
+                {
+                    ((System.Collections.IList)copy).Add(item);
+                }
+            }
+            return copy;
+        }
+        return value;
     }
 
     // The boot scene's managers (Boot/<name>), each named as the boot scene holds it.

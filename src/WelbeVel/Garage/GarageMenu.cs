@@ -55,10 +55,10 @@ namespace WelbeVel.Garage
             base.Awake();
             if (Items != null && _currentItemIndex < 0)
             {
-                _currentItemIndex = Mathf.Max(Items.FindIndex(x => x.ShipID == Account.Instance.CurrentShipId.Property), 0);
+                int current = Items.FindIndex(x => x.ShipID == Account.Instance.CurrentShipId.Property);
+                _currentItemIndex = Mathf.Max(current, 0);
                 // The account reads the sailing ship's stats from the shown one, so upgrades made here count at once.
-                GaragePlayer current = GetItem(Account.Instance.CurrentShipId.Property);
-                if (current != null) Account.Instance.CurrentShipSaveData = current.ShipSaveStats;
+                if (current >= 0) Account.Instance.CurrentShipSaveData = Items[current].ShipSaveStats;
             }
         }
 
@@ -146,7 +146,7 @@ namespace WelbeVel.Garage
             if (Items == null || index < 0 || index >= Items.Count) return;
             Items[index].Load();
             if (OnItemPurchased != null) OnItemPurchased(Items[index]);
-            if (index == _currentItemIndex || Items[index] == CurrentItem) ItemChanged();
+            if (Items[index] == CurrentItem) ItemChanged();
         }
 
         protected bool CanBuy(GaragePlayer item)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel.UI;
+using WelbeVel.Utility;
 
 namespace WelbeVel.Hub
 {
@@ -78,8 +79,7 @@ namespace WelbeVel.Hub
 
             if (BuildTimeText != null)
             {
-                TimeSpan left = new TimeSpan(_menuData.GetCurrentBuildTime());
-                BuildTimeText.text = string.Format("{0:00}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds);
+                BuildTimeText.text = UtilityFunctions.FormatToTime((float)TimeSpan.FromTicks(_menuData.GetCurrentBuildTime()).TotalSeconds, TimeFormat.HHMMSS);
             }
             if (BuildTimeImage != null)
             {

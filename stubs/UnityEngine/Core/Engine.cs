@@ -43,7 +43,6 @@ namespace UnityEngine
             Time._unscaledTime += dt;
             Time._realtime += dt;
             Time._time += Time._delta;
-            Time._sinceLevel += Time._delta;
             Time._frames++;
 
             // Loads asked for during the last end-of-frame pass (a scene's Awake, sceneLoaded) or between frames land
@@ -118,18 +117,13 @@ namespace UnityEngine
             Raise(OnReset);
         }
 
-        public static void SendApplicationPause(bool paused) { SendAll(1, paused); }
-        public static void SendApplicationFocus(bool focused) { SendAll(2, focused); }
-        public static void SendApplicationQuit() { SendAll(3, null); }
-
-        static void SendAll(int which, object arg)
+        public static void SendApplicationPause(bool paused)
         {
             foreach (var mb in behaviours.ToArray())
             {
                 if (mb._destroyed || mb._go == null || !mb._go.activeInHierarchy) continue;
-                var info = mb.Info;
-                var m = which == 1 ? info.Pause : which == 2 ? info.Focus : info.Quit;
-                if (m != null) Call(mb, m, m.GetParameters().Length == 1 ? new object[] { arg } : null);
+                var m = mb.Info.Pause;
+                if (m != null) Call(mb, m, m.GetParameters().Length == 1 ? new object[] { paused } : null);
             }
         }
 
@@ -189,40 +183,8 @@ namespace UnityEngine
             }
         }
 
-        static MethodInfo logEx, logErr;
-        static bool logLooked;
-
-        static void LookLog()
-        {
-            if (logLooked) return;
-            logLooked = true;
-            var t = typeof(Engine).Assembly.GetType("UnityEngine.Debug");
-            if (t == null) return;
-            logEx = t.GetMethod("LogException", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(Exception) }, null);
-            logErr = t.GetMethod("LogError", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(object) }, null);
-        }
-
-        internal static void LogException(Exception e)
-        {
-            LookLog();
-            try
-            {
-                if (logEx != null) { logEx.Invoke(null, new object[] { e }); return; }
-            }
-            catch { }
-            Console.Error.WriteLine(e);
-        }
-
-        internal static void LogError(string msg)
-        {
-            LookLog();
-            try
-            {
-                if (logErr != null) { logErr.Invoke(null, new object[] { msg }); return; }
-            }
-            catch { }
-            Console.Error.WriteLine(msg);
-        }
+        internal static void LogException(Exception e) => Debug.LogException(e);
+        internal static void LogError(string msg) => Debug.LogError(msg);
 
         // ---- coroutines and invokes ----
         internal static void Resume(Coroutine co)
@@ -489,7 +451,7 @@ namespace UnityEngine
     // Per-type cache of the Unity message methods (any visibility, declared anywhere below the engine base classes).
     internal sealed class ScriptInfo
     {
-        public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, Pause, Focus, Quit;
+        public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, Pause;
         static readonly Dictionary<Type, ScriptInfo> cache = new Dictionary<Type, ScriptInfo>();
         static readonly Dictionary<(Type, string), MethodInfo[]> named = new Dictionary<(Type, string), MethodInfo[]>();
 
@@ -501,7 +463,7 @@ namespace UnityEngine
                 Awake = Find(t, "Awake", false), OnEnable = Find(t, "OnEnable", false), Start = Find(t, "Start", false),
                 Update = Find(t, "Update", false), FixedUpdate = Find(t, "FixedUpdate", false), LateUpdate = Find(t, "LateUpdate", false),
                 OnDisable = Find(t, "OnDisable", false), OnDestroy = Find(t, "OnDestroy", false),
-                Pause = Find(t, "OnApplicationPause", true), Focus = Find(t, "OnApplicationFocus", true), Quit = Find(t, "OnApplicationQuit", false)
+                Pause = Find(t, "OnApplicationPause", true)
             };
             cache[t] = i;
             return i;
@@ -541,7 +503,7 @@ namespace UnityEngine
 
     public class Time
     {
-        internal static double _time, _unscaledTime, _realtime, _sinceLevel, _fixedTime;
+        internal static double _time, _unscaledTime, _realtime, _fixedTime;
         internal static float _delta = 1f / 30f, _unscaledDelta = 1f / 30f, _scale = 1f;
         internal static int _frames;
         internal static bool _inFixed;
@@ -552,8 +514,6 @@ namespace UnityEngine
         public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => _unscaledDelta;
         public static float realtimeSinceStartup => (float)_realtime;
-        public static float timeSinceLevelLoad => (float)_sinceLevel;
-        public static float fixedTime => (float)_fixedTime;
         public static float fixedDeltaTime { get => Engine.FixedStep; set => Engine.FixedStep = value; }
         public static bool inFixedTimeStep => _inFixed;
         public static int frameCount => _frames;
@@ -565,7 +525,7 @@ namespace UnityEngine
 
         internal static void ResetClock()
         {
-            _time = _unscaledTime = _realtime = _sinceLevel = _fixedTime = 0;
+            _time = _unscaledTime = _realtime = _fixedTime = 0;
             _delta = _unscaledDelta = Engine.FrameStep;
             _scale = 1f;
             _frames = 0;

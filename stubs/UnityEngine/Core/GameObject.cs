@@ -240,50 +240,16 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var t = _transform; (object)t != null; t = t._parent)
-            {
-                if (includeInactive || t._go.activeInHierarchy) t._go.Collect(l, false, false);
-            }
-            return l.ToArray();
-        }
-
         // ---- messages ----
-        public void SendMessage(string methodName) => Message(methodName, null, false, SendMessageOptions.RequireReceiver, 0);
-        public void SendMessage(string methodName, object value) => Message(methodName, value, true, SendMessageOptions.RequireReceiver, 0);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Message(methodName, value, true, options, 0);
-        public void SendMessage(string methodName, SendMessageOptions options) => Message(methodName, null, false, options, 0);
-        public void BroadcastMessage(string methodName) => Message(methodName, null, false, SendMessageOptions.RequireReceiver, 1);
-        public void BroadcastMessage(string methodName, object parameter) => Message(methodName, parameter, true, SendMessageOptions.RequireReceiver, 1);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => Message(methodName, parameter, true, options, 1);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => Message(methodName, null, false, options, 1);
-        public void SendMessageUpwards(string methodName) => Message(methodName, null, false, SendMessageOptions.RequireReceiver, 2);
-        public void SendMessageUpwards(string methodName, object value) => Message(methodName, value, true, SendMessageOptions.RequireReceiver, 2);
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => Message(methodName, value, true, options, 2);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => Message(methodName, null, false, options, 2);
+        public void SendMessage(string methodName) => Message(methodName, null, false, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => Message(methodName, value, true, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => Message(methodName, value, true, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => Message(methodName, null, false, options);
 
-        void Message(string name, object arg, bool hasArg, SendMessageOptions options, int mode)
+        void Message(string name, object arg, bool hasArg, SendMessageOptions options)
         {
-            bool found = false;
-            if (mode == 1) Broadcast(this, name, arg, hasArg, ref found);
-            else if (mode == 2)
-            {
-                for (var t = _transform; (object)t != null; t = t._parent) found |= Deliver(t._go, name, arg, hasArg);
-            }
-            else found = Deliver(this, name, arg, hasArg);
-            if (!found && options == SendMessageOptions.RequireReceiver)
+            if (!Deliver(this, name, arg, hasArg) && options == SendMessageOptions.RequireReceiver)
                 Engine.LogError("SendMessage " + name + " has no receiver!");
-        }
-
-        static void Broadcast(GameObject g, string name, object arg, bool hasArg, ref bool found)
-        {
-            found |= Deliver(g, name, arg, hasArg);
-            foreach (var ch in g._transform._children.ToArray())
-            {
-                if (ch._go._activeSelf) Broadcast(ch._go, name, arg, hasArg, ref found);
-            }
         }
 
         static bool Deliver(GameObject g, string name, object arg, bool hasArg)
@@ -342,8 +308,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var g in Engine.objects)
@@ -383,18 +347,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => _go.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _go.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName) => _go.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => _go.SendMessage(methodName, value, options);
         public void SendMessage(string methodName, SendMessageOptions options) => _go.SendMessage(methodName, options);
-        public void BroadcastMessage(string methodName) => _go.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object parameter) => _go.BroadcastMessage(methodName, parameter);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => _go.BroadcastMessage(methodName, parameter, options);
-        public void SendMessageUpwards(string methodName) => _go.SendMessageUpwards(methodName);
-        public void SendMessageUpwards(string methodName, object value) => _go.SendMessageUpwards(methodName, value);
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => _go.SendMessageUpwards(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -434,7 +391,7 @@ namespace UnityEngine
             {
                 int n = m.GetParameters().Length;
                 if (!typeof(IEnumerator).IsAssignableFrom(m.ReturnType) || n > 1) continue;
-                if (!CanRun(methodName)) return null;
+                if (!CanRun()) return null;
                 var e = (IEnumerator)m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, n == 1 ? new[] { value } : null, null);
                 return Run(e, methodName);
             }
@@ -442,7 +399,7 @@ namespace UnityEngine
             return null;
         }
 
-        bool CanRun(string what)
+        bool CanRun()
         {
             if (!_destroyed && (object)_go != null && !_go._isAsset && _go.activeInHierarchy) return true;
             Engine.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
@@ -451,7 +408,7 @@ namespace UnityEngine
 
         Coroutine Run(IEnumerator routine, string methodName)
         {
-            if (routine == null || !CanRun(methodName)) return null;
+            if (routine == null || !CanRun()) return null;
             var co = new Coroutine { owner = this, root = routine, methodName = methodName };
             co.stack.Push(routine);
             Engine.coroutines.Add(co);

@@ -36,9 +36,6 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded => d != null && d.loaded;
         public int handle => d?.handle ?? 0;
         public bool IsValid() => d != null && !d.gone;
-        public int rootCount => d?.roots.Count ?? 0;
-
-        public GameObject[] GetRootGameObjects() => d == null ? new GameObject[0] : d.roots.ToArray();
 
         public static bool operator ==(Scene a, Scene b) => a.d == b.d;
         public static bool operator !=(Scene a, Scene b) => a.d != b.d;
@@ -56,7 +53,6 @@ namespace UnityEngine.SceneManagement
         internal static SceneData ddol;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
         static SceneManager() { ResetAll(); }
@@ -65,6 +61,9 @@ namespace UnityEngine.SceneManagement
         public static void RegisterScene(string name, Action build) { builders[name] = build; }
 
         public static void SetBuildScenes(params string[] names) { buildScenes = names ?? new string[0]; }
+
+        // Host API: forget every registered scene, as a new launch of the host that registers its own.
+        public static void ClearScenes() { builders.Clear(); buildScenes = new string[0]; }
 
         internal static void ResetAll()
         {
@@ -211,7 +210,6 @@ namespace UnityEngine.SceneManagement
                 if (q.mode == LoadSceneMode.Single)
                 {
                     foreach (var o in loaded.ToArray()) Drop(o, false);
-                    Time._sinceLevel = 0;
                 }
                 loaded.Add(s);
                 if (q.mode == LoadSceneMode.Single || active == null) active = s;
@@ -250,15 +248,6 @@ namespace UnityEngine.SceneManagement
                 {
                     active = loaded[0];
                     RaiseActive(s, active);
-                }
-            }
-            var h = sceneUnloaded;
-            if (h != null)
-            {
-                foreach (Action<Scene> d in h.GetInvocationList())
-                {
-                    try { d(new Scene(s)); }
-                    catch (Exception e) { Engine.LogException(e); }
                 }
             }
         }

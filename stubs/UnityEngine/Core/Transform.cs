@@ -11,7 +11,6 @@ namespace UnityEngine
         internal List<Transform> _children = new List<Transform>();
         internal Vector3 _lp = Vector3.zero, _ls = Vector3.one;
         internal Quaternion _lr = Quaternion.identity;
-        public bool hasChanged { get; set; } = true;
 
         internal virtual void CopyLocal(Transform s)
         {
@@ -21,9 +20,9 @@ namespace UnityEngine
         }
 
         // ---- local ----
-        public Vector3 localPosition { get => _lp; set { _lp = value; hasChanged = true; } }
-        public Quaternion localRotation { get => _lr; set { _lr = value; hasChanged = true; } }
-        public Vector3 localScale { get => _ls; set { _ls = value; hasChanged = true; } }
+        public Vector3 localPosition { get => _lp; set => _lp = value; }
+        public Quaternion localRotation { get => _lr; set => _lr = value; }
+        public Vector3 localScale { get => _ls; set => _ls = value; }
         public Vector3 localEulerAngles { get => _lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         // ---- world ----
@@ -55,8 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
         static Vector3 Div(Vector3 v, Vector3 s) => new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
 
         public Vector3 TransformPoint(Vector3 p)
@@ -79,18 +76,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
 
-        public Vector3 TransformVector(Vector3 v)
-        {
-            var q = _lr * Vector3.Scale(_ls, v);
-            return (object)_parent == null ? q : _parent.TransformVector(q);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            var q = (object)_parent == null ? v : _parent.InverseTransformVector(v);
-            return Div(Quaternion.Inverse(_lr) * q, _ls);
-        }
-
         // ---- movement ----
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -112,13 +97,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) localRotation = _lr * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
@@ -179,7 +157,6 @@ namespace UnityEngine
                 localScale = (object)p == null ? ws : Div(ws, p.lossyScale);
                 position = wp;
             }
-            hasChanged = true;
             bool now = g.activeInHierarchy;
             if (was != now && !g._destroyed)
             {
@@ -195,11 +172,6 @@ namespace UnityEngine
                 if ((object)t == (object)p) return true;
             }
             return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var c in _children.ToArray()) c.SetParent(null, true);
         }
 
         public Transform Find(string n)
@@ -241,7 +213,6 @@ namespace UnityEngine
             s.Insert(Math.Max(0, Math.Min(index, s.Count)), me);
         }
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 

@@ -61,51 +61,6 @@ namespace UnityEngine
         public int length => _keys.Count;
         public Keyframe this[int index] => _keys[index];
 
-        public int AddKey(float time, float value)
-        {
-            int i = AddKey(new Keyframe(time, value));
-            if (i >= 0) SmoothTangents(i, 0f);
-            return i;
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < _keys.Count; i++)
-            {
-                if (_keys[i].time == key.time) return -1;
-                if (_keys[i].time > key.time)
-                {
-                    _keys.Insert(i, key);
-                    return i;
-                }
-            }
-            _keys.Add(key);
-            return _keys.Count - 1;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            _keys.RemoveAt(index);
-            return AddKey(key);
-        }
-
-        public void RemoveKey(int index) { _keys.RemoveAt(index); }
-
-        // tangent from the neighbours' slope (weight 0 = Catmull-Rom-like)
-        public void SmoothTangents(int index, float weight)
-        {
-            if (index < 0 || index >= _keys.Count) return;
-            Keyframe k = _keys[index];
-            float slope = 0f;
-            if (_keys.Count > 1)
-            {
-                Keyframe a = _keys[Math.Max(0, index - 1)], b = _keys[Math.Min(_keys.Count - 1, index + 1)];
-                if (b.time != a.time) slope = (b.value - a.value) / (b.time - a.time);
-            }
-            k.inTangent = k.outTangent = slope * (1f - weight);
-            _keys[index] = k;
-        }
-
         public float Evaluate(float time)
         {
             int n = _keys.Count;
@@ -133,21 +88,6 @@ namespace UnityEngine
             if (mode == WrapMode.Loop) return start + Mathf.Repeat(time - start, span);
             if (mode == WrapMode.PingPong) return start + Mathf.PingPong(time - start, span);
             return time;
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float t = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
     }
 }

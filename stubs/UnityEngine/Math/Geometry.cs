@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Rect, Bounds, Ray, Ray2D, Plane): real geometry, written for this project's callers.
+// Stand-in for the Unity engine (UnityEngine.Rect, Bounds, Ray): real geometry, written for this project's callers.
 using System;
 using System.Globalization;
 using Newtonsoft.Json;
@@ -71,8 +71,6 @@ namespace UnityEngine
             Encapsulate(bounds.min);
             Encapsulate(bounds.max);
         }
-        public void Expand(float amount) { _extents += new Vector3(amount, amount, amount) * 0.5f; }
-        public void Expand(Vector3 amount) { _extents += amount * 0.5f; }
 
         public bool Contains(Vector3 p)
         {
@@ -84,33 +82,6 @@ namespace UnityEngine
         {
             Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
             return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
-        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
-
-        public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
-
-        // slab test; distance is 0 when the origin is inside
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            float tmin = 0f, tmax = float.PositiveInfinity;
-            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-8f)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-                    continue;
-                }
-                float inv = 1f / d[i], t1 = (lo[i] - o[i]) * inv, t2 = (hi[i] - o[i]) * inv;
-                if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-                tmin = Math.Max(tmin, t1);
-                tmax = Math.Min(tmax, t2);
-                if (tmin > tmax) { distance = 0f; return false; }
-            }
-            distance = tmin;
-            return true;
         }
 
         public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
@@ -131,54 +102,6 @@ namespace UnityEngine
 
         public Vector3 origin { get { return _origin; } set { _origin = value; } }
         public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
-        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
         public override string ToString() => string.Format("Origin: {0}, Dir: {1}", _origin, _direction);
-    }
-
-    [Serializable]
-    public struct Ray2D
-    {
-        Vector2 _origin;
-        Vector2 _direction;
-
-        public Ray2D(Vector2 origin, Vector2 direction) { _origin = origin; _direction = direction.normalized; }
-
-        public Vector2 origin { get { return _origin; } set { _origin = value; } }
-        public Vector2 direction { get { return _direction; } set { _direction = value.normalized; } }
-        public Vector2 GetPoint(float distance) => _origin + _direction * distance;
-    }
-
-    [Serializable]
-    public struct Plane
-    {
-        Vector3 _normal;
-        float _distance;
-
-        public Plane(Vector3 inNormal, Vector3 inPoint) { _normal = inNormal.normalized; _distance = -Vector3.Dot(_normal, inPoint); }
-        public Plane(Vector3 inNormal, float d) { _normal = inNormal.normalized; _distance = d; }
-        public Plane(Vector3 a, Vector3 b, Vector3 c) { _normal = Vector3.Cross(b - a, c - a).normalized; _distance = -Vector3.Dot(_normal, a); }
-
-        public Vector3 normal { get { return _normal; } set { _normal = value; } }
-        public float distance { get { return _distance; } set { _distance = value; } }
-        public Plane flipped => new Plane(-_normal, -_distance);
-
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint) { this = new Plane(inNormal, inPoint); }
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(_normal, point) + _distance;
-        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0f;
-        public bool SameSide(Vector3 a, Vector3 b) => GetSide(a) == GetSide(b);
-        public Vector3 ClosestPointOnPlane(Vector3 point) => point - _normal * GetDistanceToPoint(point);
-
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vdot = Vector3.Dot(ray.direction, _normal);
-            float ndot = -Vector3.Dot(ray.origin, _normal) - _distance;
-            if (Mathf.Approximately(vdot, 0f))
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = ndot / vdot;
-            return enter > 0f;
-        }
     }
 }

@@ -97,8 +97,6 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
         public Ray ViewportPointToRay(Vector3 position)
         {
             Vector3 p = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -107,19 +105,14 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 
-        // Whether a world box lies (partly) inside the view frustum, with the layer's cull distance as far plane.
-        internal bool Sees(Bounds b, int layer)
+        // The view frustum's planes (inside where Dot(n, p) + d >= 0); plane 1 is the far plane without its distance.
+        void Planes(Vector3[] n, float[] d)
         {
             Vector3 pos = transform.position;
             Quaternion q = transform.rotation;
             Vector3 r = q * Vector3.right, u = q * Vector3.up, f = q * Vector3.forward;
-            float far = farClipPlane;
-            if (layerCullDistances != null && layer >= 0 && layer < layerCullDistances.Length && layerCullDistances[layer] > 0f)
-                far = Math.Min(far, layerCullDistances[layer]);
-            Vector3[] n = new Vector3[6];
-            float[] d = new float[6];
             n[0] = f; d[0] = -Vector3.Dot(f, pos) - nearClipPlane;
-            n[1] = -f; d[1] = Vector3.Dot(f, pos) + far;
+            n[1] = -f; d[1] = Vector3.Dot(f, pos);
             if (orthographic)
             {
                 float hh = orthographicSize, hw = hh * aspect;
@@ -135,10 +128,24 @@ namespace UnityEngine
                 for (int i = 2; i < 6; i++)
                     d[i] = -Vector3.Dot(n[i], pos);
             }
+        }
+
+        // The far plane's distance for a layer: its cull distance when set and nearer.
+        float Far(int layer)
+        {
+            float far = farClipPlane;
+            if (layerCullDistances != null && layer >= 0 && layer < layerCullDistances.Length && layerCullDistances[layer] > 0f)
+                far = Math.Min(far, layerCullDistances[layer]);
+            return far;
+        }
+
+        // Whether a world box lies (partly) inside the planes, plane 1 moved out by far.
+        static bool Inside(Vector3[] n, float[] d, float far, Bounds b)
+        {
             Vector3 c = b.center, e = b.extents;
             for (int i = 0; i < 6; i++)
             {
-                float s = Vector3.Dot(n[i], c) + d[i];
+                float s = Vector3.Dot(n[i], c) + (i == 1 ? d[i] + far : d[i]);
                 float rad = Math.Abs(n[i].x) * e.x + Math.Abs(n[i].y) * e.y + Math.Abs(n[i].z) * e.z;
                 if (s + rad < 0f)
                     return false;
@@ -152,9 +159,14 @@ namespace UnityEngine
             Camera cam = main;
             HashSet<Renderer> now = new HashSet<Renderer>(ReferenceEqualityComparer.Instance);
             if (cam != null)
+            {
+                Vector3[] n = new Vector3[6];
+                float[] d = new float[6];
+                cam.Planes(n, d);
                 foreach (Renderer rend in Object.FindObjectsOfType<Renderer>())
-                    if (rend.enabled && rend.gameObject.activeInHierarchy && cam.Sees(rend.bounds, rend.gameObject.layer))
+                    if (rend.enabled && rend.gameObject.activeInHierarchy && Inside(n, d, cam.Far(rend.gameObject.layer), rend.bounds))
                         now.Add(rend);
+            }
             HashSet<Renderer> before = visible;
             visible = now;
             foreach (Renderer rend in now)

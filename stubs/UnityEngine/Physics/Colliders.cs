@@ -146,31 +146,23 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
-        internal float m_Separation;
+        internal Vector3 m_Point;
+        internal Collider m_This;
 
         public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
         public Collider thisCollider { get { return m_This; } }
-        public Collider otherCollider { get { return m_Other; } }
-        public float separation { get { return m_Separation; } }
     }
 
     public class Collision
     {
         internal Collider m_Collider;
         internal Rigidbody m_Body;
-        internal Vector3 m_RelativeVelocity;
         internal ContactPoint[] m_Contacts = new ContactPoint[0];
 
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Body; } }
         public Transform transform { get { return m_Body != null ? m_Body.transform : m_Collider != null ? m_Collider.transform : null; } }
         public GameObject gameObject { get { return m_Body != null ? m_Body.gameObject : m_Collider != null ? m_Collider.gameObject : null; } }
-        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public int contactCount { get { return m_Contacts.Length; } }
-        public ContactPoint GetContact(int index) { return m_Contacts[index]; }
     }
 }

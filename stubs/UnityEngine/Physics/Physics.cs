@@ -33,9 +33,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool queriesHitTriggers = true;
@@ -106,60 +104,22 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (ignoreMask[layer1] & (1 << layer2)) != 0;
-        }
-
         // ---- queries ----
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out hit, null);
-        }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo, null);
+            return Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
         public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             RaycastHit hit;
-            return Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hit, null);
+            return Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hit);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            return Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo, null);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            List<RaycastHit> all = new List<RaycastHit>();
-            RaycastHit hit;
-            Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hit, all);
-            return all.ToArray();
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            List<Collider> found = new List<Collider>();
-            PhysShape ball = new PhysShape { Sphere = true, C = position, R = radius };
-            bool triggers = HitsTriggers(queryTriggerInteraction);
-            foreach (Collider c in Object.FindObjectsOfType<Collider>())
-            {
-                Vector3 p;
-                if (c.Live && (layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger) && Overlap(ball, c.Shape, out p))
-                    found.Add(c);
-            }
-            return found.ToArray();
-        }
-
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
+            return Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
         }
 
         static bool HitsTriggers(QueryTriggerInteraction q)
@@ -167,7 +127,7 @@ namespace UnityEngine
             return q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
         }
 
-        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q, out RaycastHit hitInfo, List<RaycastHit> all)
+        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q, out RaycastHit hitInfo)
         {
             hitInfo = default(RaycastHit);
             if (direction.sqrMagnitude == 0f)
@@ -182,11 +142,8 @@ namespace UnityEngine
                 Vector3 n;
                 if (!RayShape(c.Shape, origin, d, maxDistance, out t, out n))
                     continue;
-                RaycastHit h = new RaycastHit(c, origin + d * t, n, t);
-                if (all != null)
-                    all.Add(h);
                 if (!any || t < hitInfo.distance)
-                    hitInfo = h;
+                    hitInfo = new RaycastHit(c, origin + d * t, n, t);
                 any = true;
             }
             return any;
@@ -392,7 +349,8 @@ namespace UnityEngine
             }
         }
 
-        static long Key(int a, int b)
+        // One key per unordered pair of instance ids (also used by Physics2D).
+        internal static long Key(int a, int b)
         {
             return a < b ? ((long)a << 32) | (uint)b : ((long)b << 32) | (uint)a;
         }
@@ -412,21 +370,16 @@ namespace UnityEngine
             else
             {
                 bool exit = phase == "Exit";
-                Send(c.A, c.RA, "OnCollision" + phase, MakeCollision(c.A, c.B, c.RA, c.RB, c.Point, exit));
-                Send(c.B, c.RB, "OnCollision" + phase, MakeCollision(c.B, c.A, c.RB, c.RA, c.Point, exit));
+                Send(c.A, c.RA, "OnCollision" + phase, MakeCollision(c.A, c.B, c.RB, c.Point, exit));
+                Send(c.B, c.RB, "OnCollision" + phase, MakeCollision(c.B, c.A, c.RA, c.Point, exit));
             }
         }
 
-        static Collision MakeCollision(Collider self, Collider other, Rigidbody selfBody, Rigidbody otherBody, Vector3 point, bool exit)
+        static Collision MakeCollision(Collider self, Collider other, Rigidbody otherBody, Vector3 point, bool exit)
         {
             Collision col = new Collision { m_Collider = other, m_Body = otherBody };
-            Vector3 vs = selfBody != null ? selfBody.velocity : Vector3.zero, vo = otherBody != null ? otherBody.velocity : Vector3.zero;
-            col.m_RelativeVelocity = vs - vo;
             if (!exit && self != null && other != null)
-            {
-                Vector3 normal = (self.Shape.C - other.Shape.C).normalized;
-                col.m_Contacts = new[] { new ContactPoint { m_Point = point, m_Normal = normal, m_This = self, m_Other = other } };
-            }
+                col.m_Contacts = new[] { new ContactPoint { m_Point = point, m_This = self } };
             return col;
         }
 

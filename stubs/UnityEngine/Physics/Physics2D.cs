@@ -83,10 +83,7 @@ namespace UnityEngine
                     if ((!cols[i].isTrigger && !cols[j].isTrigger) || ((object)bodies[i] == null && (object)bodies[j] == null) || (object)bodies[i] == (object)bodies[j])
                         continue;
                     if (rects[i].Overlaps(rects[j]))
-                    {
-                        int a = cols[i].GetInstanceID(), b = cols[j].GetInstanceID();
-                        now[a < b ? ((long)a << 32) | (uint)b : ((long)b << 32) | (uint)a] = new[] { cols[i], cols[j] };
-                    }
+                        now[Physics.Key(cols[i].GetInstanceID(), cols[j].GetInstanceID())] = new[] { cols[i], cols[j] };
                 }
             Dictionary<long, Collider2D[]> prev = contacts;
             contacts = now;

@@ -12,9 +12,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
 
-        // the state last asked for by Play (hash), 0 before any
-        internal int playedState { get; private set; }
-
         // FNV-1a: the same name always gives the same id
         public static int StringToHash(string name)
         {
@@ -47,7 +44,7 @@ namespace UnityEngine
         public int GetInteger(int id) => _ints.TryGetValue(id, out int v) ? v : 0;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { playedState = stateNameHash; }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
         public void StopPlayback() { }
     }

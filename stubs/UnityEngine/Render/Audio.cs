@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.AudioSource, AudioClip, AudioListener, UnityEngine.Audio.AudioMixer*): silent; what is set is held and a clip "plays" for its length, written for this project's callers.
+// Stand-in for the Unity engine (UnityEngine.AudioSource, AudioClip, AudioListener, UnityEngine.Audio.AudioMixer, AudioMixerGroup): silent; what is set is held and a clip "plays" for its length, written for this project's callers.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -113,34 +113,16 @@ namespace UnityEngine.Audio
     public class AudioMixerGroup : Object
     {
         public AudioMixerGroup() { }
-
-        public AudioMixer audioMixer { get; internal set; }
-    }
-
-    public class AudioMixerSnapshot : Object
-    {
-        public AudioMixerSnapshot() { }
-
-        public AudioMixer audioMixer { get; internal set; }
-
-        public void TransitionTo(float timeToReach)
-        {
-            if (audioMixer != null) audioMixer.TransitionToSnapshots(new[] { this }, new[] { 1f }, timeToReach);
-        }
     }
 
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> _params = new Dictionary<string, float>();
         readonly List<AudioMixerGroup> _groups = new List<AudioMixerGroup>();
-        readonly List<AudioMixerSnapshot> _snapshots = new List<AudioMixerSnapshot>();
 
         public AudioMixer() { }
 
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-
-        // the snapshot last transitioned to
-        internal AudioMixerSnapshot currentSnapshot { get; private set; }
 
         public bool SetFloat(string name, float value)
         {
@@ -155,8 +137,6 @@ namespace UnityEngine.Audio
             return true;
         }
 
-        public bool ClearFloat(string name) => _params.Remove(name);
-
         // no mixer layout is loaded: a group is made the first time a path asks for it ("Master" stands for the root)
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
@@ -166,32 +146,10 @@ namespace UnityEngine.Audio
             {
                 var g = new AudioMixerGroup();
                 g.name = key;
-                g.audioMixer = this;
                 _groups.Add(g);
                 found.Add(g);
             }
             return found.ToArray();
-        }
-
-        public AudioMixerSnapshot FindSnapshot(string name)
-        {
-            AudioMixerSnapshot s = _snapshots.Find(x => x.name == name);
-            if (s == null)
-            {
-                s = new AudioMixerSnapshot();
-                s.name = name;
-                s.audioMixer = this;
-                _snapshots.Add(s);
-            }
-            return s;
-        }
-
-        public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
-        {
-            int best = -1;
-            for (int i = 0; i < snapshots.Length; i++)
-                if (best < 0 || (weights != null && i < weights.Length && weights[i] > weights[best])) best = i;
-            if (best >= 0) currentSnapshot = snapshots[best];
         }
     }
 }

@@ -190,12 +190,9 @@ namespace UnityEngine
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public int lodCount => m_LODs.Length;
 
-        // the level forced by ForceLOD, or -1 when the group chooses by itself
-        internal int forcedLOD { get; private set; } = -1;
-
         public LOD[] GetLODs() => (LOD[])m_LODs.Clone();
         public void SetLODs(LOD[] lods) { m_LODs = lods == null ? new LOD[0] : (LOD[])lods.Clone(); }
-        public void ForceLOD(int index) { forcedLOD = index; }
+        public void ForceLOD(int index) { }
         public void RecalculateBounds() { }
     }
 

@@ -87,16 +87,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
-        public static string temporaryCachePath
-        {
-            get { return Path.Combine(persistentDataPath, "Cache"); }
-        }
-
         public static RuntimePlatform platform
         {
             get { return RuntimePlatform.Android; }
@@ -122,11 +112,6 @@ namespace UnityEngine
             get { return "NavalBattle"; }
         }
 
-        public static string companyName
-        {
-            get { return "DefaultCompany"; }
-        }
-
         public static string identifier
         {
             get { return "com.DefaultCompany.NavalBattle"; }
@@ -143,8 +128,6 @@ namespace UnityEngine
         }
 
         public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
 
         public static void Quit()
         {

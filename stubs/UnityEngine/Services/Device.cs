@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (Screen, SystemInfo, Input, Touch, KeyCode, GUIUtility, WWW): a landscape phone with no input and no network.
 using System;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -15,12 +14,6 @@ namespace UnityEngine
         Landscape = 3
     }
 
-    public sealed class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
-
     public static class Screen
     {
         public static int width
@@ -33,14 +26,7 @@ namespace UnityEngine
             get { return 1080; }
         }
 
-        public static float dpi
-        {
-            get { return 320f; }
-        }
-
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
     public static class SystemInfo
@@ -55,21 +41,6 @@ namespace UnityEngine
             get { return "Android OS 10 / API-29"; }
         }
 
-        // A random id kept in a file under persistentDataPath: stable for one install (one save folder).
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                string file = Path.Combine(Application.persistentDataPath, "DeviceId.txt");
-                string id = File.Exists(file) ? File.ReadAllText(file).Trim() : null;
-                if (string.IsNullOrEmpty(id))
-                {
-                    id = Guid.NewGuid().ToString("N");
-                    File.WriteAllText(file, id);
-                }
-                return id;
-            }
-        }
     }
 
     public enum TouchPhase
@@ -124,11 +95,6 @@ namespace UnityEngine
             get { return Vector3.zero; }
         }
 
-        public static Vector3 mousePosition
-        {
-            get { return Vector3.zero; }
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return false;
@@ -139,50 +105,11 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return false;
-        }
-
         public static float GetAxis(string axisName)
         {
             return 0f;
         }
 
-        public static float GetAxisRaw(string axisName)
-        {
-            return 0f;
-        }
-
-        public static bool GetButton(string buttonName)
-        {
-            return false;
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            return false;
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return false;
-        }
     }
 
     public class GUIUtility

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.JsonUtility): hands on to Newtonsoft.Json with Unity's field rules (see AssetLoader.cs).
 using System;
-using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -52,18 +51,6 @@ namespace UnityEngine
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             return JsonConvert.DeserializeObject(json, type, AssetLoader.Settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrWhiteSpace(json) || objectToOverwrite == null)
-            {
-                return;
-            }
-            using (JsonReader reader = new JsonTextReader(new StringReader(json)))
-            {
-                AssetLoader.Serializer.Populate(reader, objectToOverwrite);
-            }
         }
     }
 }

@@ -1,9 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine: Canvas, CanvasGroup, CanvasRenderer, Font and text enums): plain, written for this project's callers.
+// Stand-in for the Unity engine (UnityEngine: Canvas, CanvasGroup, Font and text enums): plain, written for this project's callers.
 using System;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
     public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
     public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
     public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
@@ -18,7 +17,6 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public float planeDistance { get; set; } = 100f;
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
@@ -28,7 +26,7 @@ namespace UnityEngine
         }
     }
 
-    // Alpha, interactable and blocksRaycasts apply to the object and its children (Selectable reads interactable)
+    // Alpha and interactable apply to the object and its children (Selectable reads interactable)
     public sealed class CanvasGroup : Behaviour
     {
         private float m_Alpha = 1f;
@@ -40,16 +38,7 @@ namespace UnityEngine
         }
 
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
-    }
-
-    public sealed class CanvasRenderer : Component
-    {
-        private float m_Alpha = 1f;
-
-        public float GetAlpha() { return m_Alpha; }
-        public void SetAlpha(float alpha) { m_Alpha = alpha; }
     }
 
     public class Font : Object

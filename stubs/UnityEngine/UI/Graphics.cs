@@ -1,12 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine.UI graphics: Graphic, Image, RawImage, Text, Mask, Shadow/Outline, raycaster, scaler): written for this project's callers.
 using System;
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    [RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField]
@@ -41,67 +39,10 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
-
-        public CanvasRenderer canvasRenderer
-        {
-            get
-            {
-                CanvasRenderer r = GetComponent<CanvasRenderer>();
-                return r != null ? r : gameObject.AddComponent<CanvasRenderer>();
-            }
-        }
-
-        // Fades the canvas renderer's alpha (not color) over duration, frame by frame
-        private float m_FadeFrom, m_FadeTo, m_FadeDuration, m_FadeElapsed;
-        private bool m_FadeUnscaled;
-        private static readonly List<Graphic> s_Fading = new List<Graphic>();
-
-        static Graphic()
-        {
-            Engine.OnUpdate += TickFades;
-            Engine.OnReset += () => s_Fading.Clear();
-        }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            s_Fading.Remove(this);
-            CanvasRenderer r = canvasRenderer;
-            if (duration <= 0f || !gameObject.activeInHierarchy)
-            {
-                r.SetAlpha(alpha);
-                return;
-            }
-            m_FadeFrom = r.GetAlpha();
-            m_FadeTo = alpha;
-            m_FadeDuration = duration;
-            m_FadeElapsed = 0f;
-            m_FadeUnscaled = ignoreTimeScale;
-            s_Fading.Add(this);
-        }
-
-        private static void TickFades()
-        {
-            foreach (Graphic g in s_Fading.ToArray())
-            {
-                if (g == null)
-                {
-                    s_Fading.Remove(g);
-                    continue;
-                }
-                g.m_FadeElapsed += g.m_FadeUnscaled ? Time.unscaledDeltaTime : Time.deltaTime;
-                float t = Mathf.Clamp01(g.m_FadeElapsed / g.m_FadeDuration);
-                g.canvasRenderer.SetAlpha(Mathf.Lerp(g.m_FadeFrom, g.m_FadeTo, t));
-                if (t >= 1f)
-                {
-                    s_Fading.Remove(g);
-                }
-            }
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -216,7 +157,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic { get; set; } = true;
     }
 
     public abstract class BaseMeshEffect : UIBehaviour

@@ -123,12 +123,7 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get { return m_IsOn; }
-            set { Set(value, true); }
-        }
-
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
+            set { Set(value); }
         }
 
         protected override void OnEnable()
@@ -164,7 +159,7 @@ namespace UnityEngine.UI
         }
 
         // In a group that allows no switch-off, the last toggle on stays on (and still reports true)
-        private void Set(bool value, bool sendCallback)
+        private void Set(bool value)
         {
             if (m_IsOn == value)
             {
@@ -176,13 +171,10 @@ namespace UnityEngine.UI
                 if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
                 {
                     m_IsOn = true;
-                    m_Group.NotifyToggleOn(this, sendCallback);
+                    m_Group.NotifyToggleOn(this);
                 }
             }
-            if (sendCallback)
-            {
-                (onValueChanged ??= new ToggleEvent()).Invoke(m_IsOn);
-            }
+            (onValueChanged ??= new ToggleEvent()).Invoke(m_IsOn);
         }
 
         private void InternalToggle()
@@ -224,21 +216,13 @@ namespace UnityEngine.UI
             EnsureValidState();
         }
 
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        public void NotifyToggleOn(Toggle toggle)
         {
             foreach (Toggle t in m_Toggles.ToArray())
             {
-                if (t == toggle)
-                {
-                    continue;
-                }
-                if (sendCallback)
+                if (t != toggle)
                 {
                     t.isOn = false;
-                }
-                else
-                {
-                    t.SetIsOnWithoutNotify(false);
                 }
             }
         }
@@ -268,29 +252,6 @@ namespace UnityEngine.UI
         {
             return m_Toggles.Exists(t => t.isOn);
         }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            return m_Toggles.FindAll(t => t.isOn);
-        }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (Toggle t in m_Toggles.ToArray())
-            {
-                if (sendCallback)
-                {
-                    t.isOn = false;
-                }
-                else
-                {
-                    t.SetIsOnWithoutNotify(false);
-                }
-            }
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable
@@ -319,25 +280,25 @@ namespace UnityEngine.UI
         public float minValue
         {
             get { return m_MinValue; }
-            set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value, true); } }
+            set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } }
         }
 
         public float maxValue
         {
             get { return m_MaxValue; }
-            set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } }
+            set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } }
         }
 
         public bool wholeNumbers
         {
             get { return m_WholeNumbers; }
-            set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } }
+            set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value); } }
         }
 
         public virtual float value
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
-            set { Set(value, true); }
+            set { Set(value); }
         }
 
         public float normalizedValue
@@ -346,12 +307,7 @@ namespace UnityEngine.UI
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
 
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
-        protected virtual void Set(float input, bool sendCallback)
+        protected virtual void Set(float input)
         {
             float newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
             if (m_WholeNumbers)
@@ -363,10 +319,7 @@ namespace UnityEngine.UI
                 return;
             }
             m_Value = newValue;
-            if (sendCallback)
-            {
-                onValueChanged.Invoke(newValue);
-            }
+            onValueChanged.Invoke(newValue);
         }
     }
 
@@ -440,15 +393,10 @@ namespace UnityEngine.UI
         public string text
         {
             get { return m_Text; }
-            set { SetText(value, true); }
+            set { SetText(value); }
         }
 
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
-
-        private void SetText(string value, bool sendCallback)
+        private void SetText(string value)
         {
             value = value ?? string.Empty;
             if (m_Text == value)
@@ -456,10 +404,7 @@ namespace UnityEngine.UI
                 return;
             }
             m_Text = value;
-            if (sendCallback)
-            {
-                onValueChanged.Invoke(m_Text);
-            }
+            onValueChanged.Invoke(m_Text);
         }
 
         // Selecting focuses the field; losing selection ends the edit (onEndEdit)

@@ -20,16 +20,6 @@ namespace WelbeVel.Services.Impl
         private const string NoError = "Succes";
         private const int TimeOut = 1000;
 
-        public static string Host
-        {
-            get { return ReadSetting().Host; }
-        }
-
-        public static int Port
-        {
-            get { return ReadSetting().Port; }
-        }
-
         public void GetServerTime(Action<DateTime, bool> callback)
         {
             DateTime time = new DateTime();

@@ -3,8 +3,6 @@ using System;
 
 namespace UnityEngine.AI
 {
-    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
-
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
@@ -19,13 +17,6 @@ namespace UnityEngine.AI
         internal Vector3[] m_Corners = new Vector3[0];
 
         public Vector3[] corners { get { return (Vector3[])m_Corners.Clone(); } }
-        public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-
-        public void ClearCorners()
-        {
-            m_Corners = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
-        }
     }
 
     public static class NavMesh
@@ -41,7 +32,6 @@ namespace UnityEngine.AI
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
         {
             path.m_Corners = new[] { sourcePosition, targetPosition };
-            path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
     }
@@ -52,13 +42,10 @@ namespace UnityEngine.AI
         public float angularSpeed = 120f;
         public float acceleration = 8f;
         public float stoppingDistance;
-        public bool autoBraking = true;
         public int avoidancePriority = 50;
-        public bool updatePosition = true;
-        public bool updateRotation = true;
 
-        Vector3 m_Destination, m_Velocity, m_Next;
-        bool m_HasPath, m_Stopped, m_Placed;
+        Vector3 m_Destination, m_Velocity;
+        bool m_HasPath, m_Stopped;
         static bool hooked;
 
         public NavMeshAgent()
@@ -70,13 +57,6 @@ namespace UnityEngine.AI
         }
 
         bool Live { get { return this != null && enabled && gameObject.activeInHierarchy; } }
-
-        // The simulated position: the transform's while it drives it, else the agent's own.
-        public Vector3 nextPosition
-        {
-            get { return updatePosition || !m_Placed ? transform.position : m_Next; }
-            set { m_Next = value; m_Placed = true; if (updatePosition) transform.position = value; }
-        }
 
         public Vector3 destination
         {
@@ -101,10 +81,7 @@ namespace UnityEngine.AI
         public bool hasPath { get { return m_HasPath; } }
         public bool isStopped { get { return m_Stopped; } set { m_Stopped = value; } }
         public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-        public Vector3 steeringTarget { get { return m_HasPath ? m_Destination : nextPosition; } }
-        public float remainingDistance { get { return m_HasPath ? Vector3.Distance(nextPosition, m_Destination) : 0f; } }
-
-        public NavMeshPathStatus pathStatus { get { return m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid; } }
+        public float remainingDistance { get { return m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f; } }
 
         public NavMeshPath path
         {
@@ -112,17 +89,9 @@ namespace UnityEngine.AI
             {
                 NavMeshPath p = new NavMeshPath();
                 if (m_HasPath)
-                    NavMesh.CalculatePath(nextPosition, m_Destination, NavMesh.AllAreas, p);
+                    NavMesh.CalculatePath(transform.position, m_Destination, NavMesh.AllAreas, p);
                 return p;
             }
-            set { SetPath(value); }
-        }
-
-        public bool SetPath(NavMeshPath p)
-        {
-            if (p == null || p.m_Corners.Length == 0 || !Live)
-                return false;
-            return SetDestination(p.m_Corners[p.m_Corners.Length - 1]);
         }
 
         // Straight toward the destination at speed, braking to rest at the stopping distance.
@@ -132,43 +101,28 @@ namespace UnityEngine.AI
             {
                 if (!m_HasPath || m_Stopped || !Live)
                     return Vector3.zero;
-                Vector3 to = m_Destination - nextPosition;
+                Vector3 to = m_Destination - transform.position;
                 float dist = to.magnitude, left = dist - stoppingDistance;
                 if (left <= 0f || dist < 1e-4f)
                     return Vector3.zero;
-                float s = speed;
-                if (autoBraking)
-                    s = Math.Min(s, Mathf.Sqrt(2f * Math.Max(acceleration, 0.01f) * left));
+                float s = Math.Min(speed, Mathf.Sqrt(2f * Math.Max(acceleration, 0.01f) * left));
                 return to / dist * s;
             }
         }
 
-        public void ResetPath()
-        {
-            m_HasPath = false;
-        }
-
         public void Stop() { m_Stopped = true; }
-        public void Resume() { m_Stopped = false; }
 
         public bool Warp(Vector3 newPosition)
         {
             transform.position = newPosition;
-            m_Next = newPosition;
-            m_Placed = true;
             m_Velocity = Vector3.zero;
             m_HasPath = false;
             return true;
         }
 
-        public void Move(Vector3 offset)
-        {
-            nextPosition = nextPosition + offset;
-        }
-
         void Tick(float dt)
         {
-            Vector3 pos = nextPosition;
+            Vector3 pos = transform.position;
             m_Velocity = Vector3.MoveTowards(m_Velocity, desiredVelocity, Math.Max(acceleration, 0.01f) * dt);
             if (m_HasPath)
             {
@@ -185,12 +139,9 @@ namespace UnityEngine.AI
             }
             else
                 pos += m_Velocity * dt;
-            m_Next = pos;
-            m_Placed = true;
-            if (updatePosition)
-                transform.position = pos;
+            transform.position = pos;
             Vector3 flat = new Vector3(m_Velocity.x, 0f, m_Velocity.z);
-            if (updateRotation && flat.sqrMagnitude > 1e-6f)
+            if (flat.sqrMagnitude > 1e-6f)
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(flat), angularSpeed * dt);
         }
 

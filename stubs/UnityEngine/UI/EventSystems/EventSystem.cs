@@ -41,7 +41,6 @@ namespace UnityEngine.EventSystems
         private GameObject m_FirstSelected;
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
-        private readonly Dictionary<int, GameObject> m_Hovered = new Dictionary<int, GameObject>();
 
         public GameObject firstSelectedGameObject
         {
@@ -79,22 +78,6 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected)
         {
             SetSelectedGameObject(selected, new BaseEventData(this));
-        }
-
-        internal void SetHovered(int pointerId, GameObject go)
-        {
-            m_Hovered[pointerId] = go;
-        }
-
-        // True while a pointer (sent an enter and no exit through ExecuteEvents) is over an active object
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return m_Hovered.TryGetValue(pointerId, out GameObject go) && go != null && go.activeInHierarchy;
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
         }
 
         protected override void OnEnable()

@@ -19,21 +19,11 @@ namespace UnityEngine.EventSystems
 
         private static PointerEventData P(BaseEventData d) { return ValidateEventData<PointerEventData>(d); }
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(P(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(P(d));
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(P(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(P(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(P(d));
-        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get; } = (h, d) => h.OnInitializePotentialDrag(P(d));
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(P(d));
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(P(d));
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(P(d));
-        public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(P(d));
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(P(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
         // Handlers on the object itself: enabled behaviours (or other components) of an active object
         private static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
@@ -71,41 +61,18 @@ namespace UnityEngine.EventSystems
             return handlers.Count > 0;
         }
 
-        // The pointer bookkeeping the input module does around enter, exit and down
+        // As the input module does: a press elsewhere than the selected object deselects it
         private static void TrackPointer(GameObject target, BaseEventData data, Delegate functor)
         {
             PointerEventData p = data as PointerEventData;
-            if (p == null || target == null)
+            if (p == null || target == null || (object)functor != pointerDownHandler)
             {
                 return;
             }
             EventSystem es = p.eventSystem;
-            if ((object)functor == pointerEnterHandler)
+            if (es != null && GetEventHandler<ISelectHandler>(target) != es.currentSelectedGameObject)
             {
-                p.pointerEnter = target;
-                es?.SetHovered(p.pointerId, target);
-            }
-            else if ((object)functor == pointerExitHandler)
-            {
-                if (p.pointerEnter == target)
-                {
-                    p.pointerEnter = null;
-                    es?.SetHovered(p.pointerId, null);
-                }
-            }
-            else if ((object)functor == pointerDownHandler)
-            {
-                float now = Time.unscaledTime;
-                p.clickCount = p.clickCount > 0 && now - p.clickTime < 0.3f ? p.clickCount + 1 : 1;
-                p.clickTime = now;
-                p.pressPosition = p.position;
-                p.rawPointerPress = target;
-                p.pointerPress = GetEventHandler<IPointerClickHandler>(target) ?? target;
-                p.eligibleForClick = true;
-                if (es != null && GetEventHandler<ISelectHandler>(target) != es.currentSelectedGameObject)
-                {
-                    es.SetSelectedGameObject(null, p);
-                }
+                es.SetSelectedGameObject(null, p);
             }
         }
 
