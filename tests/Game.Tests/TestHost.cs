@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -10,10 +12,71 @@ using Xunit;
 
 // The engine stand-in keeps static state (objects, time, PlayerPrefs): tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+// A test fails when the game logs an exception that the test does not expect.
+[assembly: TestHost.FailOnLoggedException]
 
 // The host's part for a test: a fresh engine on a fresh save folder, with the repo's data files (Assets/).
 public static class TestHost
 {
+    static readonly ExceptionCounter counter = new ExceptionCounter();
+    static int expectedExceptions;
+
+    // This test expects the game to log exactly this many exceptions.
+    public static void ExpectExceptions(int count)
+    {
+        expectedExceptions = count;
+    }
+
+    public sealed class FailOnLoggedExceptionAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            counter.Install();
+            Interlocked.Exchange(ref counter.Exceptions, 0);
+            expectedExceptions = 0;
+        }
+
+        // The test's game is ended here, so what its objects log on the way out counts for this test.
+        public override void After(MethodInfo methodUnderTest)
+        {
+            Engine.Reset();
+            int logged = Interlocked.Exchange(ref counter.Exceptions, 0);
+            if (logged != expectedExceptions)
+            {
+                throw new Xunit.Sdk.XunitException("The game logged " + logged + " exception(s); the test expects " + expectedExceptions + ".");
+            }
+        }
+    }
+
+    // Passes the error stream through, counting the exceptions the engine and the game log (as Play's ErrorCounter).
+    sealed class ExceptionCounter : TextWriter
+    {
+        TextWriter inner;
+        public int Exceptions;
+
+        public void Install()
+        {
+            if (inner == null)
+            {
+                inner = Console.Error;
+                Console.SetError(this);
+            }
+        }
+
+        public override Encoding Encoding => inner.Encoding;
+        public override void Write(char value) => inner.Write(value);
+        public override void Write(string value) => inner.Write(value);
+
+        public override void WriteLine(string value)
+        {
+            if (value != null && value.StartsWith("Exception:", StringComparison.Ordinal))
+            {
+                Interlocked.Increment(ref Exceptions);
+            }
+            inner.WriteLine(value);
+        }
+    }
+
     public static string NewSave()
     {
         // The previous game is ended first: what it saves on its way out stays in its own folder.

@@ -97,6 +97,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // As at quit: every behaviour gets OnDisable before any gets OnDestroy.
+            foreach (var mb in behaviours.ToArray())
+            {
+                if (!mb._destroyed) Disable(mb);
+            }
             foreach (var g in objects.ToArray())
             {
                 if (!g._destroyed && (object)g._transform != null && (object)g._transform._parent == null) DestroyGameObject(g);
