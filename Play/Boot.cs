@@ -98,7 +98,7 @@ namespace Play
         }
 
         // Passes the error stream through, counting the exceptions the engine and the game log.
-        sealed class ErrorCounter : TextWriter
+        public sealed class ErrorCounter : TextWriter
         {
             readonly TextWriter inner;
             public int Exceptions;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -18,7 +16,7 @@ using Xunit;
 // The host's part for a test: a fresh engine on a fresh save folder, with the repo's data files (Assets/).
 public static class TestHost
 {
-    static readonly ExceptionCounter counter = new ExceptionCounter();
+    static Play.Boot.ErrorCounter counter;
     static int expectedExceptions;
 
     // This test expects the game to log exactly this many exceptions.
@@ -31,8 +29,12 @@ public static class TestHost
     {
         public override void Before(MethodInfo methodUnderTest)
         {
-            counter.Install();
-            Interlocked.Exchange(ref counter.Exceptions, 0);
+            if (counter == null)
+            {
+                counter = new Play.Boot.ErrorCounter(Console.Error);
+                Console.SetError(counter);
+            }
+            counter.Exceptions = 0;
             expectedExceptions = 0;
         }
 
@@ -40,40 +42,11 @@ public static class TestHost
         public override void After(MethodInfo methodUnderTest)
         {
             Engine.Reset();
-            int logged = Interlocked.Exchange(ref counter.Exceptions, 0);
+            int logged = counter.Exceptions;
             if (logged != expectedExceptions)
             {
                 throw new Xunit.Sdk.XunitException("The game logged " + logged + " exception(s); the test expects " + expectedExceptions + ".");
             }
-        }
-    }
-
-    // Passes the error stream through, counting the exceptions the engine and the game log (as Play's ErrorCounter).
-    sealed class ExceptionCounter : TextWriter
-    {
-        TextWriter inner;
-        public int Exceptions;
-
-        public void Install()
-        {
-            if (inner == null)
-            {
-                inner = Console.Error;
-                Console.SetError(this);
-            }
-        }
-
-        public override Encoding Encoding => inner.Encoding;
-        public override void Write(char value) => inner.Write(value);
-        public override void Write(string value) => inner.Write(value);
-
-        public override void WriteLine(string value)
-        {
-            if (value != null && value.StartsWith("Exception:", StringComparison.Ordinal))
-            {
-                Interlocked.Increment(ref Exceptions);
-            }
-            inner.WriteLine(value);
         }
     }
 
