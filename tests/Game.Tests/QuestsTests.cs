@@ -39,6 +39,12 @@ public class QuestsTests
         return page.GetComponentsInChildren<QuestObjectiveUI>(true);
     }
 
+    // A tap on a card's button (its path in Quests/QuestCard).
+    private static void Tap(QuestObjectiveUI card, string button)
+    {
+        TestHost.Tap(card.transform.Find(button).gameObject);
+    }
+
     [Fact]
     public void ContractFromTheTavernIsAcceptedDoneAndClaimedForItsReward()
     {
@@ -49,7 +55,9 @@ public class QuestsTests
         Assert.Equal(4, board.GetComponentsInChildren<LockedItem>().Length);
 
         Quest offer = offered[0].Quest;
-        offered[0].AcceptQuest();
+        Tap(offered[0], "Accept");
+        Assert.True(offered[0].transform.Find("AcceptPanel").gameObject.activeSelf);
+        Tap(offered[0], "AcceptPanel/Confirm");
         Quest quest = QuestManager.Quests.Single();
         Assert.Equal(offer.QuestID, quest.QuestID);
         Assert.Single(account.QuestData.Property);
@@ -65,7 +73,7 @@ public class QuestsTests
         var card = Cards(Page<ActiveQuests>("ActiveQuests", port)).Single(c => c.gameObject.activeSelf);
         Assert.Same(quest, card.Quest);
         Assert.True(card.transform.Find("Complete").gameObject.activeSelf);
-        card.Claim();
+        Tap(card, "Complete/Claim");
 
         Assert.Empty(QuestManager.Quests);
         Assert.Empty(account.QuestData.Property);
@@ -84,7 +92,8 @@ public class QuestsTests
             QuestManager.CreateQuest(QuestType.Kill, FactionType.British, 3, 100, ItemType.None, 50);
         var offer = Cards(Page<QuestGiver>("QuestBoard", Menu("Hub/Tavern"))).First(c => c.gameObject.activeSelf);
         Assert.True(offer.transform.Find("QuestLogFull").gameObject.activeSelf);
-        offer.AcceptQuest();
+        Tap(offer, "Accept");
+        Assert.False(offer.transform.Find("AcceptPanel").gameObject.activeSelf);
         Assert.Equal(QuestManager.QUESTS_MAX, QuestManager.Quests.Count);
         Assert.NotNull(offer.Quest);
 
@@ -138,7 +147,9 @@ public class QuestsTests
     {
         Boot();
         var nassau = Singleton<Database>.Instance.GetSettlement(LocationID.Settlement_Nassau);
-        Cards(Page<QuestGiver>("QuestBoard", nassau)).First(c => c.gameObject.activeSelf).AcceptQuest();
+        var card = Cards(Page<QuestGiver>("QuestBoard", nassau)).First(c => c.gameObject.activeSelf);
+        Tap(card, "Accept");
+        Tap(card, "AcceptPanel/Confirm");
         var offers = Cards(Page<QuestGiver>("QuestBoard", nassau)).Where(c => c.gameObject.activeSelf).Select(c => c.Quest).ToArray();
         Assert.Equal(3, offers.Length);
         Assert.All(offers, q => Assert.Contains(q.FactionRewards, r => r.FactionType == FactionType.British && r.value > 0));
@@ -206,7 +217,7 @@ public class QuestsTests
         Assert.Equal(Singleton<Database>.Instance.MainQuestline.GetQuestTitle(MainQuestID.MainQuest1), accept.Title.text);
         Assert.Equal(RewardManager.GetMainQuestReward(1).ToString(), accept.Reward.text);
 
-        accept.Accept();
+        TestHost.Tap(hud.Find("MainQuestAccept/Window/Accept").gameObject);
         Assert.False(button.activeSelf);
         Assert.Equal(QuestType.ReachLocation, QuestManager.MainQuest.QuestType);
         Assert.Equal(LocationID.Settlement_Havanna, QuestManager.MainQuest.LocationID);

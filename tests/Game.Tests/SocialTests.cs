@@ -60,11 +60,14 @@ public class SocialTests
 
     private static SocialButton Button(SocialButton.SocalType type)
     {
+        // in a menu that opens with it: a button may hide itself as it is enabled
+        var menu = new GameObject("Menu");
+        menu.SetActive(false);
         var go = new GameObject(type.ToString());
-        go.SetActive(false);
+        go.transform.SetParent(menu.transform);
         go.AddComponent<UIButton>();
         go.AddComponent<SocialButton>().socialType = type;
-        go.SetActive(true);
+        menu.SetActive(true);
         return go.GetComponent<SocialButton>();
     }
 
@@ -167,25 +170,25 @@ public class SocialTests
     }
 
     [Fact]
-    public void MatchMakingWithNoOpponentShowsSetupFailedAndCancelGoesBack()
+    public void MatchMakingCancelledGoesBackAndWithNoOpponentShowsSetupFailed()
     {
         Boot("Database", "Account", "LoadingScreen", "LoadInScenes");
         var ui = OpenMatchMaker();
         var menus = MenuManager.Instance;
         Assert.Equal("Lobby", menus.CurrentMenuName);
 
-        ui.StartMatchMaking(0);
+        TestHost.Tap(ui.transform.Find("Lobby/Play").gameObject);
         Assert.Equal(NetworkGameHandler.GameState.SettingUp, NetworkGameHandler.Instance.gameState);
         Assert.Equal("Searching", menus.CurrentMenuName);
+        TestHost.Tap(ui.transform.Find("Searching/Cancel").gameObject);
+        Assert.Equal(NetworkGameHandler.GameState.Aborted, NetworkGameHandler.Instance.gameState);
+        Assert.Equal("Lobby", menus.CurrentMenuName);
+
+        TestHost.Tap(ui.transform.Find("Lobby/Play").gameObject);
         Engine.RunFrames(5);
         Assert.Equal(NetworkGameHandler.GameState.SetupFailed, NetworkGameHandler.Instance.gameState);
         Assert.Equal("SetupFailed", menus.CurrentMenuName);
         Assert.False(NetworkGameHandler.IsConnected);
-
-        ui.CancelMatchMaking();
-        Engine.RunFrames(5);
-        Assert.Equal(NetworkGameHandler.GameState.Aborted, NetworkGameHandler.Instance.gameState);
-        Assert.Equal("Lobby", menus.CurrentMenuName);
     }
 
     [Fact]
