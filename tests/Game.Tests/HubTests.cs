@@ -77,6 +77,18 @@ public class HubTests
         Assert.True(select.gameObject.activeSelf);
         TestHost.Tap(select.gameObject);
         Assert.Equal("HMS_Draver", account.CurrentShipId.Property);
+
+        // The store button for the store-only ship shows as that ship is browsed to.
+        IAPShopButton store = Inactive<IAPShopButton>();
+        store.GarageMenu = shop;
+        store.IAPOnly = true;
+        store.gameObject.SetActive(true);
+        while (shop.CurrentShipId != "Charlatans_Lust")
+        {
+            TestHost.Tap(shop.NextButton.gameObject);
+        }
+        Assert.Equal("ship_charlatans_lust", store.ProductId);
+        Assert.True(store.gameObject.activeSelf);
     }
 
     [Fact]
@@ -142,23 +154,39 @@ public class HubTests
     [Fact]
     public void AFlagIsBoughtWithEnoughGoldOnlyAndFlownOrSwappedBack()
     {
-        Account account = Boot(4999);
+        Account account = Boot(3999);
         Shop();
-        FlagsPage page = Inactive<FlagsPage>();
+        // The customise screen: tabs over its pages, each page active as the screen is built.
+        HubMenuBase screen = Inactive<HubMenuBase>();
+        UISwitchMenu tabs = screen.UISwitchMenu = screen.gameObject.AddComponent<UISwitchMenu>();
+        tabs.UIButtons = new[] { Button(screen, "SkinsTab"), Button(screen, "FlagsTab") };
+        FlagsPage page = Inactive<FlagsPage>(true);
+        page.transform.SetParent(screen.transform);
+        tabs.Menus = new[] { new GameObject("Skins", typeof(RectTransform)).GetComponent<RectTransform>(), (RectTransform)page.transform };
+        tabs.Menus[0].SetParent(screen.transform);
         page.ListItem = Inactive<FlagListItem>(true);
         page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<Image>();
         page.ListItem.BuyButton = Button(page.ListItem, "Buy");
         page.ListItem.SelectButton = Button(page.ListItem, "Select");
         page.Content = page.transform;
         page.gameObject.SetActive(true);
-        page.MenuData = Resources.Load<MenuBaseData>("Hub/Atelier");
+        screen.gameObject.SetActive(true);
+        MenuBaseData atelier = Resources.Load<MenuBaseData>("Hub/Atelier");
+        page.MenuData = atelier;
         FlagListItem[] rows = page.GetComponentsInChildren<FlagListItem>();
         Assert.True(rows[0].Select);
         Assert.Equal(5000, rows[1].price);
 
+        // Closed (the screen hides its pages off their tab), the atelier is upgraded: the flags tab shows the new price.
+        screen.gameObject.SetActive(false);
+        atelier.SaveData.Level = 1;
+        screen.gameObject.SetActive(true);
+        TestHost.Tap(tabs.UIButtons[1].gameObject);
+        Assert.Equal(4000, rows[1].price);
+
         TestHost.Tap(rows[1].BuyButton.gameObject);
-        Assert.Equal(4999, account.HardCurrencyProperty.Property);
-        account.HardCurrencyProperty.Property = 6000;
+        Assert.Equal(3999, account.HardCurrencyProperty.Property);
+        account.HardCurrencyProperty.Property = 5000;
         TestHost.Tap(rows[1].BuyButton.gameObject);
         Assert.Equal(1000, account.HardCurrencyProperty.Property);
         Assert.Equal("Flag_Pirate", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);

@@ -436,9 +436,10 @@ namespace UnityEngine
                     StopCoroutines(mb);
                 }
             }
+            // also children a parent's OnDisable just switched off: their behaviours still hold OnEnable
             foreach (var ch in g._transform._children.ToArray())
             {
-                if (ch._go._activeSelf) Deactivate(ch._go);
+                Deactivate(ch._go);
             }
         }
     }

@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         internal Transform _transform;
         internal readonly List<Component> _components = new List<Component>();
-        internal bool _activeSelf = true, _isAsset;
+        internal bool _activeSelf = true, _isAsset, _activating;
         internal string _tag = "Untagged";
         internal int _layer;
         internal SceneData _scene;
@@ -63,12 +63,19 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (_activeSelf == value || _destroyed) return;
+            if (_activating)
+            {
+                Engine.LogError("GameObject is already being activated or deactivated.");
+                return;
+            }
             bool was = activeInHierarchy;
             _activeSelf = value;
             bool now = activeInHierarchy;
             if (was == now) return;
+            _activating = true;
             if (now) Engine.Activate(this);
             else Engine.Deactivate(this);
+            _activating = false;
         }
 
         // ---- components ----
