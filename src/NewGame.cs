@@ -83,6 +83,7 @@ public class NewGame : MonoBehaviour
         PushNotification.RemoveAllLocalNotifications();
         // Clears every stored value. Only the purchases and currencies restored below carry over.
         SecurePlayerPrefs.DeleteAll();
+        Singleton<Account>.Instance.Load();
 
         for (int i = 0; i < iaps.Length; i++)
         {

@@ -261,6 +261,7 @@ public class StartMenu : MonoBehaviour
 
 		PushNotification.RemoveAllLocalNotifications();
 		SecurePlayerPrefs.DeleteAll();
+		Singleton<Account>.Instance.Load();
 
 		// Purchase flags are read after the wipe, then replayed through
 		// OnProductPurchase to restore owned products.

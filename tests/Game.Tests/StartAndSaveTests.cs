@@ -1,37 +1,68 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WelbeVel;
+using WelbeVel.IAP;
 using WelbeVel.UI;
 using Xunit;
 
 public class StartAndSaveTests
 {
-    [Fact]
-    public void NewGameOverASaveWarnsThenWipesProgressButKeepsPurchasedGold()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void NewGameOverASaveWarnsThenWipesProgressButKeepsPurchases(bool inGame)
     {
         TestHost.NewSave();
         SecurePlayerPrefs.SetInt("SaveGameExists", 1);
         SecurePlayerPrefs.SetInt("PurchasedCurrency", 300);
         SecurePlayerPrefs.SetInt("HardCurrency", 1000);
         SecurePlayerPrefs.SetInt("Level", 7);
+        SecurePlayerPrefs.SetInt("Experience", 30);
+        SecurePlayerPrefs.SetInt("CurrentStoryQuestIndex", 1);
         SecurePlayerPrefs.Save();
         TestHost.Restart();
         var scenes = Boot();
-        StartMenu menu = NewStartMenu();
-        Engine.Step();
-        Assert.True(menu.Continuebutton.interactable);
-
-        menu.NewGameButton();
-        Assert.True(menu.NewGameWarning.activeSelf);
-        menu.DoRestart();
+        Singleton<Account>.Instance.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Rum, 8));
+        Engine.RunFrames(5);
+        StandardPurchasingModule.TestApproveNextPurchase();
+        IAPManager.Instance.BuyProduct("ship_charlatans_lust");
+        Engine.RunFrames(5);
+        scenes.Clear();
+        if (inGame)
+        {
+            NewGame newGame = TestHost.Add<NewGame>();
+            newGame.NewGameWarning = new GameObject("NewGameWarning");
+            newGame.NewGameWarning.SetActive(false);
+            newGame.NewGameButton = new GameObject("NewGameButton");
+            newGame.PressNewGame();
+            Assert.True(newGame.NewGameWarning.activeSelf);
+            newGame.DoRestart();
+        }
+        else
+        {
+            StartMenu menu = NewStartMenu();
+            Engine.Step();
+            Assert.True(menu.Continuebutton.interactable);
+            menu.NewGameButton();
+            Assert.True(menu.NewGameWarning.activeSelf);
+            menu.DoRestart();
+        }
         Assert.True(Engine.RunUntil(() => scenes.Contains("Essentials"), 120));
         Engine.RunFrames(10);
 
         TestHost.Restart();
-        Assert.Equal(300, SecurePlayerPrefs.GetInt("HardCurrency"));
-        Assert.Equal(0, SecurePlayerPrefs.GetInt("Level"));
+        Boot();
+        Account account = Singleton<Account>.Instance;
+        Assert.Equal(300, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, account.Level);
+        Assert.Equal(0, account.Experience);
+        Assert.Equal(0, account.CurrentStoryQuestIndex);
+        Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Rum));
+        Assert.True(IAPManager.Instance.GetProduct("ship_charlatans_lust").IsPurchased);
+        Assert.True(ShipStats.LoadStats("Charlatans_Lust").Unlocked);
     }
 
     [Fact]
