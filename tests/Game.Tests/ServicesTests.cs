@@ -97,6 +97,23 @@ public class ServicesTests
         Assert.False(complete);
         TutorialManager.NextChapter();
         Assert.True(complete);
+
+        // A tutorial panel closed by its button shows again from its show button.
+        var tutorials = Inactive<TutorialMenuManager>("Tutorials");
+        var fire = new GameObject("Fire", typeof(RectTransform));
+        tutorials.Menus = new[] { new TutorialInfo { Id = "Fire", Holder = (RectTransform)fire.transform } };
+        tutorials.gameObject.SetActive(true);
+        var show = TestHost.Add<TutorialButton>("ShowFire");
+        show.TutorialID = "Fire";
+        var close = TestHost.Add<TutorialButton>("CloseFire");
+        close.TutorialID = "Fire";
+        close.eventType = TutorialEvent.EventType.CloseTutorial;
+        Engine.Step();
+        TestHost.Tap(show.gameObject);
+        TestHost.Tap(close.gameObject);
+        Assert.False(fire.activeSelf);
+        TestHost.Tap(show.gameObject);
+        Assert.True(fire.activeSelf);
     }
 
     [Fact]

@@ -268,13 +268,13 @@ namespace WelbeVel.Tutorial
         #region Private Methods
 
         /// <summary>
-        /// Every state change, close included, makes this menu the current one.
+        /// Opening makes this menu the current one; closing the current one leaves none current.
         /// </summary>
         protected virtual void SetMenuState(TutorialInfo menu, MenuState menuState)
         {
             if (menu != null)
             {
-                currentMenu = menu;
+                currentMenu = menuState == MenuState.Open ? menu : currentMenu == menu ? null : currentMenu;
                 menu.MenuState = menuState;
 
                 // Shared with MenuManager: the holder is shown before the Open event runs, so
