@@ -291,13 +291,14 @@ public class IAPPurchaceInfo : MonoBehaviour
         }
         else if (CurrentPreview == IAPInfo.Gems) //player is buying gems
         {
-            Singleton<WelbeVel.IAP.IAPManager>.Instance.BuyProduct(IAPProduct.ID);
+            Singleton<WelbeVel.IAP.IAPManager>.Instance.BuyProduct(LastIAPCurrenctyProduct.ID);
         }
         else if (CurrentPreview != IAPInfo.Chests)//player is buying stuff besides gold and is not open the chests screen
         {
-            if (!IAPProduct.IsPurchased)
+            WelbeVel.IAP.Products.IAPProduct product = CurrentPreview == IAPInfo.Ships ? (WelbeVel.IAP.Products.IAPProduct)LastShipProduct : LastPackProduct;
+            if (!product.IsPurchased)
             {
-                Singleton<WelbeVel.IAP.IAPManager>.Instance.BuyProduct(IAPProduct.ID);
+                Singleton<WelbeVel.IAP.IAPManager>.Instance.BuyProduct(product.ID);
                // Disabled right after the request so the same non-consumable product is not bought
                // twice.
                PurchaseBtn.Interactable = false;

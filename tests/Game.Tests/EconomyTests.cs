@@ -602,5 +602,32 @@ public class EconomyTests
         store.BuyProduct("gems_small");
         Engine.RunFrames(5);
         Assert.Equal(gems + 50, account.IAPCurrency);
+
+        // The store preview's Buy asks for the product its tab shows, whichever tab chose a product last.
+        var asked = new List<string>();
+        store.OnFail.AddListener((msg, p) => asked.Add(p.ID));
+        var panel = new GameObject("StorePreview");
+        panel.SetActive(false);
+        var tabs = panel.AddComponent<UISwitchMenu>();
+        tabs.UIButtons = new[] { Ui<UIButton>(), Ui<UIButton>(), Ui<UIButton>() };
+        var preview = panel.AddComponent<IAPPurchaceInfo>();
+        foreach (string image in new[] { "PreviewImage", "PreviewBonusContainer", "PreviewBonusImage", "BookKeeper" }) Set(preview, image, Ui<Image>());
+        foreach (string text in new[] { "PreviewText", "PreviewPrice", "PreviewTitle", "PreviewBonusText", "PreviewBonusOnlyText", "BookKeeperText" }) Set(preview, text, Ui<Text>());
+        Set(preview, "PreviewRawImage", Ui<RawImage>());
+        Set(preview, "PurchaseBtn", Ui<UIButton>());
+        Set(preview, "Preview3D", Ui<Spin3DObject>());
+        Set(preview, "PackItems", new GameObject("PackItems"));
+        Set(preview, "PreviewShipStatsObject", new GameObject("ShipStats"));
+        Set(preview, "StartIAP", new List<WelbeVel.IAP.Products.IAPProduct> { store.GetProduct("ship_charlatans_lust"), store.GetProduct("gems_small"), store.GetProduct("gold_small") });
+        Set(preview, "BookKeeperColors", new List<Color32> { Color.white, Color.white, Color.white });
+        Set(preview, "BookKeeperTexts", new List<string> { "Ships", "Gems", "Gold" });
+        Set(preview, "BookKeeperTabs", new List<GameObject> { new GameObject("Ships"), new GameObject("Gems"), new GameObject("Gold") });
+        panel.SetActive(true);
+        foreach (int tab in new[] { 0, 1, 2, 1 }) TestHost.Tap(tabs.UIButtons[tab].gameObject);
+        TestHost.Tap(preview.PurchaseBtn.gameObject);
+        TestHost.Tap(tabs.UIButtons[0].gameObject);
+        TestHost.Tap(preview.PurchaseBtn.gameObject);
+        Engine.RunFrames(5);
+        Assert.Equal(new[] { "gems_small", "ship_charlatans_lust" }, asked);
     }
 }
