@@ -144,15 +144,7 @@ public class HubTests
     {
         Account account = Boot(4999);
         Shop();
-        FlagsPage page = Inactive<FlagsPage>();
-        page.ListItem = Inactive<FlagListItem>(true);
-        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<Image>();
-        page.ListItem.BuyButton = Button(page.ListItem, "Buy");
-        page.ListItem.SelectButton = Button(page.ListItem, "Select");
-        page.Content = page.transform;
-        page.gameObject.SetActive(true);
-        page.MenuData = Resources.Load<MenuBaseData>("Hub/Atelier");
-        FlagListItem[] rows = page.GetComponentsInChildren<FlagListItem>();
+        FlagListItem[] rows = Rows(Inactive<FlagsPage>());
         Assert.True(rows[0].Select);
         Assert.Equal(5000, rows[1].price);
 
@@ -168,6 +160,26 @@ public class HubTests
         Assert.Equal("Default", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);
         Assert.True(rows[1].SelectButton.gameObject.activeSelf);
         Assert.Equal(1000, account.HardCurrencyProperty.Property);
+
+        // A bought sail is hoisted as the ship's sail; the flag stays.
+        FlagListItem[] sails = Rows(Inactive<SailsPage>());
+        account.HardCurrencyProperty.Property = 8000;
+        TestHost.Tap(sails[1].BuyButton.gameObject);
+        Assert.Equal("Sail_Red", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().SailId);
+        Assert.Equal("Default", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);
+    }
+
+    // The atelier's flags or sails page, with its list rows.
+    private static FlagListItem[] Rows(FlagsPage page)
+    {
+        page.ListItem = Inactive<FlagListItem>(true);
+        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<Image>();
+        page.ListItem.BuyButton = Button(page.ListItem, "Buy");
+        page.ListItem.SelectButton = Button(page.ListItem, "Select");
+        page.Content = page.transform;
+        page.gameObject.SetActive(true);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Atelier");
+        return page.GetComponentsInChildren<FlagListItem>();
     }
 
     [Fact]

@@ -129,11 +129,10 @@ namespace WelbeVel.Hub
 					_unLockedItem.Add(id);
 				}
 
-				_garagePlayer.ShipSaveStats.FlagId = ShopList[index].ID;
-				_garagePlayer.Save();
-				UpdateList();
-				// Unlocks are saved under "FlagUnlocks", separately from the ship's chosen flag,
-				// which is saved just above.
+				// The page's own select (a sail page's sets the sail) sets and saves the ship's choice.
+				OnClickSelect(index, listItem);
+				// Unlocks are saved under SaveID, separately from the ship's chosen item, which is
+				// saved just above.
 				Save();
 				AnalyticsManager.CreateEvent("Bought Flags/Flags Customization", id);
 			}
