@@ -302,13 +302,16 @@ public class BattleOutcomeTests
         TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
         PlayerData.CurrentEnemy = null;
         TestHost.Add<SpawnManager>();
-        TestHost.Add<MenuManager>();
         new GameObject("GameManager").AddComponent<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
         GameObject template = TestHost.NewEnemy(new Vector3(0f, 0f, 1000f), 50f).gameObject;
         var spawn = new GameObject("Spawn").transform;
         spawn.position = new Vector3(0f, 0f, 40f);
-        var waveComplete = new GameObject("WaveComplete");
+        var waveComplete = new GameObject("WaveComplete", typeof(RectTransform));
         waveComplete.SetActive(false);
+        var menus = new GameObject("Menus");
+        menus.SetActive(false);
+        menus.AddComponent<MenuManager>().Menus = new[] { new MenuInfo { Id = "WaveComplete", Name = "WaveComplete", MenuRect = (RectTransform)waveComplete.transform } };
+        menus.SetActive(true);
         var next = new GameObject("NextWave");
         next.transform.SetParent(waveComplete.transform);
         next.AddComponent<UIButton>();
@@ -344,6 +347,7 @@ public class BattleOutcomeTests
 
         TestHost.Tap(next);
         Assert.Equal(2, endless.CurrentWave);
+        Assert.False(waveComplete.activeSelf);
         hull.TakeDamage(1000f, ProjectileType.Cannonball);
         Assert.True(runOver.activeSelf);
         Engine.Step();

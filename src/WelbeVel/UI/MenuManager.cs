@@ -278,7 +278,7 @@ namespace WelbeVel.UI
             {
                 CurrentMenu = null;
             }
-            if (menu.MenuState != MenuState.Close)
+            if (menu.MenuState != MenuState.Close || (menu.MenuRect != null && menu.MenuRect.gameObject.activeSelf))
             {
                 SetMenuState(menu, MenuState.Close);
             }
