@@ -45,7 +45,7 @@ public class StartMainQuestUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets panels and drops the battle listener so the next Show adds exactly one handler.
+    /// Resets panels and drops the battle listener (each Show also replaces it).
     /// </summary>
     private void OnDisable()
     {
@@ -86,6 +86,7 @@ public class StartMainQuestUI : MonoBehaviour
 
         SetCanvasOrder(true);
 
+        BattleButton.onClick.RemoveAllListeners();
         BattleButton.onClick.AddListener(OnMainQuestBattleClick);
         // Escape at dialog priority closes the dialog like the escape button.
         Singleton<EscapeHandler>.Instance.Register((int)EscapeHandler.Priority.Dialogs, OnEscapeClick);
@@ -118,6 +119,7 @@ public class StartMainQuestUI : MonoBehaviour
 
         SetCanvasOrder(true);
 
+        BattleButton.onClick.RemoveAllListeners();
         BattleButton.onClick.AddListener(OnStoryBattleClick);
         Singleton<EscapeHandler>.Instance.Register((int)EscapeHandler.Priority.Dialogs, OnEscapeClick);
     }

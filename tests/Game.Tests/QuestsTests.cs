@@ -213,8 +213,13 @@ public class QuestsTests
         Assert.Equal(StoryQuestID.StoryQuest1, QuestManager.StoryQuest.StoryQuestID);
 
         var start = hud.GetComponentInChildren<StartMainQuestUI>(true);
+        int battles = 0;
+        start.OnEngageCombat += () => battles++;
+        start.ShowStoryMission();
+        TestHost.Tap(hud.Find("StartMainQuest/Panel/Escape").gameObject);
         start.ShowMainMission();
         TestHost.Tap(hud.Find("StartMainQuest/Panel/Battle").gameObject);
+        Assert.Equal(1, battles);
         Assert.True(PlayerData.CurrentEnemy.MainQuestEnemy);
         Assert.Equal(1, SecurePlayerPrefs.GetInt("AcceptedMainQuest"));
     }
