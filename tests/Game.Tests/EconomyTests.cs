@@ -212,7 +212,9 @@ public class EconomyTests
         var cards = new DailyCard[3];
         for (int i = 0; i < cards.Length; i++)
         {
-            cards[i] = Child<DailyCard>(go);
+            var card = new GameObject("Card");
+            card.transform.SetParent(go.transform);
+            cards[i] = card.AddComponent<DailyCard>();
             cards[i].CurrentButton = Child<UIButton>(cards[i].gameObject);
             cards[i].LockedCard = new GameObject("Locked");
         }
