@@ -156,7 +156,7 @@ public class HubTests
     {
         Account account = Boot(3999);
         Shop();
-        // The customise screen: tabs over its pages, each page active as the screen is built.
+        // The customise screen: tabs over its pages.
         HubMenuBase screen = Inactive<HubMenuBase>();
         UISwitchMenu tabs = screen.UISwitchMenu = screen.gameObject.AddComponent<UISwitchMenu>();
         tabs.UIButtons = new[] { Button(screen, "SkinsTab"), Button(screen, "FlagsTab") };
@@ -164,16 +164,9 @@ public class HubTests
         page.transform.SetParent(screen.transform);
         tabs.Menus = new[] { new GameObject("Skins", typeof(RectTransform)).GetComponent<RectTransform>(), (RectTransform)page.transform };
         tabs.Menus[0].SetParent(screen.transform);
-        page.ListItem = Inactive<FlagListItem>(true);
-        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<Image>();
-        page.ListItem.BuyButton = Button(page.ListItem, "Buy");
-        page.ListItem.SelectButton = Button(page.ListItem, "Select");
-        page.Content = page.transform;
-        page.gameObject.SetActive(true);
         screen.gameObject.SetActive(true);
+        FlagListItem[] rows = Rows(page);
         MenuBaseData atelier = Resources.Load<MenuBaseData>("Hub/Atelier");
-        page.MenuData = atelier;
-        FlagListItem[] rows = page.GetComponentsInChildren<FlagListItem>();
         Assert.True(rows[0].Select);
         Assert.Equal(5000, rows[1].price);
 
@@ -196,6 +189,26 @@ public class HubTests
         Assert.Equal("Default", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);
         Assert.True(rows[1].SelectButton.gameObject.activeSelf);
         Assert.Equal(1000, account.HardCurrencyProperty.Property);
+
+        // A bought sail is hoisted as the ship's sail; the flag stays.
+        FlagListItem[] sails = Rows(Inactive<SailsPage>());
+        account.HardCurrencyProperty.Property = 8000;
+        TestHost.Tap(sails[1].BuyButton.gameObject);
+        Assert.Equal("Sail_Red", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().SailId);
+        Assert.Equal("Default", Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().FlagId);
+    }
+
+    // The atelier's flags or sails page, with its list rows.
+    private static FlagListItem[] Rows(FlagsPage page)
+    {
+        page.ListItem = Inactive<FlagListItem>(true);
+        page.ListItem.FlagIconImage = page.ListItem.gameObject.AddComponent<Image>();
+        page.ListItem.BuyButton = Button(page.ListItem, "Buy");
+        page.ListItem.SelectButton = Button(page.ListItem, "Select");
+        page.Content = page.transform;
+        page.gameObject.SetActive(true);
+        page.MenuData = Resources.Load<MenuBaseData>("Hub/Atelier");
+        return page.GetComponentsInChildren<FlagListItem>();
     }
 
     [Fact]

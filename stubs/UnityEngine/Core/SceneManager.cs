@@ -237,6 +237,8 @@ namespace UnityEngine.SceneManagement
         static void Drop(SceneData s, bool pickActive = true)
         {
             loaded.Remove(s);
+            // As Unity closes a scene: every behaviour of it gets OnDisable before any gets OnDestroy.
+            foreach (var g in s.roots.ToArray()) Engine.Deactivate(g);
             foreach (var g in s.roots.ToArray()) Engine.DestroyGameObject(g);
             s.roots.Clear();
             s.loaded = false;
