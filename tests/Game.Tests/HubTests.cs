@@ -106,6 +106,8 @@ public class HubTests
         TestHost.Tap(page.BuyButton.gameObject);
         Assert.Equal(20 * 6, account.HardCurrencyProperty.Property);
         Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        TestHost.Tap(page.BuyButton.gameObject);
+        Assert.Equal(20 * 6, account.HardCurrencyProperty.Property);
     }
 
     [Fact]
