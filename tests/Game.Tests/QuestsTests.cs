@@ -117,6 +117,9 @@ public class QuestsTests
         var quest = QuestManager.GetCurrentSettlementQuestData();
         Assert.IsType<SettlementDeliverQuestData>(quest.QuestData);
         Assert.Equal(GovernorQuestItem.GovernorQuestState.Active, rows[0].CurrentState);
+        var log = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Quests/QuestLog")).GetComponent<QuestLogUI>();
+        Engine.Step();
+        Assert.Equal(quest.QuestID, log.questsUI[0].Quest.QuestID);
 
         account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Lumber, 10));
         board.gameObject.SetActive(false);
