@@ -16,7 +16,7 @@ public class BattleTests
         cam.transform.position = new Vector3(0f, 300f, -200f);
         cam.transform.LookAt(Vector3.zero);
         TestHost.Add<SpawnManager>();
-        TestHost.Add<GameManager>();
+        TestHost.Add<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
         return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/Player")).GetComponent<Player>();
     }
 
@@ -62,7 +62,7 @@ public class BattleTests
         go.SetActive(false);
         go.transform.position = at;
         go.AddComponent<EnemyHealth>();
-        go.AddComponent<Death>();
+        go.AddComponent<GroundDeath>();
         var fort = go.AddComponent<GroundEnemySettlement>();
         fort.shipData = Singleton<Database>.Instance.GetEnemy("Test").Prefab.GetComponent<ShipObject>();
         var zone = new GameObject("Range");
@@ -242,7 +242,8 @@ public class BattleTests
         var hit = player.GetComponent<PlayerHealth>();
         var fort = NewFort(new Vector3(30f, 0f, -150f), 200f);
         Assert.True(Engine.RunUntil(() => hit.lastAttacker == fort.transform, 150));
-        UnityEngine.Object.Destroy(fort.gameObject);
+        fort.GetComponent<EnemyHealth>().TakeDamage(1000f, ProjectileType.Cannonball);
+        Assert.True(Engine.RunUntil(() => fort == null, 10));
 
         var ally = UnityEngine.Object.Instantiate(Singleton<Database>.Instance.GetEnemy("Ally").Prefab, new Vector3(60f, 0f, 0f), Quaternion.identity);
         var foe = NewFoe(new Vector3(-90f, 0f, 0f));
