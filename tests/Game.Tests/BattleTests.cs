@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using WelbeVel;
 using Xunit;
@@ -232,6 +233,24 @@ public class BattleTests
         input.PressFire();
         Assert.True(Engine.RunUntil(() => hull.CurrentHealth < afterFirst, 30));
         Assert.Equal(afterFirst - 4.1f / 5f / 2f, hull.CurrentHealth, 3);
+
+        // Chain shot (the ammo picker's choice) flies and spends its charge.
+        var account = Singleton<Account>.Instance;
+        account.AddAddAmmo(ProjectileType.Chain, 1);
+        account.AddAddAmmo(ProjectileType.MortarBall, 1);
+        EventManager.AmmoTypeChanged(ProjectileType.Chain);
+        Engine.RunFrames((int)(reload / Engine.FrameStep));
+        input.PressFire();
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StraightShell>().Any(s => s.name.StartsWith("Chain")), 30));
+        Assert.Equal(0, account.AmmoAmounts.Property[ProjectileType.Chain]);
+
+        // The mortar, aimed by a touch on the foe, sends its ten shells.
+        EventManager.UseSpecialWeapon(ProjectileType.MortarBall);
+        EventManager.AmmoTypeChanged(ProjectileType.MortarBall);
+        EventManager.TouchInputBattleMap(Camera.main.WorldToScreenPoint(foe.transform.position));
+        Engine.RunFrames((int)(reload / Engine.FrameStep));
+        input.PressFire();
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StraightShell>().Count(s => s.name.StartsWith("MortarBall")) == 10, 60));
     }
 
     [Fact]
