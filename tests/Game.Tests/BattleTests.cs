@@ -274,5 +274,16 @@ public class BattleTests
         ally.GetComponentInChildren<BehaviorEventListener>().ShipAttack(foe.transform);
         Assert.True(Engine.RunUntil(() => foeHull.lastAttacker == ally.transform, 90));
         Assert.True(foeHull.CurrentHealth < foeHull.StartHealth);
+
+        // A shell on the ally turns it hostile; its sinking is reported as the ally's loss.
+        Transform lost = null;
+        EventManager.GenericDelegate<Transform> onLost = t => lost = t;
+        EventManager.OnAllyKilled += onLost;
+        var allyHull = ally.GetComponent<EnemyHealth>();
+        allyHull.TakeDamage(1f, ProjectileType.Cannonball);
+        Assert.Equal(StoryEnemyState.Hostile, ally.GetComponent<StoryAlly>().state);
+        allyHull.TakeDamage(allyHull.CurrentHealth, ProjectileType.Cannonball);
+        EventManager.OnAllyKilled -= onLost;
+        Assert.Same(ally.transform, lost);
     }
 }
