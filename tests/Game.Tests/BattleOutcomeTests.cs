@@ -422,13 +422,21 @@ public class BattleOutcomeTests
         Assert.DoesNotContain(TreasureID.Treasure_2, account.ActiveTreasureMaps.Property);
     }
 
+    // The tutorial battles' ship, with the chase camera rig it looks for.
+    private static GameObject NewTutorialShip()
+    {
+        var rig = new GameObject("CameraRig") { tag = "GameCamera" };
+        rig.AddComponent<GameCamera>().YawCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.SetParent(rig.transform, false);
+        return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/TutorialPlayer"));
+    }
+
     [Fact]
     public void SteeringTutorialRevealsTheTargetAfterSailingAndTurningTheView()
     {
         TestHost.NewSave();
         TestHost.Boot("Database", "Account", "PowerUpsManager");
-        Player player = NewPlayer(Vector3.zero);
-        player.Speed = 60f;
+        var player = NewTutorialShip();
         var gui = TestHost.Add<GUIInputController>();
         var radar = new GameObject("Radar");
         radar.transform.SetParent(gui.transform);
@@ -549,12 +557,9 @@ public class BattleOutcomeTests
     {
         TestHost.NewSave();
         TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
-        var rig = new GameObject("CameraRig") { tag = "GameCamera" };
-        rig.AddComponent<GameCamera>().YawCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>().transform.SetParent(rig.transform, false);
         TestHost.Add<SpawnManager>();
         TestHost.Add<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
-        var hull = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/TutorialPlayer")).GetComponent<PlayerHealth>();
+        var hull = NewTutorialShip().GetComponent<PlayerHealth>();
         SpecialPowers powers = NewSpecialButtons(SpecialType.Torpedo, SpecialType.Repair);
         var holder = new GameObject("ShootingTutorial");
         holder.SetActive(false);
