@@ -116,16 +116,17 @@ public class HubTests
         Account account = Boot(10);
         GarageMenu shop = Shop();
         shop.MenuData = Resources.Load<MenuBaseData>("Hub/Shipyard");
-        UpgradeItemUI row = Inactive<UpgradeItemUI>();
-        row.SlotType = UpgradeSlotType.Cargo;
-        row.GarageMenu = shop;
-        row.UIToggleGroup = TestHost.Add<UIToggleGroup>();
-        row.UpgradeBarImages = new Image[4];
-        for (int i = 0; i < 4; i++) row.UpgradeBarImages[i] = TestHost.Add<Image>();
-        row.UpgradeText = new Text[0];
-        row.UpradeButton = TestHost.Add<UIButton>("Upgrade");
-        row.UpradeButton.Text = TestHost.Add<Text>();
-        row.gameObject.SetActive(true);
+        UIToggleGroup rows = Inactive<UIToggleGroup>();
+        rows.UIButtons = new[] { TestHost.Add<UIButton>("CargoRow"), TestHost.Add<UIButton>("DamageRow") };
+        rows.gameObject.SetActive(true);
+        ShipStatsUI bars = Inactive<ShipStatsUI>();
+        bars.GarageMenu = shop;
+        bars.LevelSliderCurrent = TestHost.Add<Image>();
+        bars.LevelSliderUpgrade = TestHost.Add<Image>();
+        bars.Captain = TestHost.Add<Image>();
+        bars.gameObject.SetActive(true);
+        UpgradeItemUI row = UpgradeRow(shop, rows, bars, UpgradeSlotType.Cargo, 0);
+        UpgradeRow(shop, rows, bars, UpgradeSlotType.Damage, 1);
         Engine.Step();
         float hold = account.CalcUpgrade(UpgradeSlotType.Cargo);
         Assert.Equal("15", row.UpradeButton.Text.text);
@@ -139,6 +140,26 @@ public class HubTests
         Assert.Equal(85, account.HardCurrencyProperty.Property);
         Assert.Equal(1, Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().GetUpgrade(UpgradeSlotType.Cargo).Level);
         Assert.True(account.CalcUpgrade(UpgradeSlotType.Cargo) > hold);
+        shop.MenuOpen(); // as the menu manager opens it: the shown ship is built
+        TestHost.Tap(rows.UIButtons[1].gameObject); // the damage row previews the ship's guns
+    }
+
+    // A stat row of the shipyard's upgrade page, one of the page's toggle group, over the page's stat bars.
+    private static UpgradeItemUI UpgradeRow(GarageMenu shop, UIToggleGroup rows, ShipStatsUI bars, UpgradeSlotType slot, int index)
+    {
+        UpgradeItemUI row = Inactive<UpgradeItemUI>();
+        row.SlotType = slot;
+        row.ToggleGroupIndex = index;
+        row.GarageMenu = shop;
+        row.UIToggleGroup = rows;
+        row.ShipStatsUI = bars;
+        row.UpgradeBarImages = new Image[4];
+        for (int i = 0; i < 4; i++) row.UpgradeBarImages[i] = TestHost.Add<Image>();
+        row.UpgradeText = new Text[0];
+        row.UpradeButton = TestHost.Add<UIButton>("Upgrade");
+        row.UpradeButton.Text = TestHost.Add<Text>();
+        row.gameObject.SetActive(true);
+        return row;
     }
 
     [Fact]
@@ -366,6 +387,7 @@ public class HubTests
     {
         GarageMenu shop = Inactive<GarageMenu>();
         shop.ID = "Shop";
+        shop.ShipPrefab = Resources.Load<GameObject>("Hub/GarageShip").GetComponent<GaragePlayer>();
         shop.NextButton = next;
         shop.gameObject.SetActive(true);
         return shop;
