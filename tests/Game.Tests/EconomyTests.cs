@@ -144,6 +144,14 @@ public class EconomyTests
         Assert.False(GemMineSaveData.Load().Active);
         Assert.True(buy.gameObject.activeSelf);
         Assert.False(collect.gameObject.activeSelf);
+
+        // An approved purchase starts the mine for good.
+        Engine.RunFrames(5); // the store initialises
+        StandardPurchasingModule.TestApproveNextPurchase();
+        TestHost.Tap(buy.gameObject);
+        Engine.RunFrames(5);
+        Assert.True(GemMineSaveData.Load().Active);
+        Assert.False(buy.gameObject.activeSelf);
     }
 
     private static DailyRewardCollectButton RewardButton()
@@ -247,6 +255,21 @@ public class EconomyTests
         pack.Purchase();
         Assert.Equal(5, account.IAPCurrency);
         Assert.Equal(1000, account.HardCurrencyProperty.Property);
+
+        // The golden chest and the charlatan ship are sold for their shown gem price.
+        Make<TreasureSceneLoaderUI>("Window", new GameObject("TreasureWindow"));
+        Text chestPrice = Ui<Text>(), shipPrice = Ui<Text>();
+        var chest = Make<TreasurePack>("ProductId", "chest_golden", "PriceText", chestPrice);
+        var ship = Make<ShipPack>("ProductId", "ship_charlatans_lust", "PriceText", shipPrice);
+        Engine.Step();
+        Assert.Equal("125", chestPrice.text);
+        Assert.Equal("200", shipPrice.text);
+        account.IapCurrencyProperty.Property = 325;
+        chest.Purchase();
+        Assert.Equal(200, account.IAPCurrency);
+        ship.Purchase();
+        Assert.Equal(0, account.IAPCurrency);
+        Assert.True(Singleton<Database>.Instance.GetShipData("Charlatans_Lust").GetShipStats().Unlocked);
     }
 
     [Fact]
@@ -597,6 +620,25 @@ public class EconomyTests
         Assert.False(store.GetProduct("ship_charlatans_lust").IsPurchased);
         Assert.Equal(2, fails.Count);
         Assert.All(fails, m => Assert.Contains("PaymentDeclined", m));
+
+        // The store screen's Packs tab lists the starter pack's gold and both its ammo amounts.
+        var screen = new GameObject("Store");
+        screen.SetActive(false);
+        var tabs = screen.AddComponent<UISwitchMenu>();
+        tabs.UIButtons = System.Array.ConvertAll(new int[5], i => Ui<UIButton>());
+        var info = screen.AddComponent<IAPPurchaceInfo>();
+        object[] fields = { "PurchaseBtn", Ui<UIButton>(), "BookKeeper", Ui<Image>(), "BookKeeperText", Ui<Text>(),
+            "BookKeeperColors", new List<Color32>(new Color32[5]), "BookKeeperTexts", new List<string>(new string[5]),
+            "BookKeeperTabs", new List<GameObject>(System.Array.ConvertAll(new int[5], i => new GameObject("Tab"))),
+            "StartIAP", new List<WelbeVel.IAP.Products.IAPProduct> { null, null, null, store.GetProduct("starter_pack"), null },
+            "PreviewImage", Ui<Image>(), "PreviewRawImage", Ui<RawImage>(), "PreviewText", Ui<Text>(), "PreviewPrice", Ui<Text>(),
+            "PreviewTitle", Ui<Text>(), "Preview3D", Ui<Spin3DObject>(), "PreviewShipStatsObject", new GameObject("ShipStats"),
+            "PreviewBonusContainer", Ui<Image>(), "PreviewBonusImage", Ui<Image>(), "PreviewBonusText", Ui<Text>(),
+            "PreviewBonusOnlyText", Ui<Text>(), "PackItems", new GameObject("PackItems") };
+        for (int i = 0; i < fields.Length; i += 2) Set(info, (string)fields[i], fields[i + 1]);
+        screen.SetActive(true);
+        TestHost.Tap(tabs.UIButtons[(int)IAPPurchaceInfo.IAPInfo.Packs].gameObject);
+        Assert.Equal(new[] { 2000, 20, 20 }, info.PackItemsAmount);
 
         StandardPurchasingModule.TestApproveNextPurchase();
         store.BuyProduct("gems_small");
