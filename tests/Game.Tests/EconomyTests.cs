@@ -459,6 +459,7 @@ public class EconomyTests
 
         TestHost.Tap(open.gameObject);
         Assert.Empty(data.Load());
+        Assert.All(data.TreasuryItems.FindAll(x => x is GoodsTreasure), g => Assert.NotEmpty(g.Name)); // the goods cards' titles
         Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("TreasureRoom").isLoaded, 10));
     }
 
@@ -532,6 +533,7 @@ public class EconomyTests
         account.HardCurrencyProperty.Property = 100000;
         EquipsPage shop = EquipShop();
         Assert.Equal(3, shop.slots.Count);
+        Assert.All(shop.slots, s => Assert.NotEmpty(s.TitleText.text));
         ShopEquipmentSlot slot = shop.slots[1];
         int price = slot.EquipmentData.GetPurchasePrice();
         Assert.Equal(price.ToString(), slot.PriceText.text);

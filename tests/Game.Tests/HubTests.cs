@@ -200,9 +200,11 @@ public class HubTests
         BuyAmmoPage page = Inactive<BuyAmmoPage>();
         page.UpgradeListItem = Inactive<UpgradeListItem>(true);
         page.UpgradeListItem.BuyButton = Button(page.UpgradeListItem, "Buy");
+        page.UpgradeListItem.NameText = Label(page.UpgradeListItem);
         page.Content = page.transform;
         page.gameObject.SetActive(true);
         page.MenuData = Resources.Load<MenuBaseData>("Hub/Blacksmith");
+        Assert.All(page.GetComponentsInChildren<UpgradeListItem>(), r => Assert.NotEmpty(r.NameText.text));
         UpgradeListItem chain = page.GetComponentsInChildren<UpgradeListItem>()[0];
         Assert.Equal(15, chain.price);
 
@@ -256,6 +258,7 @@ public class HubTests
         page.gameObject.SetActive(true);
         page.MenuData = Resources.Load<MenuBaseData>("Hub/Tavern");
         CommanderUI[] cards = page.GetComponentsInChildren<CommanderUI>();
+        Assert.DoesNotContain(cards, c => ("\n" + c.Perks[0].text).Contains("\n:")); // each perk line has its header
         Assert.True(cards[0].SelectButton.gameObject.activeSelf);
         Assert.True(cards[1].HardCurrencyButton.gameObject.activeSelf);
         Assert.True(cards[2].LevelRequiredButton.gameObject.activeSelf);
@@ -391,6 +394,14 @@ public class HubTests
         shop.NextButton = next;
         shop.gameObject.SetActive(true);
         return shop;
+    }
+
+    // A text inside a list row prefab, so each copied row has its own.
+    private static Text Label(Component row)
+    {
+        Text text = TestHost.Add<Text>("Label");
+        text.transform.SetParent(row.transform);
+        return text;
     }
 
     // A button inside a list row prefab, so each copied row has its own.
