@@ -256,20 +256,26 @@ public class EconomyTests
         Assert.Equal(5, account.IAPCurrency);
         Assert.Equal(1000, account.HardCurrencyProperty.Property);
 
-        // The golden chest and the charlatan ship are sold for their shown gem price.
-        Make<TreasureSceneLoaderUI>("Window", new GameObject("TreasureWindow"));
+        // The charlatan ship and the golden chest are sold for their shown gem price.
+        var window = new GameObject("TreasureWindow");
+        window.SetActive(false);
+        Make<TreasureSceneLoaderUI>("Window", window);
         Text chestPrice = Ui<Text>(), shipPrice = Ui<Text>();
         var chest = Make<TreasurePack>("ProductId", "chest_golden", "PriceText", chestPrice);
         var ship = Make<ShipPack>("ProductId", "ship_charlatans_lust", "PriceText", shipPrice);
         Engine.Step();
         Assert.Equal("125", chestPrice.text);
         Assert.Equal("200", shipPrice.text);
-        account.IapCurrencyProperty.Property = 325;
-        chest.Purchase();
-        Assert.Equal(200, account.IAPCurrency);
+        account.IapCurrencyProperty.Property = 324;
         ship.Purchase();
-        Assert.Equal(0, account.IAPCurrency);
+        Assert.Equal(124, account.IAPCurrency);
         Assert.True(Singleton<Database>.Instance.GetShipData("Charlatans_Lust").GetShipStats().Unlocked);
+        chest.Purchase(); // a gem short
+        Assert.Equal(124, account.IAPCurrency);
+        Assert.False(window.activeSelf);
+        account.IapCurrencyProperty.Property = 125;
+        chest.Purchase(); // the chest opens (its gems, if any, are paid at once)
+        Assert.True(window.activeSelf);
     }
 
     [Fact]
