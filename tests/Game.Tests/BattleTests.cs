@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using WelbeVel;
 using Xunit;
@@ -16,7 +17,7 @@ public class BattleTests
         cam.transform.position = new Vector3(0f, 300f, -200f);
         cam.transform.LookAt(Vector3.zero);
         TestHost.Add<SpawnManager>();
-        TestHost.Add<GameManager>();
+        TestHost.Add<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
         return UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/Player")).GetComponent<Player>();
     }
 
@@ -62,7 +63,7 @@ public class BattleTests
         go.SetActive(false);
         go.transform.position = at;
         go.AddComponent<EnemyHealth>();
-        go.AddComponent<Death>();
+        go.AddComponent<GroundDeath>();
         var fort = go.AddComponent<GroundEnemySettlement>();
         fort.shipData = Singleton<Database>.Instance.GetEnemy("Test").Prefab.GetComponent<ShipObject>();
         var zone = new GameObject("Range");
@@ -232,6 +233,24 @@ public class BattleTests
         input.PressFire();
         Assert.True(Engine.RunUntil(() => hull.CurrentHealth < afterFirst, 30));
         Assert.Equal(afterFirst - 4.1f / 5f / 2f, hull.CurrentHealth, 3);
+
+        // Chain shot (the ammo picker's choice) flies and spends its charge.
+        var account = Singleton<Account>.Instance;
+        account.AddAddAmmo(ProjectileType.Chain, 1);
+        account.AddAddAmmo(ProjectileType.MortarBall, 1);
+        EventManager.AmmoTypeChanged(ProjectileType.Chain);
+        Engine.RunFrames((int)(reload / Engine.FrameStep));
+        input.PressFire();
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StraightShell>().Any(s => s.name.StartsWith("Chain")), 30));
+        Assert.Equal(0, account.AmmoAmounts.Property[ProjectileType.Chain]);
+
+        // The mortar, aimed by a touch on the foe, sends its ten shells.
+        EventManager.UseSpecialWeapon(ProjectileType.MortarBall);
+        EventManager.AmmoTypeChanged(ProjectileType.MortarBall);
+        EventManager.TouchInputBattleMap(Camera.main.WorldToScreenPoint(foe.transform.position));
+        Engine.RunFrames((int)(reload / Engine.FrameStep));
+        input.PressFire();
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StraightShell>().Count(s => s.name.StartsWith("MortarBall")) == 10, 60));
     }
 
     [Fact]
@@ -242,7 +261,8 @@ public class BattleTests
         var hit = player.GetComponent<PlayerHealth>();
         var fort = NewFort(new Vector3(30f, 0f, -150f), 200f);
         Assert.True(Engine.RunUntil(() => hit.lastAttacker == fort.transform, 150));
-        UnityEngine.Object.Destroy(fort.gameObject);
+        fort.GetComponent<EnemyHealth>().TakeDamage(1000f, ProjectileType.Cannonball);
+        Assert.True(Engine.RunUntil(() => fort == null, 10));
 
         var ally = UnityEngine.Object.Instantiate(Singleton<Database>.Instance.GetEnemy("Ally").Prefab, new Vector3(60f, 0f, 0f), Quaternion.identity);
         var foe = NewFoe(new Vector3(-90f, 0f, 0f));
@@ -254,5 +274,16 @@ public class BattleTests
         ally.GetComponentInChildren<BehaviorEventListener>().ShipAttack(foe.transform);
         Assert.True(Engine.RunUntil(() => foeHull.lastAttacker == ally.transform, 90));
         Assert.True(foeHull.CurrentHealth < foeHull.StartHealth);
+
+        // A shell on the ally turns it hostile; its sinking is reported as the ally's loss.
+        Transform lost = null;
+        EventManager.GenericDelegate<Transform> onLost = t => lost = t;
+        EventManager.OnAllyKilled += onLost;
+        var allyHull = ally.GetComponent<EnemyHealth>();
+        allyHull.TakeDamage(1f, ProjectileType.Cannonball);
+        Assert.Equal(StoryEnemyState.Hostile, ally.GetComponent<StoryAlly>().state);
+        allyHull.TakeDamage(allyHull.CurrentHealth, ProjectileType.Cannonball);
+        EventManager.OnAllyKilled -= onLost;
+        Assert.Same(ally.transform, lost);
     }
 }
