@@ -631,7 +631,7 @@ public class EconomyTests
         Assert.Equal(2, fails.Count);
         Assert.All(fails, m => Assert.Contains("PaymentDeclined", m));
 
-        // The store screen's Packs tab lists the starter pack's gold and both its ammo amounts.
+        // The store screen: its Packs tab lists the starter pack's gold and both its ammo amounts.
         var screen = new GameObject("Store");
         screen.SetActive(false);
         var tabs = screen.AddComponent<UISwitchMenu>();
@@ -640,7 +640,8 @@ public class EconomyTests
         object[] fields = { "PurchaseBtn", Ui<UIButton>(), "BookKeeper", Ui<Image>(), "BookKeeperText", Ui<Text>(),
             "BookKeeperColors", new List<Color32>(new Color32[5]), "BookKeeperTexts", new List<string>(new string[5]),
             "BookKeeperTabs", new List<GameObject>(System.Array.ConvertAll(new int[5], i => new GameObject("Tab"))),
-            "StartIAP", new List<WelbeVel.IAP.Products.IAPProduct> { null, null, null, store.GetProduct("starter_pack"), null },
+            "StartIAP", new List<WelbeVel.IAP.Products.IAPProduct> { store.GetProduct("ship_charlatans_lust"), store.GetProduct("gems_small"),
+                store.GetProduct("gold_small"), store.GetProduct("starter_pack"), null },
             "PreviewImage", Ui<Image>(), "PreviewRawImage", Ui<RawImage>(), "PreviewText", Ui<Text>(), "PreviewPrice", Ui<Text>(),
             "PreviewTitle", Ui<Text>(), "Preview3D", Ui<Spin3DObject>(), "PreviewShipStatsObject", new GameObject("ShipStats"),
             "PreviewBonusContainer", Ui<Image>(), "PreviewBonusImage", Ui<Image>(), "PreviewBonusText", Ui<Text>(),
@@ -655,30 +656,13 @@ public class EconomyTests
         Engine.RunFrames(5);
         Assert.Equal(gems + 50, account.IAPCurrency);
 
-        // The store preview's Buy asks for the product its tab shows, whichever tab chose a product last.
+        // The preview's Buy asks for the product its tab shows, whichever tab chose a product last.
         var asked = new List<string>();
         store.OnFail.AddListener((msg, p) => asked.Add(p.ID));
-        var panel = new GameObject("StorePreview");
-        panel.SetActive(false);
-        var tabs = panel.AddComponent<UISwitchMenu>();
-        tabs.UIButtons = new[] { Ui<UIButton>(), Ui<UIButton>(), Ui<UIButton>() };
-        var preview = panel.AddComponent<IAPPurchaceInfo>();
-        foreach (string image in new[] { "PreviewImage", "PreviewBonusContainer", "PreviewBonusImage", "BookKeeper" }) Set(preview, image, Ui<Image>());
-        foreach (string text in new[] { "PreviewText", "PreviewPrice", "PreviewTitle", "PreviewBonusText", "PreviewBonusOnlyText", "BookKeeperText" }) Set(preview, text, Ui<Text>());
-        Set(preview, "PreviewRawImage", Ui<RawImage>());
-        Set(preview, "PurchaseBtn", Ui<UIButton>());
-        Set(preview, "Preview3D", Ui<Spin3DObject>());
-        Set(preview, "PackItems", new GameObject("PackItems"));
-        Set(preview, "PreviewShipStatsObject", new GameObject("ShipStats"));
-        Set(preview, "StartIAP", new List<WelbeVel.IAP.Products.IAPProduct> { store.GetProduct("ship_charlatans_lust"), store.GetProduct("gems_small"), store.GetProduct("gold_small") });
-        Set(preview, "BookKeeperColors", new List<Color32> { Color.white, Color.white, Color.white });
-        Set(preview, "BookKeeperTexts", new List<string> { "Ships", "Gems", "Gold" });
-        Set(preview, "BookKeeperTabs", new List<GameObject> { new GameObject("Ships"), new GameObject("Gems"), new GameObject("Gold") });
-        panel.SetActive(true);
         foreach (int tab in new[] { 0, 1, 2, 1 }) TestHost.Tap(tabs.UIButtons[tab].gameObject);
-        TestHost.Tap(preview.PurchaseBtn.gameObject);
+        TestHost.Tap(info.PurchaseBtn.gameObject);
         TestHost.Tap(tabs.UIButtons[0].gameObject);
-        TestHost.Tap(preview.PurchaseBtn.gameObject);
+        TestHost.Tap(info.PurchaseBtn.gameObject);
         Engine.RunFrames(5);
         Assert.Equal(new[] { "gems_small", "ship_charlatans_lust" }, asked);
     }
