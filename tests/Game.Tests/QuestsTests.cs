@@ -115,8 +115,8 @@ public class QuestsTests
     {
         var account = Boot();
         TestHost.Add<WelbeVel.UI.MenuManager>();
-        var nassau = Singleton<Database>.Instance.GetSettlement(LocationID.Settlement_Nassau);
-        var board = Page<SettlementQuestsUI>("GovernorBoard", nassau);
+        var havanna = Singleton<Database>.Instance.GetSettlement(LocationID.Settlement_Havanna);
+        var board = Page<SettlementQuestsUI>("GovernorBoard", havanna);
         var rows = board.GetComponentsInChildren<GovernorQuestItem>();
         Assert.Equal(3, rows.Length);
         Assert.Equal(GovernorQuestItem.GovernorQuestState.Available, rows[0].CurrentState);
@@ -130,7 +130,11 @@ public class QuestsTests
         Engine.Step();
         Assert.Equal(quest.QuestID, log.questsUI[0].Quest.QuestID);
 
+        // The lumber is handed in at Nassau, from the quest's card on its active-quests page.
         account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Lumber, 10));
+        var nassau = Singleton<Database>.Instance.GetSettlement(LocationID.Settlement_Nassau);
+        Tap(Cards(Page<ActiveQuests>("ActiveQuests", nassau)).Single(c => c.gameObject.activeSelf), "TurnIn");
+        Assert.Equal(0, account.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
         board.gameObject.SetActive(false);
         board.gameObject.SetActive(true);
         Assert.Equal(GovernorQuestItem.GovernorQuestState.Claim, rows[0].CurrentState);
