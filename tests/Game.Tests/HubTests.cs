@@ -139,6 +139,7 @@ public class HubTests
         bars.gameObject.SetActive(true);
         UpgradeItemUI row = UpgradeRow(shop, rows, bars, UpgradeSlotType.Cargo, 0);
         UpgradeRow(shop, rows, bars, UpgradeSlotType.Damage, 1);
+        shop.MenuOpen(); // as the menu manager opens it: the shown ship is built
         Engine.Step();
         float hold = account.CalcUpgrade(UpgradeSlotType.Cargo);
         Assert.Equal("15", row.UpradeButton.Text.text);
@@ -152,7 +153,6 @@ public class HubTests
         Assert.Equal(85, account.HardCurrencyProperty.Property);
         Assert.Equal(1, Singleton<Database>.Instance.GetShipData("El_Gigante").GetShipStats().GetUpgrade(UpgradeSlotType.Cargo).Level);
         Assert.True(account.CalcUpgrade(UpgradeSlotType.Cargo) > hold);
-        shop.MenuOpen(); // as the menu manager opens it: the shown ship is built
         TestHost.Tap(rows.UIButtons[1].gameObject); // the damage row previews the ship's guns
     }
 

@@ -75,6 +75,8 @@ namespace WelbeVel.Garage
                 item.gameObject.name = ship.ID;
                 if (ShipPrefab == null) item.transform.SetParent(parent, false);
                 item.SpawnShip(ship.ID);
+                // Showing a ship reloads its stats: the account keeps reading the sailing ship's current ones.
+                item.OnShipStatsChanged += () => { if (item.ShipID == Account.Instance.CurrentShipId.Property) Account.Instance.CurrentShipSaveData = item.ShipSaveStats; };
                 item.gameObject.SetActive(false);
                 items.Add(item);
             }
