@@ -48,7 +48,7 @@ namespace WelbeVel.Garage
         }
 
         /// <summary>
-        /// Starts on the account's current ship and shares its save stats with the account.
+        /// Starts on the account's current ship.
         /// </summary>
         protected override void Awake()
         {
@@ -57,8 +57,6 @@ namespace WelbeVel.Garage
             {
                 int current = Items.FindIndex(x => x.ShipID == Account.Instance.CurrentShipId.Property);
                 _currentItemIndex = Mathf.Max(current, 0);
-                // The account reads the sailing ship's stats from the shown one, so upgrades made here count at once.
-                if (current >= 0) Account.Instance.CurrentShipSaveData = Items[current].ShipSaveStats;
             }
         }
 
@@ -75,7 +73,8 @@ namespace WelbeVel.Garage
                 item.gameObject.name = ship.ID;
                 if (ShipPrefab == null) item.transform.SetParent(parent, false);
                 item.SpawnShip(ship.ID);
-                // Showing a ship reloads its stats: the account keeps reading the sailing ship's current ones.
+                // Showing a ship reloads its stats: the account reads the sailing ship's stats from the shown one,
+                // so upgrades made here count at once.
                 item.OnShipStatsChanged += () => { if (item.ShipID == Account.Instance.CurrentShipId.Property) Account.Instance.CurrentShipSaveData = item.ShipSaveStats; };
                 item.gameObject.SetActive(false);
                 items.Add(item);

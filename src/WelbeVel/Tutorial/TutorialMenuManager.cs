@@ -274,7 +274,8 @@ namespace WelbeVel.Tutorial
         {
             if (menu != null)
             {
-                currentMenu = menuState == MenuState.Open ? menu : currentMenu == menu ? null : currentMenu;
+                if (menuState == MenuState.Open) currentMenu = menu;
+                else if (currentMenu == menu) currentMenu = null;
                 menu.MenuState = menuState;
 
                 // Shared with MenuManager: the holder is shown before the Open event runs, so
