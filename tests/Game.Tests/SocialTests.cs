@@ -170,7 +170,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void MatchMakingCancelledGoesBackAndWithNoOpponentShowsSetupFailed()
+    public void MatchMakingCancelledGoesBackAndWithNoOpponentShowsSetupFailedWithAWayBack()
     {
         Boot("Database", "Account", "LoadingScreen", "LoadInScenes");
         var ui = OpenMatchMaker();
@@ -189,6 +189,12 @@ public class SocialTests
         Assert.Equal(NetworkGameHandler.GameState.SetupFailed, NetworkGameHandler.Instance.gameState);
         Assert.Equal("SetupFailed", menus.CurrentMenuName);
         Assert.False(NetworkGameHandler.IsConnected);
+
+        TestHost.Tap(ui.transform.Find("SetupFailed/Back").gameObject);
+        Assert.Equal(NetworkGameHandler.GameState.Aborted, NetworkGameHandler.Instance.gameState);
+        Assert.Equal("Lobby", menus.CurrentMenuName);
+        TestHost.Tap(ui.transform.Find("Lobby/Play").gameObject);
+        Assert.Equal("Searching", menus.CurrentMenuName);
     }
 
     [Fact]
