@@ -57,6 +57,11 @@ public class AmmoTypes : MonoBehaviour {
 		var slot = AmmoSlots.Find(x => x.Type == type);
 		if(slot != null) {
 
+			// An amount of -1 means unlimited, so nothing is used up.
+			if(slot.Amount == -1) {
+				return;
+			}
+
 			// Fireball and Chain always use one per shot, whatever amount is reported.
 			if(type == ProjectileType.Fireball || type == ProjectileType.Chain) {
 				slot.Amount = Mathf.Max(slot.Amount - 1, 0);
