@@ -16,6 +16,8 @@ public class AudioSequencePlayer : MonoBehaviour
 
 	private int PlayIndex = 0;
 
+	private Coroutine checkTimeRoutine;
+
 	public bool PlayOnAwake = true;
 
 	void Awake()
@@ -47,6 +49,11 @@ public class AudioSequencePlayer : MonoBehaviour
 	public void Stop()
 	{
 		PlayIndex = 0;
+		if (checkTimeRoutine != null)
+		{
+			StopCoroutine(checkTimeRoutine);
+			checkTimeRoutine = null;
+		}
 		source.Stop();
 	}
 
@@ -57,16 +64,20 @@ public class AudioSequencePlayer : MonoBehaviour
 
 		source.clip = playData.Clip;
 
-		StopCoroutine(CheckTime());
+		if (checkTimeRoutine != null)
+		{
+			StopCoroutine(checkTimeRoutine);
+			checkTimeRoutine = null;
+		}
 
 		// A negative EndFrame waits for the full clip length; a looping entry never advances.
 		if (!playData.Loop && playData.EndFrame < 0f)
 		{
-			StartCoroutine(CheckTime());
+			checkTimeRoutine = StartCoroutine(CheckTime());
 		}
 		else if(!playData.Loop)
 		{
-			StartCoroutine(CheckTime(playData.EndFrame));
+			checkTimeRoutine = StartCoroutine(CheckTime(playData.EndFrame));
 		}
 		else
 		{
