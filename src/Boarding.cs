@@ -91,6 +91,7 @@ public class Boarding : MonoBehaviour {
         }
 
         else {
+            active = false;
             ToggleWindow(false);
         }
     }
