@@ -49,8 +49,8 @@ public class BossSliderUI : MonoBehaviour
                 // Clamped so overkill or overheal keeps the fill within 0 to 1.
                 BossSlider.fillAmount = Mathf.Clamp01(_BossEnemyHealth.CurrentHealth / _BossEnemyHealth.StartHealth);
                 BossName.text = "Enemy Boss: " + _BossEnemy.Data.UIFriendlyName;
-                // Ends with HideObject active only at exactly zero fill.
-                HideObject.SetActive((BossSlider.fillAmount == 0));
+                // Ends with HideObject active only while fill is above zero.
+                HideObject.SetActive((BossSlider.fillAmount > 0));
             }
         }
     }
