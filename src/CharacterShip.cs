@@ -141,7 +141,7 @@ public class CharacterShip : Ship
     /// </summary>
     protected virtual void InitializeShip(ShipObject obj)
     {
-        ShipDataObject init = obj.ShipData;
+        ShipDataObject init = obj != null ? obj.ShipData : null;
         if (init == null)
             return;
         Transform parent = SpawnParent != null ? SpawnParent : transform;
@@ -386,6 +386,7 @@ public class CharacterShip : Ship
             Gun instanceG = instance.GetComponent<Gun>();
             fireable.Guns.Add(instanceG);
         }
+        fireable.OnMyGunUpdated();
     }
 
     protected virtual void ToggleTargetInCone(bool state, bool doFade)

@@ -76,6 +76,8 @@ public class Enemy : EnemyShip
 
     protected override void InitializeShip(ShipObject obj)
     {
+        if (obj == null)
+            return;
         // Must be set before base.InitializeShip, which calls GetGunValues and the other
         // overrides.
         shipData = obj.EnemyData as EnemyShipData;

@@ -110,7 +110,7 @@ public class GroundEnemySettlement : GroundEnemy
     /// </summary>
     protected override void InitializeShip(ShipObject obj)
     {
-        ShipDataObject enemyData = obj.EnemyData;
+        ShipDataObject enemyData = obj != null ? obj.EnemyData : null;
 
         if (enemyData == null)
         {

@@ -301,6 +301,8 @@ public class Player : PlayerShip
 
     protected override void InitializeShip(ShipObject obj)
     {
+        if (obj == null)
+            return;
         ShipDataObject data = obj.ShipData;
         // The cast happens before base initialization; a non-player data object makes the cast
         // throw before the error log is reached.

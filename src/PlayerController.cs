@@ -61,6 +61,8 @@ public class PlayerController : PlayerShip
 
     protected override void InitializeShip(ShipObject obj)
     {
+        if (obj == null)
+            return;
         base.InitializeShip(obj);
         ShipDataObject data = obj.ShipData;
         for (int i = 0; i < data.GunSlots.Count; i++)
