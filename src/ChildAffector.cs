@@ -76,12 +76,12 @@ public class ChildAffector : MonoBehaviour {
             RectTransform rt = images[i].transform as RectTransform;
 
             rt.localScale = new Vector3(ScaleFrom, ScaleFrom, 1);
-            rt.DOScale(1, FlashToDuration).SetDelay(i * ChildDelay).SetEase(Ease.Linear);
-            images[i].DOColor(FlashToColor, FlashToDuration).SetDelay(i * ChildDelay);
+            rt.DOScale(1, FlashToDuration).SetDelay(i * ChildDelay).SetEase(Ease.Linear).SetUpdate(true);
+            images[i].DOColor(FlashToColor, FlashToDuration).SetDelay(i * ChildDelay).SetUpdate(true);
 
             // The fade starts after FlashToDuration plus i*EndDelay; e.g. duration 1, EndDelay 1,
             // child 2 starts at 3s.
-            images[i].DOColor(EndColor, ToEndDuration).SetDelay(FlashToDuration + (EndDelay * i));
+            images[i].DOColor(EndColor, ToEndDuration).SetDelay(FlashToDuration + (EndDelay * i)).SetUpdate(true);
         }
 
         // Waits EndDelay*count+ToEndDuration in real time; with 3 children, 1 and 1 that is 4s.
