@@ -63,11 +63,11 @@ public class Circus : MonoBehaviour
 
     void Update()
     {
-        // LastFeedTime is never updated here, so once the interval passes, feeding repeats every
-        // frame.
+        // LastFeedTime is updated here, so feeding happens once per interval.
         if(LastFeedTime + TimeBetweenFeeding <= Time.time)
         {
             FeedAnimals();
+            LastFeedTime = (int)Time.time;
         }
 
         PlayWithAnimals();
@@ -117,9 +117,8 @@ public class Circus : MonoBehaviour
 
             if (i + 1 == Animals.Length)
             {
-                // Resetting i at the last slot restarts the scan instead of leaving the loop, so
-                // this loop does not end.
-                i = 0;
+                // The last slot has been checked, so leave the loop.
+                break;
             }
         }
     }
