@@ -67,6 +67,7 @@ public abstract class CommanderBase : MonoBehaviour
     }
 
 
+    [System.Serializable]
     public class CommanderText
     {
         public UpgradeSlotType UpgradeSlotType;
