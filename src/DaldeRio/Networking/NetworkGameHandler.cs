@@ -395,6 +395,7 @@ namespace DaldeRio.Networking
             {
                 Debug.Log("NetworkGameHandler: CLEAN UP");
                 NetworkGameObjects.Cleanup();
+                gamePlayers.Clear();
                 multiplayerClient.LeaveRoom();
                 OnMessageReceived = null;
 
@@ -605,7 +606,7 @@ namespace DaldeRio.Networking
         // Game State Handling
         protected void SwitchGameState(GameState newGameState)
         {
-            gameState = newGameState;
+            gs = newGameState;
             OnGameStateChanged(newGameState);
             if (OnStateChanged != null)
                 OnStateChanged(newGameState);
