@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 using UnityEngine;
 
@@ -331,12 +332,33 @@ namespace DaldeRio.Networking
 
             if (Instance != null && Instance.instantiatedObjects.TryGetValue(id, out obj))
             {
-                obj.SendMessage(method, parameters);
+                if (parameters.Length == 0 || !InvokeRpc(obj, method, parameters))
+                    obj.SendMessage(method, parameters);
             }
             else
             {
                 Debug.LogError("Key: " + id + " is not present in Instantiated Objects");
             }
+        }
+
+        private static bool InvokeRpc(NetworkGameObject obj, string method, object[] parameters)
+        {
+            bool invoked = false;
+            foreach (MonoBehaviour mb in obj.GetComponents<MonoBehaviour>())
+            {
+                if (mb == null)
+                    continue;
+                foreach (MethodInfo mi in mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (mi.Name == method && mi.GetParameters().Length == parameters.Length)
+                    {
+                        mi.Invoke(mb, parameters);
+                        invoked = true;
+                        break;
+                    }
+                }
+            }
+            return invoked;
         }
 
         public void SendRPC(string id, string method, object[] parameters)
