@@ -62,10 +62,10 @@ namespace DaldeRio.Networking
         }
 
         public char ReadChar() {
-            // Needs two bytes but moves the offset by only one.
+            // Needs two bytes and moves the offset by two.
             Require(2);
             char value = BitConverter.ToChar(data, offset);
-            offset += 1;
+            offset += 2;
             return value;
         }
 
