@@ -305,6 +305,10 @@ namespace DaldeRio.Networking {
                 // throttling.
                 if (syncType == SyncType.Rigidbody3D)
                 {
+                    curPos = _transform.localPosition;
+                    curEuler = _transform.localEulerAngles;
+                    curVelocity = rigidBody.velocity;
+                    curAngularVelocity = rigidBody.angularVelocity;
                     // Evaluated first so the velocity check always runs, not skipped by the
                     // short-circuit of the following condition.
                     var isVelocityChanged = this.VelocityChanged ();
@@ -454,12 +458,12 @@ namespace DaldeRio.Networking {
             lastPos = targetSyncPosition;
             // Lerping from the current position with a growing fraction eases in, covering more of
             // the remaining gap each frame until the fraction hits 1.
-            _transform.position = Vector3.Lerp (_transform.position, targetSyncPosition, interpolationFraction);
+            _transform.localPosition = Vector3.Lerp (_transform.localPosition, targetSyncPosition, interpolationFraction);
         }
 
         private void InterpolateRotation ()
         {
-            transform.rotation = Quaternion.Lerp (_transform.rotation, targetSyncQuaternion, interpolationFraction);
+            _transform.localRotation = Quaternion.Lerp (_transform.localRotation, targetSyncQuaternion, interpolationFraction);
         }
 
         private void InterpolateRigidBody3D ()
