@@ -57,7 +57,7 @@ namespace DaldeRio.Networking
 			// match still advances the shared reader.
 			byte msgID = reader.ReadByte();
 
-			if (msgID == MessageID) {
+			if (msgID == MessageID && senderID == PlayerID) {
 				ReceiveBytes(reader);
 
 				if (OnValueChanged != null) {
