@@ -338,10 +338,12 @@ public class Database : Singleton<Database> {
       obj = Ships.Find( x => x.ID == ID );
     }
 
-    // After this log, InitShip is still called with a null object and throws. Most getters below
-    // follow the same pattern.
-    if( obj == null )
+    // After this log, null is returned without calling InitShip. Most getters below still call
+    // their init with a null object and throw.
+    if( obj == null ) {
       Debug.LogError( "Unable to find Ship: " + ID );
+      return null;
+    }
 
     InitShip( obj );
 
