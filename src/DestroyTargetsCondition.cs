@@ -126,6 +126,11 @@ public class DestroyTargetsCondition : ObjectiveCondition
 
     private void TargetsReachedDestination(Transform target)
     {
+        if (!_active)
+        {
+            return;
+        }
+
         // Only transforms belonging to this objective count as deliveries.
         Transform targetTransform = Array.Find(targets, x => x == target);
 
