@@ -45,10 +45,12 @@ public class DialogueData : ScriptableObject
                     {
                         if(match.Value == string.Empty){continue;}
                         dialogue = new Dialogue();
-                        // Unlike the no-match branch below, this path assumes the character was
-                        // found.
+                        // Like the no-match branch below, name and sprite are set only when the
+                        // character was found.
+                        if(character != null){
                         dialogue.Name = character.Name;
                         dialogue.Sprite = character.Sprite;
+                        }
 
                         dialogue.Text = WordsReplace(match.Value, wordReplace);
 
@@ -94,8 +96,11 @@ public class DialogueData : ScriptableObject
             else
             {
                 dialogue = new Dialogue();
-                dialogue.Name     = character.Name;
-                dialogue.Sprite   = character.Sprite;
+                if (character != null)
+                {
+                    dialogue.Name     = character.Name;
+                    dialogue.Sprite   = character.Sprite;
+                }
                 dialogue.Text     = localizedText;
 
                 if (Dialogues[i].RichText)
