@@ -287,14 +287,13 @@ public class DynamicMission : Mission
 
         int itemLevel = Account.Instance.GetItemLevel();
         float itemLevelModifier = 1 - Mathf.Clamp01((float)itemLevel / 200);
-        // addLevel is stored, so this reduction is applied again on every add, and each later add
-        // gets a lower or equal level.
-        addLevel = Mathf.RoundToInt(addLevel * (1 - itemLevelModifier * 0.85f));
+        // The reduced level is kept local, so addLevel stays the same for every add.
+        int adjustedLevel = Mathf.RoundToInt(addLevel * (1 - itemLevelModifier * 0.85f));
 
-        float dynamicDifficulty = GetDynamicDifficulty(addLevel);
+        float dynamicDifficulty = GetDynamicDifficulty(adjustedLevel);
 
         float attack = 3 * (dynamicDifficulty + 1) + (dynamicDifficulty * 3);
-        float defense = 3 * (dynamicDifficulty + 1) + (7 + 0.1f * addLevel) * addLevel;
+        float defense = 3 * (dynamicDifficulty + 1) + (7 + 0.1f * adjustedLevel) * adjustedLevel;
         float health_ = (defense);
         float speed = Mathf.Min(20 + 0.2f * dynamicDifficulty, 50);
 
