@@ -392,10 +392,11 @@ public class EquipmentManager : ItemManager
 		}
 		else
 		{
+			curInventory = null;
 			Stats.ResetPreview();
 		}
 		// A preview shows only when the selected slot and the inventory item share a type.
-		if (curEquipment != null && curEquipment.Type == curInventory.Type)
+		if (curEquipment != null && curInventory != null && curEquipment.Type == curInventory.Type)
 		{
 			int[] deltaStats = GetDeltaStats(curEquipment, curInventory);
 			Stats.SetPreview(deltaStats[0], deltaStats[1], deltaStats[2]);
