@@ -28,8 +28,8 @@ public class FeedbackButton : MonoBehaviour
 
         string subject = "Feedback " + Application.productName;
 
-        // Subject and body go into the mailto link without URL encoding, so spaces and line breaks
-        // pass through as raw characters.
-        Application.OpenURL("mailto:" + Email + "?subject=" + subject + "&body=" + body);
+        // Subject and body are URL encoded before going into the mailto link, so spaces and line breaks
+        // are kept.
+        Application.OpenURL("mailto:" + Email + "?subject=" + System.Uri.EscapeDataString(subject) + "&body=" + System.Uri.EscapeDataString(body));
     }
 }
