@@ -33,10 +33,9 @@ public class FriendButton : MonoBehaviour
     public void Init(IUserProfile profile)
     {
         _name.text = profile.userName;
-        // Assigns to the material's texture, which in Unity instantiates a per-image material
-        // copy.
+        // Shows the profile picture through a per-image sprite, leaving the shared UI material untouched.
         if (profile.image != null)
-            _profileImage.material.mainTexture = profile.image;
+            _profileImage.sprite = Sprite.Create(profile.image, new Rect(0, 0, profile.image.width, profile.image.height), new Vector2(0.5f, 0.5f));
 
         _id = profile.id;
     }

@@ -164,6 +164,11 @@ namespace UnityEngine
 
         public Sprite() { }
 
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { m_Texture = texture, m_Rect = rect };
+        }
+
         public Texture2D texture => m_Texture;
         public Rect rect => m_Rect;
     }
