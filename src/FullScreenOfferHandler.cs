@@ -161,12 +161,12 @@ public class FullScreenOfferHandler : SimpleSingleton
             else
             {
                 Offers[indexVal].SetActive(true);
+                // Close callbacks are wired only when a default offer exists.
+                offerActive = DefaultOffer != null;
             }
 
-            // The time is recorded and the offer marked active even when no offer object could be
-            // shown.
+            // The time is recorded even when no offer object could be shown.
             lastShownTime = Time.realtimeSinceStartup;
-            offerActive   = true;
         }
     }
 
