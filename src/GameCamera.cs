@@ -133,8 +133,8 @@ public class GameCamera : RCCCamera
         switch (rotateControlInput)
         {
             case ControlType.Tilt:
-                delta = curY + 1;
                 speedMultiplier = .4f;
+                delta = curY - baseY + speedMultiplier;
                 input = speedMultiplier;
                 lerpedInput = Mathf.Clamp(delta / speedMultiplier - 1, -input, input);
                 sign = Mathf.Sign(lerpedInput);
