@@ -119,7 +119,7 @@ internal class GameSparksLocalUser : ILocalUser, IUserProfile
 			foreach (GameSparks.Api.Responses.ListGameFriendsResponse._Player player in response.Friends) {
 				IUserProfile userProfile = new GameSparksLocalUser(
 					player.Id,
-					(((player.ExternalIds.BaseData)["FB"])).ToString(),
+					(player.ExternalIds != null && player.ExternalIds.BaseData != null && player.ExternalIds.BaseData.ContainsKey("FB")) ? (((player.ExternalIds.BaseData)["FB"])).ToString() : null,
 					player.DisplayName,
 					true,
 					player.Online == boxedTrue ? UserState.Online : UserState.Offline
