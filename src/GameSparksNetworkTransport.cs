@@ -648,9 +648,9 @@ public class GameSparksNetworkTransport : ITransport
    {
       var ids = GetConnectedParticipantGlobalIds();
 
-      // Keys of _connectedPlayers are peer ids, and they are compared here with the local
-      // GlobalUserId; this throws when _selfPlayer is null.
-      return ids.FindAll(players => { return !players.Equals(_selfPlayer.GlobalUserId); });
+      // Keys of _connectedPlayers are peer ids, so opponents are taken from the connected
+      // players other than the local player and returned by their GlobalUserId.
+      return _connectedPlayers.Values.Where(player => player != _selfPlayer).Select(player => player.GlobalUserId).ToList();
    }
 
    public System.Action<string> onLogEvent { get; set; }
@@ -703,7 +703,7 @@ public class GameSparksNetworkTransport : ITransport
    public void RequestLastClanChatMessages(int entryCount) {
       new ListTeamChatRequest ()
       .SetEntryCount (entryCount)
-      .SetTeamId (ClanTeamKey)
+      .SetTeamType (ClanTeamKey)
       .Send ((response) => {
          if(response.HasErrors) {
             Debug.LogError ("GameSparksTransport: Error while requesting clan chat entries! " + response.JSONString);
@@ -1109,9 +1109,9 @@ public class GameSparksNetworkTransport : ITransport
                                                             participant.DisplayName);
 
             _matchedPlayers.Add(participant.Id, networkPlayer);
-            // Only the first match for the local id becomes _selfPlayer; it stays set until
-            // LeaveRoom clears it on success.
-            if (_selfPlayer == null && _globalUserId == participant.Id)
+            // The entry for the local id becomes _selfPlayer, replacing any player kept from an
+            // earlier match; it stays set until LeaveRoom clears it on success.
+            if (_globalUserId == participant.Id)
             {
                _selfPlayer = networkPlayer;
             }
@@ -1142,7 +1142,7 @@ public class GameSparksNetworkTransport : ITransport
             Debug.Log("Player script data: " + participant.ScriptData);
 
             _matchedPlayers.Add(participant.Id, networkPlayer);
-            if (_selfPlayer == null && _globalUserId == participant.Id)
+            if (_globalUserId == participant.Id)
             {
                _selfPlayer = networkPlayer;
             }

@@ -143,6 +143,7 @@ namespace GameSparks.Api.Requests
     {
         public ListTeamChatRequest SetEntryCount(long entryCount) { return Set("entryCount", entryCount); }
         public ListTeamChatRequest SetTeamId(string teamId) { return Set("teamId", teamId); }
+        public ListTeamChatRequest SetTeamType(string teamType) { return Set("teamType", teamType); }
     }
 
     public class LogEventRequest : GSTypedRequest<LogEventRequest, LogEventResponse>
