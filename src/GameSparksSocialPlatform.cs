@@ -57,7 +57,12 @@ public class GameSparksSocialPlatform : ISocialPlatform {
 
 
     public void LoadScores ( string leaderboardID, Action<IScore [ ]> callback ) {
-        _gameSparksLeaderboard.LoadScores (null);
+        _gameSparksLeaderboard.id = leaderboardID;
+        _gameSparksLeaderboard.LoadScores ( success => {
+            if(callback != null) {
+                callback ( _gameSparksLeaderboard.scores );
+            }
+        } );
     }
 
 
@@ -98,7 +103,7 @@ public class GameSparksSocialPlatform : ISocialPlatform {
 
     public void LoadScores ( ILeaderboard board, Action<bool> callback ) {
         
-        _gameSparksLeaderboard.LoadScores ( null );
+        _gameSparksLeaderboard.LoadScores ( callback );
     }
 
 
