@@ -93,7 +93,7 @@ public class GamesSparksAchievements
 						null, // Texture2D
 						description, // Shown after achievemnt has been unlocked
 						description, // Shown before achievemnt has been unlocked
-						achievementRaw.Earned.Value,
+						achievementRaw.Earned.GetValueOrDefault(), // hidden: carries the earned state AchievementInfoBox shows
 						0
 					);
 					
