@@ -268,7 +268,8 @@ public class GaragePlayer : CharacterShip, IGarageItem
                 ShipSaveStats.SkinId != "Default")
             {
                 Database.Skin skin = Singleton<Database>.Instance.GetSkin(ShipSaveStats.SkinId);
-                ShipInfo.MeshRenderer.sharedMaterial = skin.Material;
+                if (skin != null)
+                    ShipInfo.MeshRenderer.sharedMaterial = skin.Material;
             }
 
             if (ShipInfo.MeshRenderer != null)

@@ -347,7 +347,8 @@ public class Player : PlayerShip
             {
                 Database.Skin skin = Singleton<Database>.Instance.GetSkin(ShipSaveStats.SkinId);
 
-                ShipInfo.MeshRenderer.sharedMaterial = skin.Material;
+                if (skin != null)
+                    ShipInfo.MeshRenderer.sharedMaterial = skin.Material;
             }
         }
     }

@@ -252,7 +252,7 @@ namespace WelbeVel.Hub
 
                 item = Singleton<Database>.Instance.GetSkin(_unLockedItem[i]);
 
-                if (GarageMenu.CurrentItem.PlayerShipData.ShipClass == item.ShipClass)
+                if (item != null && GarageMenu.CurrentItem.PlayerShipData.ShipClass == item.ShipClass)
                 {
                     _unlockedSkins.Add(item);
                 }
