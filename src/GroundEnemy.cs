@@ -85,7 +85,7 @@ public class GroundEnemy : CharacterShip
     }
 
     /// <summary>
-    /// Any hit disables every fireable and hides its guns, not just a killing hit.
+    /// Only a killing hit disables every fireable and hides its guns.
     /// </summary>
     protected override void OnTakenDamage()
     {
@@ -93,6 +93,10 @@ public class GroundEnemy : CharacterShip
         if (!health.IsAlive())
         {
             StopCoroutine("RepeatingFireCommand");
+        }
+        else
+        {
+            return;
         }
         int i = 0;
         for (int count = fireables.Length; i < count; ++i)
