@@ -28,9 +28,19 @@ public class GroundFireable : Fireable {
 
     }
 
+    private void OnEnable() {
+        EnemyDetection detection = GetComponentInChildren<EnemyDetection>(true);
+        if (detection != null) {
+            detection.FireOnEnemy.RemoveListener(AutomaticFireOnTarget);
+            detection.FireOnEnemy.AddListener(AutomaticFireOnTarget);
+        }
+    }
+
     private void OnDisable() {
-        EnemyDetection detection = GetComponentInChildren<EnemyDetection>();
-        detection.FireOnEnemy.RemoveListener(AutomaticFireOnTarget);
+        EnemyDetection detection = GetComponentInChildren<EnemyDetection>(true);
+        if (detection != null) {
+            detection.FireOnEnemy.RemoveListener(AutomaticFireOnTarget);
+        }
     }
 
     /// <summary>
