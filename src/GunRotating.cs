@@ -55,9 +55,17 @@ public class GunRotating : Gun {
 
         //convert limit to angle offset (for left it's negative, so add)
         float xLimit = (startY > -0.01f && startY < 0.01f) ? 360f + limit.x : startY + limit.x;
+        if (xLimit < 0f) {
+            xLimit += 360f;
+        }
+
+        float yLimit = startY + limit.y;
+        if (yLimit > 360f) {
+            yLimit -= 360f;
+        }
 
         //we calculate the min and max rotation limit
-        RotationLimit = new Vector2(xLimit, startY + limit.y);
+        RotationLimit = new Vector2(xLimit, yLimit);
 
         // Inverted means the arc crosses 0/360, e.g. 320 to 40, and is clamped in two parts.
         inverted = RotationLimit.x > RotationLimit.y;
