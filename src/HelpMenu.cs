@@ -24,9 +24,13 @@ public class HelpMenu : MonoBehaviour
 
     void OnEnable()
     {
-        // Topic buttons are created on every enable without clearing old ones, so each enable adds
-        // another full set.
+        // Topic buttons are rebuilt on every enable, after the old ones are cleared.
         data = (HelpMenuObject)Resources.Load("WelbeVel/HelpMenuData");
+
+        foreach (Transform child in topicPanel.transform)
+        {
+            Destroy(child.gameObject);
+        }
 
         int topicCount = data.topics.Count;
         for (int i = 0; i < topicCount; i++)
