@@ -66,8 +66,7 @@ public class InspectorSlot : ItemSlot
             curType = data.Type;
             int value = data.GetStats(data.Level);
 
-            // Only Cannon, Sail and Hull pick a stat; any other type keeps the previous curStat,
-            // which is null on first use and makes the next line throw.
+            // Only Cannon, Sail and Hull pick a stat; any other type shows no stat.
             switch (curType)
             {
                 case EquipmentType.Cannon:
@@ -79,9 +78,12 @@ public class InspectorSlot : ItemSlot
                 case EquipmentType.Hull:
                     curStat = Health;
                     break;
+                default:
+                    curStat = null;
+                    break;
             }
 
-            curStat.SetMainText(value);
+            if (curStat != null) curStat.SetMainText(value);
         }
 
         Tier.gameObject.SetActive(hasData);
