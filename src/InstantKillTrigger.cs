@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class InstantKillTrigger : MonoBehaviour {
 
-    float damage;
+    float damage = float.MaxValue;
 
 	void Start ()
     {
@@ -18,7 +18,7 @@ public class InstantKillTrigger : MonoBehaviour {
 
         if (health != null)
         {
-            // damage is never assigned here, so it holds its default.
+            // damage is the largest float, so any Health takes enough to die.
             health.Damage(damage);
         }
     }
