@@ -40,19 +40,18 @@ public class IsShipVisibleListener : MonoBehaviour
     {
         ResetShip();
         EventManager.ShipRecycle(Currentship);
+        Currentship = null;
     }
 
     /// <summary>
-    /// Only the handler that matches the current state is subscribed, so only that one is removed.
+    /// Only one handler is subscribed at a time; both are removed so the current state need not match it.
     /// </summary>
     void ResetShip()
     {
         if (curShip == null)
             return;
-        if (VisibilityState)
-            curShip.BecameInVisible -= IsInvisible;
-        else
-            curShip.BecameVisible -= IsVisible;
+        curShip.BecameInVisible -= IsInvisible;
+        curShip.BecameVisible -= IsVisible;
     }
 
     void ToggleVisibility()
