@@ -49,15 +49,15 @@ public class LODGrouping : MonoBehaviour
 
             if (Islands != null)
             {
+                Renderer[] renderers = new Renderer[Islands.Length];
                 for (int j = 0; j < Islands.Length; j++)
                 {
-                    Renderer[] renderers = new Renderer[1];
                     Debug.Log(Islands[j].GetComponent<Renderer>());
-                    renderers[0] = Islands[j].GetComponent<Renderer>();
-                    // Screen height thresholds 1, 0.5 and 0.33; each pass overwrites the LOD, so
-                    // only the last child's renderer remains in it.
-                    lods[i] = new LOD(1.0f / (i + 1), renderers);
+                    renderers[j] = Islands[j].GetComponent<Renderer>();
                 }
+                // Screen height thresholds 1, 0.5 and 0.33; each LOD holds every child's
+                // renderer.
+                lods[i] = new LOD(1.0f / (i + 1), renderers);
             }
         }
 
