@@ -67,7 +67,8 @@ public class LeaderboardHighscore : MonoBehaviour
         if (!Social.localUser.authenticated)
         {
             // Save score for later
-            SecurePlayerPrefs.SetInt("EndlessKills", EndlessManager.Instance.TotalWaveStats.Kills);
+            if (EndlessManager.Instance.TotalWaveStats.Kills > SecurePlayerPrefs.GetInt("EndlessKills", 0))
+                SecurePlayerPrefs.SetInt("EndlessKills", EndlessManager.Instance.TotalWaveStats.Kills);
         }
 
         if (string.IsNullOrEmpty(LeaderboardID))
@@ -97,7 +98,10 @@ public class LeaderboardHighscore : MonoBehaviour
             // Reposts only when the saved local kills beat the leaderboard value.
             if (score > data.PlayerScore.value)
             {
-                PostScore();
+                Social.ReportScore(score, LeaderboardID, delegate (bool success)
+                {
+                    Debug.Log("Post score success: " + success);
+                });
             }
         });
 
