@@ -198,9 +198,9 @@ public class LevelManager : MonoBehaviour
 
       if(levels[i] < lst.Count)
       {
-        // Overwrites the stored value even when it was higher, so finishing on an easier
-        // difficulty can lower it.
-        lst[levels[i]] = (int)difficulty + 1;
+        // Keeps the stored value when it is higher, so finishing on an easier
+        // difficulty never lowers it.
+        lst[levels[i]] = Mathf.Max(lst[levels[i]], (int)difficulty + 1);
       }
       else
       {
