@@ -48,9 +48,10 @@ public class Lightning : MonoBehaviour
 
     protected void OnDisable()
     {
-        // The delayed call from DOVirtual is not stored, so a flash can still fire after disable.
+        // The delayed call from DOVirtual is stored in _lightningTween, so killing it stops the loop.
         if (_lightningTween != null) _lightningTween.Kill();
         if (_lightningObj != null) _lightningObj.gameObject.SetActive(false);
+        if (_skyBox != null) _skyBox.DOKill();
         if (_skyBox != null) _skyBox.SetFloat("_Exposure", 1);
     }
 
@@ -84,7 +85,7 @@ public class Lightning : MonoBehaviour
     protected void ShowRandomLightningFx()
     {
         _lightningObj.gameObject.SetActive(false);
-        DOVirtual.DelayedCall(Random.Range(RandomTimeMin, RandomTimeMax), new TweenCallback(ShowLightningFx));
+        _lightningTween = DOVirtual.DelayedCall(Random.Range(RandomTimeMin, RandomTimeMax), new TweenCallback(ShowLightningFx));
     }
 
     protected void OnDestroy()

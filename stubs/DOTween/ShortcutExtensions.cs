@@ -297,6 +297,11 @@ namespace DG.Tweening
             return MakeF(target, () => target.volume, v => target.volume = v, Mathf.Clamp01(endValue), duration);
         }
 
+        public static int DOKill(this Material target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
         public static Tweener DOFloat(this Material target, float endValue, string property, float duration)
         {
             return MakeF(target, () => target.GetFloat(property), v => target.SetFloat(property, v), endValue, duration);
