@@ -184,10 +184,16 @@ public class LoadInScenes : Singleton<LoadInScenes>
     }
     void UnloadMissionScenes(int mission, int campaign)
     {
-        SceneManager.UnloadSceneAsync("MissionDestroy");
+        if (SceneManager.GetSceneByName("MissionDestroy").isLoaded)
+        {
+            SceneManager.UnloadSceneAsync("MissionDestroy");
+        }
         // Unloads by lastCampaign, so it must run before the next GetSceneNames call overwrites
         // that index.
-        SceneManager.UnloadSceneAsync("Campaign" + lastCampaign);
+        if (SceneManager.GetSceneByName("Campaign" + lastCampaign).isLoaded)
+        {
+            SceneManager.UnloadSceneAsync("Campaign" + lastCampaign);
+        }
     }
     void UnloadEndless()
     {
@@ -468,9 +474,9 @@ public class LoadInScenes : Singleton<LoadInScenes>
             yield return null;
         }
 
-        // adsEnabled only turns true if the validation callback runs here. Once the remote value
-        // has been checked, it stays false.
-        bool adsEnabled = false;
+        // adsEnabled turns true if the validation callback runs here. Once the remote value
+        // has been checked, it takes the stored result.
+        bool adsEnabled = AdsEnabled != null && AdsEnabled.DidCheck && AdsEnabled.IsActive;
         if (AdsEnabled != null && !AdsEnabled.DidCheck)
         {
             AdsEnabled.OnValidate((value) =>
