@@ -82,13 +82,13 @@ public class Looting : MonoBehaviour
 
     private void SetLoot()
     {
-        // One slot more than the cargo when a bonus exists; that last slot stays null if the bonus
-        // was already claimed.
+        // One slot more than the cargo when a bonus exists; that last slot holds the bonus on every
+        // rebuild, since the loot screen may be built from a later call (after a treasure chest).
         remainingItems = new InventoryItem[PlayerData.CurrentEnemy.Cargo.Length + (bonusLoot == null ? 0 : 1)];
 
         System.Array.Copy(PlayerData.CurrentEnemy.Cargo, remainingItems, PlayerData.CurrentEnemy.Cargo.Length);
 
-        if (!bonusClaimed && bonusLoot != null)
+        if (bonusLoot != null)
         {
             remainingItems[remainingItems.Length - 1] = bonusLoot;
             bonusClaimed = true;
