@@ -91,6 +91,8 @@ public class MainQuestAcceptUI : MonoBehaviour
 
         WelbeVel.Quests.QuestManager.CheckStoryQuest();
 
+        WelbeVel.Singleton<EscapeHandler>.Instance.UnRegister(EscapeLayers.MainQuest, false);
+
         windowTween.ToggleHeader();
         ClosePanel.SetActive(false);
     }
