@@ -48,6 +48,11 @@ public class MazeWayPoints : MonoBehaviour
 
     private void MissionMapEvents_OnRequestMazePoint(Action<Transform> callback)
     {
+        // A finished maze has no point to give; the map was already told it finished.
+        if (currentCheckPoint == checkPointsLenght)
+        {
+            return;
+        }
         callback(CheckPoints[currentCheckPoint]);
     }
     /// <summary>
