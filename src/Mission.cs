@@ -137,7 +137,7 @@ public class Mission : MonoBehaviour
 
         // Set after StartCurrentObjective, so a condition that succeeds inside Begin runs
         // OnObjectiveSuccess while active is still false.
-        active = true;
+        active = CurrentObjectiveIndex < Objectives.Count;
 
         MissionEvents.MissionBegin();
     }
