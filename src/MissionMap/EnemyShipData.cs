@@ -227,8 +227,8 @@ namespace MissionMap
         /// <returns>True if the cargo contains a required resource</returns>
         public bool HasQuestItem()
         {
-            // Starts at index 1, so the first cargo entry is never checked.
-            for (int i = 1; i < Cargo.Length; i++)
+            // Gold is already removed from Cargo, so every entry is checked.
+            for (int i = 0; i < Cargo.Length; i++)
             {
                 if (QuestManager.IsItemRequiredByQuest(Cargo[i].Type))
                     return true;
