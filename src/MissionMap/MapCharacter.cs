@@ -216,9 +216,9 @@ namespace MissionMap
             // The area mask -1 allows every NavMesh area.
             NavMesh.CalculatePath(_startPoint, _endPoint, -1, path);
 
-            // When no path is found, the ship is placed at the start and faces the end point
-            // directly.
-            if (path.corners.Length == 0)
+            // When no path or only a single corner is found, the ship is placed at the start and
+            // faces the end point directly.
+            if (path.corners.Length < 2)
             {
                 _transform.position = _startPoint;
                 float angle         = Mathf.Rad2Deg * (Mathf.Atan2(_endPoint.x - _startPoint.x, _endPoint.z - _startPoint.z));
@@ -227,7 +227,7 @@ namespace MissionMap
             else
             {
                 // The integer Range is max-exclusive, so index + 1 is always a valid corner. A
-                // one-corner path still yields index 0 and reads corners[1].
+                // path here always has at least two corners.
                 int index       = UnityEngine.Random.Range(0, path.corners.Length - 1);
                 Vector3 point   = path.corners[index] + (path.corners[index + 1] - path.corners[index]) * UnityEngine.Random.Range(0f, 1f);
                 _transform.position = point;
@@ -313,8 +313,9 @@ namespace MissionMap
                 Rigidbody.velocity = pausedVelocity;
                 Rigidbody.angularVelocity = pausedAngularVelocity;
                 paused = _paused;
-                // Resuming re-issues the destination, which SetTarget skips while paused.
-                SetTarget(targetPos);
+                // Resuming re-issues a pending destination, which SetTarget skips while paused.
+                if (targetSet)
+                    SetTarget(targetPos);
             }
         }
 
