@@ -236,6 +236,7 @@ namespace MissionMap
         {
             // Forced scaling cancels a pending despawn.
             StopCoroutine("DelayPathComplete");
+            pathCoroutineStarted = false;
             MeshParent.DOScale(2.5f, .5f);
         }
 
