@@ -201,7 +201,7 @@ namespace MissionMap
         {
             yield return new WaitForSeconds(UnityEngine.Random.Range(3f, 6f));
             StartCoroutine(SpawnShip());
-            StartCoroutine(ShipSpawnDelay());
+            StartCoroutine("ShipSpawnDelay");
         }
 
         private IEnumerator SpawnShip()
@@ -588,6 +588,7 @@ namespace MissionMap
             {
                 StopCoroutine(attackingShipsSpawner);
             }
+            convoyQuest = null;
         }
 
         private void DespawnConvoyAttackers()
