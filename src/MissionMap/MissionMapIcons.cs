@@ -45,10 +45,11 @@ namespace MissionMap
 		private const float NAME_POS_Y = 0f;
 
 		/// <summary>
-		/// Holds only the value from the most recently registered location, yet it gates
-		/// quest-marker updates for every icon.
+		/// Holds only the value from the most recently registered location.
 		/// </summary>
 		private bool constantQuestRequirement;
+
+		private HashSet<MapIconUI> constantQuestIcons = new HashSet<MapIconUI>();
 
 		#region Unity Functions
 		private void OnEnable()
@@ -114,7 +115,7 @@ namespace MissionMap
 				{
 					bool containsLocation = QuestManager.IsLocationRequiredByQuest(_mapIcon.LocationID);
 
-					if (!constantQuestRequirement)
+					if (!constantQuestIcons.Contains(_mapIcon))
 					{
 						_mapIcon.QuestRect.gameObject.SetActive(QuestManager.IsLocationRequiredByQuest(_mapIcon.LocationID));
 					}
@@ -230,9 +231,13 @@ namespace MissionMap
 			_mapIcon.LocationID = location.LocationID;
 			_mapIcon.ShopData = location.ShopData;
 
-			// Overwritten on every registration, so the last location registered decides behaviour
-			// for all icons.
+			// Overwritten on every registration; each icon's own requirement is kept in
+			// constantQuestIcons.
 			constantQuestRequirement = location.ConstantQuestRequirement;
+			if (constantQuestRequirement)
+			{
+				constantQuestIcons.Add(_mapIcon);
+			}
 
 			//Quest Icon For All
 			if (_mapIcon.QuestRect == null)
@@ -279,6 +284,7 @@ namespace MissionMap
 			if (index != -1)
 			{
 				mapIcons[index].gameObject.SetActive(false);
+				constantQuestIcons.Remove(mapIcons[index]);
 				mapIcons.RemoveAt(index);
 			}
 		}
@@ -349,7 +355,7 @@ namespace MissionMap
 			// Only the first Hub icon in the list is updated.
 			int hubIndex = mapIcons.FindIndex(x => x.LocationType == LocationType.Hub);
 
-			if (hubIndex != -1 && !constantQuestRequirement)
+			if (hubIndex != -1 && !constantQuestIcons.Contains(mapIcons[hubIndex]))
 			{
 				mapIcons[hubIndex].QuestRect.gameObject.SetActive(questAvailible);
 			}			
@@ -357,13 +363,13 @@ namespace MissionMap
 
 		private void OnInventoryUpated()
 		{
-			if (constantQuestRequirement)
-			{
-				return;
-			}
-
 			for (int i = 0; i < mapIcons.Count; i++)
 			{
+				if (constantQuestIcons.Contains(mapIcons[i]))
+				{
+					continue;
+				}
+
 				mapIcons[i].QuestRect.gameObject.SetActive(QuestManager.IsLocationRequiredByQuest(mapIcons[i].LocationID));
 			}
 		}
