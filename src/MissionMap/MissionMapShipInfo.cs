@@ -102,6 +102,8 @@ namespace MissionMap
                 if (MissionMapEvents.RequestCameraTargetType() == CameraTarget.Free)
                 {
                     Vector2 screenPosA = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
+                    // As in the player branch, both badges stay as they were when there is no player.
+                    if (player == null) return;
                     for (int i = 0; i < shipCount; i++)
                     {
                         if (!shipInfo[i].Enabled) continue;
@@ -161,8 +163,8 @@ namespace MissionMap
                     enp.x * canvasRect.sizeDelta.x - (canvasRect.sizeDelta.x * 0.5f),
                     enp.y * canvasRect.sizeDelta.y - (canvasRect.sizeDelta.y * 0.5f));
 
-                // player is dereferenced here with no null check. The free camera branch never
-                // checked it.
+                // player is dereferenced here. Both search branches return earlier when it is
+                // missing.
                 Vector2 pp = mainCam.WorldToViewportPoint(player.position);
 
                 pp = new Vector2(
