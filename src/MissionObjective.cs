@@ -18,7 +18,8 @@ public class MissionObjective
         int amount = 0;
         foreach (var c in objectiveConditions)
         {
-            amount += 1; 
+            if (c != null && c.Complete)
+                amount += 1; 
         }
 
         return amount;
