@@ -243,7 +243,7 @@ public class MortarPathFireable : Fireable
     {
         PathShell shell;
         // Fires only when the last computed arc was both solvable and fully placed.
-        if (ArcArray.Length > 0 && canReachLocation && useableAngle)
+        if (ArcArray.Length > 0 && canReachLocation && useableAngle && curAmmo > 0)
         {
             if (tween != null)
             {
@@ -259,6 +259,8 @@ public class MortarPathFireable : Fireable
             // Duration is Velocity / VelocityModifier / point count, so longer arcs fly faster per
             // point.
             tween = shell.transform.DOPath(ArcArray, Velocity / VelocityModifier / ArcArray.Length, PathType.CatmullRom, PathMode.Full3D, ArcWaypointsAmountMinimal + 2).SetLookAt(0.1f).SetEase(Curve);
+            // Reported like MortarFireable; the OnAmmoUsed handler lowers curAmmo.
+            EventManager.AmmoUsed(ProjectileType.MortarBall, 1);
             PlayerStatsManager.Instance.IncrementStat(PlayerStatsUpdater.Mortar_Used);
         }
     }
