@@ -38,7 +38,9 @@ public class NetworkArena : MonoBehaviour {
 		}
 	}
 	private void OnDestroy() {
-		Instance = null;
+		if (Instance == this) {
+			Instance = null;
+		}
 
 		EventManager.OnEnemyKilled -= OnEnemyDestroyed;
 		NetworkEvents.OnMatchStarted -= OnNetworkMatchStarted;
