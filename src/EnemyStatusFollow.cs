@@ -75,18 +75,18 @@ public class EnemyStatusFollow : EnemyStatus
 
         Vector3 UIpos = new Vector2(0, 0);
         pos = curCam.WorldToViewportPoint(targetTransform.position + verticaloffset); //Get the enemy position in viewport space.
-        // Behind the camera the viewport point is mirrored, so flipping it keeps the arrow on the
-        // correct side.
-        if (pos.z < 0)
+        // Behind the camera the viewport point is mirrored through the centre, so reflecting it
+        // back keeps the arrow on the correct side; such an enemy is always off screen.
+        bool behindCamera = pos.z < 0;
+        if (behindCamera)
         {
-           //Trick to always invert the viewport position when the enemy is behind the camera.
-            pos *= -1;
+            pos = new Vector3(1f - pos.x, 1f - pos.y, -pos.z);
         }
 
         pos = new Vector2(pos.x - 0.5f, pos.y - 0.5f); //Calculate how far from the center the enemy is (0.5f, 0.5f).
         float angle;
 
-        if (Mathf.Abs(pos.x) > 0.5f || Mathf.Abs(pos.y) > 0.5f)
+        if (behindCamera || Mathf.Abs(pos.x) > 0.5f || Mathf.Abs(pos.y) > 0.5f)
         {
             OffScreenUI.SetActive(true);
             OnScreenUI.SetActive(false);

@@ -104,16 +104,18 @@ public class NetworkPlayerStatus : Status
         Vector3 screenPoint = curCam.WorldToViewportPoint(player.position + verticaloffset);
 
         //Flip the point if it's behind the camera
-        if (screenPoint.z < 0.0f)
+        bool behindCamera = screenPoint.z < 0.0f;
+        if (behindCamera)
         {
-            // Points behind the camera come out mirrored; negating brings them to the side the
-            // player is actually on.
-            screenPoint *= -1;
+            // Points behind the camera come out mirrored; reflecting them through the screen centre
+            // brings them to the side the player is actually on.
+            screenPoint = new Vector3(1.0f - screenPoint.x, 1.0f - screenPoint.y, -screenPoint.z);
         }
 
         // Recentres so the screen spans -0.5..0.5 on each axis.
         screenPoint = new Vector3(screenPoint.x - 0.5f, screenPoint.y - 0.5f);
-        if (Mathf.Abs(screenPoint.x) > 0.5f || Mathf.Abs(screenPoint.y) > 0.5f)
+        // A player behind the camera is never on screen, so it always gets the edge marker.
+        if (behindCamera || Mathf.Abs(screenPoint.x) > 0.5f || Mathf.Abs(screenPoint.y) > 0.5f)
         {
             OffScreenUI.SetActive(true);
             OnScreenUI.SetActive(false);

@@ -95,15 +95,16 @@ namespace MissionMap
 			if (cameraTarget != CameraTarget.MoveToTarget)
 			{
 				viewportPos = mainCam.WorldToViewportPoint(playerTransform.position);
-                // Points behind the camera project mirrored, so flipping the sign keeps the arrow
-                // on the correct side.
-                if (viewportPos.z < 0)
-                    viewportPos *= -1;
+                // Points behind the camera project mirrored through the centre, so reflecting them
+                // back keeps the arrow on the correct side; they are always off screen.
+                bool behindCamera = viewportPos.z < 0;
+                if (behindCamera)
+                    viewportPos = new Vector3(1f - viewportPos.x, 1f - viewportPos.y, -viewportPos.z);
 				viewportPos = new Vector2(viewportPos.x - 0.5f, viewportPos.y - 0.5f);
 
                 // After centring, any coordinate past ±0.5 means the target is outside the
                 // viewport.
-                if (Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
+                if (behindCamera || Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
 				{
                     IconOffScreen.SetActive(true);
                     IconOnScreen.SetActive(false);
@@ -138,13 +139,14 @@ namespace MissionMap
 			{
                 viewportPos=mainCam.WorldToViewportPoint(portTransform.position);
 
-                if (viewportPos.z < 0)
-                    viewportPos *= -1;
+                bool behindCamera = viewportPos.z < 0;
+                if (behindCamera)
+                    viewportPos = new Vector3(1f - viewportPos.x, 1f - viewportPos.y, -viewportPos.z);
                 viewportPos=new Vector2(viewportPos.x - 0.5f, viewportPos.y - 0.5f);
 
                 // The port icon is only an edge marker and is hidden while the port itself is
                 // visible.
-                if(Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
+                if(behindCamera || Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
 				{
                     PortIcon.gameObject.SetActive(true);
 					if (Mathf.Abs(viewportPos.x) > Mathf.Abs(viewportPos.y))
@@ -178,11 +180,12 @@ namespace MissionMap
                 }
                 viewportPos = mainCam.WorldToViewportPoint(settlementTransform.position);
 
-                if (viewportPos.z < 0)
-                    viewportPos *= -1;
+                bool behindCamera = viewportPos.z < 0;
+                if (behindCamera)
+                    viewportPos = new Vector3(1f - viewportPos.x, 1f - viewportPos.y, -viewportPos.z);
                 viewportPos = new Vector2(viewportPos.x - 0.5f, viewportPos.y - 0.5f);
 
-                if (Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
+                if (behindCamera || Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
                 {
                     SettlementOffScreen.SetActive(true);
                     SettlementOnScreen.SetActive(false);
@@ -214,13 +217,13 @@ namespace MissionMap
 		    {
 		        viewportPos = mainCam.WorldToViewportPoint(allyTransform.position);
 
-		        if (viewportPos.z < 0)
-		            viewportPos *= -1;
+		        bool behindCamera = viewportPos.z < 0;
 
 		        viewportPos = new Vector2(viewportPos.x - 0.5f, viewportPos.y - 0.5f);
 
-                // The ally bar has no edge form: it is hidden while the ally is off-screen.
-                if(Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
+                // The ally bar has no edge form: it is hidden while the ally is off-screen or
+                // behind the camera.
+                if(behindCamera || Mathf.Abs(viewportPos.x) > 0.5f || Mathf.Abs(viewportPos.y) > 0.5f)
 				{
 					if (AllyHealthBar.gameObject.activeSelf)
 					{
