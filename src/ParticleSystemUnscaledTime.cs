@@ -16,7 +16,7 @@ public class ParticleSystemUnscaledTime : MonoBehaviour
     {
         if (ParticleSystem.IsAlive())
         {
-            ParticleSystem.Simulate(Time.unscaledDeltaTime);
+            ParticleSystem.Simulate(Time.unscaledDeltaTime, true, false);
         }
     }
 }
