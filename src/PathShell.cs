@@ -118,8 +118,13 @@ public class HomingProjectile : Projectile
 				SelfDestruct();
 			}
 		} else {
-			// Throws if no Enemy exists in the scene.
-			SetTarget (GameObject.FindObjectOfType<Enemy> ().transform);
+			// With no Enemy in the scene the shell destroys itself.
+			Enemy enemy = GameObject.FindObjectOfType<Enemy> ();
+			if (enemy != null) {
+				SetTarget (enemy.transform);
+			} else {
+				SelfDestruct();
+			}
 		}
 	}
 
