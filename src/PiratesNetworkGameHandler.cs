@@ -301,9 +301,9 @@ public class PiratesNetworkGameHandler : DaldeRio.Networking.NetworkGameHandler
                 Vector3 spawnpos = new Vector3(rtData.GetFloat(2) ?? 0f, rtData.GetFloat(4) ?? 0f, rtData.GetFloat(3) ?? 0f);
                 if( gameState != GameState.Playing )
                 {
-                    // Add throws if a second spawn for the same player arrives before the first is
-                    // applied.
-                    spawnData.Add(playerID, spawnpos);
+                    // A second spawn for the same player arriving before the first is applied
+                    // replaces it.
+                    spawnData[playerID] = spawnpos;
                 }
                 else
                 {
@@ -376,20 +376,20 @@ public class PiratesNetworkGameHandler : DaldeRio.Networking.NetworkGameHandler
         }
 
         // After the shooter (key 1) and slot (key 2), key 3 holds the hit count. Hits start at key
-        // 4 with a stride of 2, yet each reads three keys. Example: hit 0 reads 4, 5, 6 and hit 1
-        // reads 6, 7, 8.
+        // 4 with a stride of 3, each reading three keys. Example: hit 0 reads 4, 5, 6 and hit 1
+        // reads 7, 8, 9.
         int size = data.GetInt(3) ?? 0;
 
         for (int i = 0; i < size; i++)
         {
-            dataStr = data.GetString((uint) (4 + (i * 2) + 0));
+            dataStr = data.GetString((uint) (4 + (i * 3) + 0));
 
             player = GetPlayerByNetworkID(dataStr);
 
             if (player != null)
             {
-                int isDead = data.GetInt((uint) (5 + (i*2) + 0)) ?? 0;
-                int newHealth = data.GetInt((uint)(6 + (i*2) + 0)) ?? 0;
+                int isDead = data.GetInt((uint) (5 + (i*3) + 0)) ?? 0;
+                int newHealth = data.GetInt((uint)(6 + (i*3) + 0)) ?? 0;
                 Debug.Log("Health for: " + dataStr + " is now: " + newHealth);
                 player.OnDamage(isDead == 1, newHealth);
             }
@@ -572,6 +572,8 @@ public class PiratesNetworkGameHandler : DaldeRio.Networking.NetworkGameHandler
         playerObjects.Clear();
 
         spawnData.Clear();
+
+        playerScores.Clear();
 
         localPlayer = null;
     }
