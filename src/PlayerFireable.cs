@@ -65,7 +65,7 @@ public class PlayerFireable : Fireable
     void EventManager_OnAmmoUsed(ProjectileType type, int amount)
     {
         // Chain and fireball always cost one shot per use, whatever amount was reported.
-        if (type == ProjectileType.Chain || type == ProjectileType.Fireball)
+        if (ProjectileType == type && (type == ProjectileType.Chain || type == ProjectileType.Fireball))
         {
             curAmmo = Mathf.Max(curAmmo - 1, 0);
         }
@@ -111,7 +111,7 @@ public class PlayerFireable : Fireable
         }
 
         List<Gun> guns = new List<Gun>();
-        for (int i = 0; i < Guns.Count; i++)
+        for (int i = 0; i < curAmmo; i++)
         {
             guns.Add(Guns[i]);
         }
