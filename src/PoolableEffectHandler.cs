@@ -93,9 +93,9 @@ public class PoolableEffectHandler : EffectHandlerBase
 
     Container container1 = new Container();
     container1.PoolableItem = this._pool.Pop(true);
-    // Each instance's ready event removes the queue head, assuming instances finish in the order
-    // they started.
-    container1.PoolableItem.OnReady += this.Effect_OnReady;
+    // Each instance's ready event removes that instance from the queue, whatever order they finish in.
+    container1.Owner = this;
+    container1.PoolableItem.OnReady += container1.OnReady;
     container1.Effect = container1.PoolableItem.GameObject.GetComponent<IEffect>();
     if(container1.Effect != null)
     {
@@ -127,17 +127,29 @@ public class PoolableEffectHandler : EffectHandlerBase
     }
   }
 
-  private void Effect_OnReady()
+  private void RemoveContainer(Container container)
   {
-    // Unsubscribes the head, which is not always the sender; Dequeue throws if the queue is empty.
-    Container container = this._queue.Peek();
-    container.PoolableItem.OnReady -= this.Effect_OnReady;
-    this._queue.Dequeue();
+    int count = this._queue.Count;
+    for (int i = 0; i < count; i++)
+    {
+      Container item = this._queue.Dequeue();
+      if (item != container)
+      {
+        this._queue.Enqueue(item);
+      }
+    }
   }
 
   public class Container
   {
     public IEffect Effect;
     public IPoolableItem PoolableItem;
+    public PoolableEffectHandler Owner;
+
+    public void OnReady()
+    {
+      this.PoolableItem.OnReady -= this.OnReady;
+      this.Owner.RemoveContainer(this);
+    }
   }
 }
