@@ -73,7 +73,8 @@ public class PowerUpItem : MonoBehaviour
 		this.Amount.text = curPowerUp.Amount.ToString ();
 		
 		if (curPowerUp.Amount > 0) {
-			// Every Refresh with a positive amount adds another OnClick listener.
+			// Every Refresh with a positive amount registers the OnClick listener once.
+			Button.onClick.RemoveListener (OnClick);
 			Button.onClick.AddListener (OnClick);
 			Button.Interactable = !curPowerUp.Active;
 			this.Icon.sprite = data.Icon;
