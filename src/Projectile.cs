@@ -52,8 +52,9 @@ public class Projectile : MonoBehaviour
         this.shipOrigin = start.root;
         onHitEnemyCallback = callback;
         _firedByGameObject = shipOrigin.gameObject;
-        // FiredByPlayer is only ever set to true here, never back to false, so a pooled shell
-        // reused by a non-player ship keeps the earlier value.
+        // FiredByPlayer is reset on every call, so a pooled shell reused by a non-player ship
+        // does not keep the earlier value.
+        FiredByPlayer = false;
         if (_firedByGameObject.tag == "Player")
         {
             FiredByPlayer = true;
