@@ -64,6 +64,16 @@ public class ProtectTargetsCondition : ObjectiveCondition
         // either side.
         EventManager.OnEnemyKilled += OnTargetKilled;
 
+        for (int i = 0; i < destructibles.Length; i++)
+        {
+            ConvoyObjective convoyObjective = destructibles[i] as ConvoyObjective;
+            if (convoyObjective != null)
+            {
+                convoyObjective.TargetsReachedDestinationChanged -= TargetsReachedDestination;
+                convoyObjective.TargetsReachedDestinationChanged += TargetsReachedDestination;
+            }
+        }
+
         base.Begin();
 
         // The objective fails straight away if too few targets remain alive when it starts.
@@ -77,6 +87,14 @@ public class ProtectTargetsCondition : ObjectiveCondition
     {
         EventManager.OnAllyKilled -= OnTargetKilled;
         EventManager.OnEnemyKilled -= OnTargetKilled;
+        for (int i = 0; i < destructibles.Length; i++)
+        {
+            ConvoyObjective convoyObjective = destructibles[i] as ConvoyObjective;
+            if (convoyObjective != null)
+            {
+                convoyObjective.TargetsReachedDestinationChanged -= TargetsReachedDestination;
+            }
+        }
         base.Stop();
     }
 
@@ -93,7 +111,7 @@ public class ProtectTargetsCondition : ObjectiveCondition
 
         // Compared with requiredAliveTargets, so delivering that many targets completes the
         // objective.
-        if (destinationReachedTargets >= requiredAliveTargets)
+        if (destinationReachedTargets == Math.Max(requiredAliveTargets, 1u))
         {
             if (GlobalConditionSuccess != null)
             {
