@@ -111,10 +111,9 @@ public class QuestGiver : QuestPage
                     QuestSlots[i].SetReceivableQuest(quests[i], true, false);
                     QuestSlots[i].OnAccept += AcceptQuest;
                 }
-                else
+                else if (QuestSlots[i] != null)
                 {
-                    // A null slot reaching this branch throws, because the null check only covers
-                    // the other branch.
+                    // Null slots are skipped here as well, so the remaining slots are still set up.
                     QuestSlots[i].gameObject.SetActive(false);
                 }
             }
