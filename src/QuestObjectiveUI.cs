@@ -115,6 +115,10 @@ public class QuestObjectiveUI : MonoBehaviour {
 	{
 		canShowQuestIsFull = showQuestIsFull;
 		receivable = false;
+		if (subscribed && quest != _quest)
+		{
+			UnsubscribeQuest();
+		}
 		quest = _quest;
 		OldQuest = quest;
 		claimable = _claimable;
