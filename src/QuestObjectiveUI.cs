@@ -523,6 +523,7 @@ public class QuestObjectiveUI : MonoBehaviour {
 	void OnConfirmAbandonQuest()
 	{
 		abandonPanelActive = false;
+		abandonQuestPanel.SetActive(false);
 		if (quest != null)
 		{
 			QuestManager.AbandonQuest(quest);

@@ -235,6 +235,7 @@ public class QuestObjectiveUIErik : MonoBehaviour
 	{
 		// always remove panel
 		abandonPanelActive = false;
+		abandonQuestPanel.SetActive(false);
 
         // With no quest set, only the OnAbandoned callback runs.
         if (quest != null)
