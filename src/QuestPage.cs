@@ -86,9 +86,8 @@ public class QuestPage : WelbeVel.Hub.PageBase
 
         for (int i = 0; i < quests.Length; i++)
         {
-            // A slot that was never created throws here, since only the array itself is
-            // null-checked.
-            if (QuestSlots != null && QuestSlots[i].OldQuest != null)
+            // A slot that was never created yields an empty quest, like a slot without one.
+            if (QuestSlots != null && QuestSlots[i] != null && QuestSlots[i].OldQuest != null)
             {
                 quests[i] = QuestSlots[i].OldQuest;
             }
