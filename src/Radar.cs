@@ -43,6 +43,8 @@ public class Radar : MonoBehaviour
 
     public void ResetRadar()
     {
+        foreach (Blip b in Blips)
+            Destroy(b.image.gameObject);
         Blips.Clear();
 
     }
