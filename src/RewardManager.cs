@@ -234,8 +234,8 @@ public class RewardManager
 
         int idx = -1;
         // Rerolls until the index differs from the previous pick, so two calls in a row never give
-        // the same item. A list with one item never leaves this loop.
-        while (idx == -1 || lastProduce == idx)
+        // the same item. A list with one item keeps its only index.
+        while (idx == -1 || (lastProduce == idx && _availableItems.Length > 1))
         {
             idx = UnityEngine.Random.Range(0, _availableItems.Length);
         }
