@@ -129,9 +129,9 @@ public class RichTextReader
 
     protected void AddEndElementToList()
     {
-        // Pairs with the earliest unclosed opening tag of the same name, ignoring case. A closing
+        // Pairs with the latest unclosed opening tag of the same name, ignoring case. A closing
         // tag with no match is dropped.
-        var startElement = elements.Find(a => a.Start.Name.ToLower() == _currentTextInfo.Name.ToLower() && a.End == null);
+        var startElement = elements.FindLast(a => a.Start.Name.ToLower() == _currentTextInfo.Name.ToLower() && a.End == null);
         if (startElement != null)
         {
             startElement.End = _currentTextInfo;
