@@ -114,11 +114,11 @@ public class SailFX : MonoBehaviour
                 // material.
                 if (shipInfo != null || renderer.CompareTag("Sail"))
                 {
-                    if (renderer.material != null)
+                    if (renderer.sharedMaterial != null)
                     {
-                        // Reading renderer.material creates an instance, but keeps each sail's own
-                        // texture on the shared damage material.
-                        SailDamageMat.SetTexture("_MainTex", renderer.material.GetTexture("_MainTex"));
+                        // Reading renderer.sharedMaterial creates no instance; the sail's texture is
+                        // copied onto the shared damage material.
+                        SailDamageMat.SetTexture("_MainTex", renderer.sharedMaterial.GetTexture("_MainTex"));
                     }
                     renderer.sharedMaterial = SailDamageMat;
                 }
