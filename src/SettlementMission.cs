@@ -100,6 +100,7 @@ public class SettlementMission : MonoBehaviour
 
                 if (addCount > 0)
                 {
+                    addCounter = 0;
                     for(int j=0; j<addCount; ++j)
                     {
                         ships.Add(SpawnAdds(spawnPrefab, spawners[i].myTransform, enemyShipData[i]));
@@ -144,8 +145,7 @@ public class SettlementMission : MonoBehaviour
     }
 
     /// <summary>
-    /// Shared across all ships, so escorts index Adds cumulatively; the second ship's escorts
-    /// continue past the first ship's count.
+    /// Reset before each ship's escorts, so escorts index that ship's own Adds from the start.
     /// </summary>
     int addCounter;
     /// <summary>
