@@ -62,9 +62,15 @@ public class ShipStatsUI : ShipStatsBaseUI
     {
         base.OnDisable();
 
+        if (GarageMenu != null)
+        {
+            GarageMenu.OnItemChanged -= OnItemChanged;
+        }
+
         if (_garagePlayer != null)
         {
             _garagePlayer.OnShipStatsChanged -= UpdateSlider;
+            _garagePlayer = null;
         }
     }
 
