@@ -94,7 +94,7 @@ public class ShopCamera : MonoBehaviour {
 		} else {
 			
 			_oldTargetRotation = transform.rotation;
-			_oldTargetPosition = transform.position;
+			_oldTargetPosition = transform.position - (transform.rotation * Vector3.back * Distance);
 		}
 		
 		// Target is assigned last because the branches above test its previous value.
