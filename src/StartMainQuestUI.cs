@@ -159,7 +159,7 @@ public class StartMainQuestUI : MonoBehaviour
             OnEngageCombat();
         }
 
-        // Escape is unregistered only here; the escape path leaves it registered.
+        // Escape is unregistered here and on the escape path.
         Singleton<EscapeHandler>.Instance.UnRegister((int)EscapeHandler.Priority.Dialogs);
     }
     private void OnStoryBattleClick()
@@ -188,6 +188,7 @@ public class StartMainQuestUI : MonoBehaviour
         }
 
         SetCanvasOrder(false);
+        Singleton<EscapeHandler>.Instance.UnRegister((int)EscapeHandler.Priority.Dialogs);
     }
 
     /// <summary>
