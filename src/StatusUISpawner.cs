@@ -81,6 +81,8 @@ public class StatusUISpawner : MonoBehaviour
 
         if (playerInit)
         {
+            // Drop entries whose target or marker has been destroyed since the last pass.
+            spawnedEnemies.RemoveAll(x => x.Transform == null || x.Status == null);
             var count = spawnedEnemies.Count;
             for (int i = 0; i < count; ++i)
             {
