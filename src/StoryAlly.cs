@@ -95,11 +95,12 @@ public class StoryAlly : Enemy
 
     public void Wait()
     {
-        // Only skipped when already Waiting; this method never sets state to Waiting itself.
+        // Only skipped when already Waiting.
         if (state == StoryEnemyState.Waiting) return;
 
         EventManager.HideAllyCommandScreen();
         behaviorTree.enabled = false;
+        state = StoryEnemyState.Waiting;
     }
 
     protected override void InitHealth(float amount, float crew)
@@ -109,7 +110,7 @@ public class StoryAlly : Enemy
         {
             var questData = quest.QuestData as WelbeVel.Quests.SettlementQuestMissionData;
             // Only an exact SettlementConvoyQuest counts; a subclass would fail this check and
-            // leave health uninitialised.
+            // use the base health initialisation.
             if (questData != null && questData.SettlementQuestData.GetType() == typeof(WelbeVel.Quests.SettlementConvoyQuest))
             {
                 health = GetComponent<Health>();
@@ -123,6 +124,8 @@ public class StoryAlly : Enemy
                 health.ResetHealth(health.StartHealth * PlayerData.ConvoyHealthModifier);
                 health.OnHit += OnTakenDamage;
             }
+            else
+                base.InitHealth(amount, crew);
         }
         else
             base.InitHealth(amount, crew);
@@ -231,9 +234,9 @@ public class StoryAlly : Enemy
         {
             if (count > 0)
             {
-                // Picks a random survivor, but CurrentTargetChanged is not called, so fireables
-                // and AllyTarget keep the old target.
+                // Picks a random survivor and passes it to the fireables and AllyTarget.
                 currentTarget = enemyTransforms[Random.Range(0, enemyTransforms.Count)];
+                CurrentTargetChanged();
             }
         }
 
