@@ -41,6 +41,7 @@ public class StoryEnemy : Enemy {
         if(state == StoryEnemyState.Waiting) return;
 
         behaviorTree.enabled = false;
+        state = StoryEnemyState.Waiting;
     }
 
     public void MoveToPoint()
