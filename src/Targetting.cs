@@ -154,6 +154,7 @@ public class Targetting : MonoBehaviour
             HealthBar.fillAmount = curHealth.CurrentHealth / curHealth.StartHealth;
 
             PreviousAimCrosshairPos = new Vector3(screenPos.x, screenPos.y + scalar * 5, 0);
+            AimCrosshair.position = PreviousAimCrosshairPos;
         }
         else if (curTarget != null || curHealth != null || TargetHealth.gameObject.activeInHierarchy == true)
         {
