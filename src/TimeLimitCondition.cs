@@ -10,6 +10,7 @@ public class TimeLimitCondition : ObjectiveCondition
     protected readonly float timeLimit;
     protected readonly bool successOnZero;
     protected float remainingTime;
+    private bool timeUp;
 
     public TimeLimitCondition(float _timeLimit, bool _successOnZero)
     {
@@ -22,6 +23,7 @@ public class TimeLimitCondition : ObjectiveCondition
     public override void Begin()
     {
         remainingTime = timeLimit;
+        timeUp = false;
         base.Begin();
     }
 
@@ -38,28 +40,38 @@ public class TimeLimitCondition : ObjectiveCondition
         
         remainingTime -= Time.deltaTime;
 
-        // The time is clamped to zero after the events, so outcome events fire again on every
-        // later update until the condition stops.
+        // The outcome events fire once when the time first reaches zero; the time is then
+        // clamped to zero.
         if (remainingTime <= 0f)
         {
-            // Each branch picks success or failure; when successOnZero is set but nothing listens
-            // for success, the failure event is raised instead.
-            if (successOnZero && GlobalConditionSuccess != null)
+            // Each branch picks success or failure depending on successOnZero.
+            if (!timeUp)
             {
-                GlobalConditionSuccess();
-            }
-            else if (GlobalConditionFail != null)
-            {
-                GlobalConditionFail();
-            }
+                timeUp = true;
 
-            if (successOnZero && ConditionSuccess != null)
-            {
-                ConditionSuccess();
-            }
-            else if (ConditionFail != null)
-            {
-                ConditionFail();
+                if (successOnZero)
+                {
+                    if (GlobalConditionSuccess != null)
+                    {
+                        GlobalConditionSuccess();
+                    }
+                }
+                else if (GlobalConditionFail != null)
+                {
+                    GlobalConditionFail();
+                }
+
+                if (successOnZero)
+                {
+                    if (ConditionSuccess != null)
+                    {
+                        ConditionSuccess();
+                    }
+                }
+                else if (ConditionFail != null)
+                {
+                    ConditionFail();
+                }
             }
 
             remainingTime = 0f;
