@@ -121,8 +121,9 @@ public class TreasureFinishUI : MonoBehaviour
             Account.Instance.AddInventoryItem(InventoryType.ShipInventory, item);
             if (remainder < item.Amount)
             {
-                item.Amount -= remainder;
-                itemOverflow.Add(item);
+                var overflow = JsonUtility.FromJson<InventoryItem>(JsonUtility.ToJson(item));
+                overflow.Amount -= remainder;
+                itemOverflow.Add(overflow);
             }
         }
 
