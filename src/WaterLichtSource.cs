@@ -10,8 +10,8 @@ public class WaterLichtSource : MonoBehaviour
     private void Update()
     {
         if (LichtSource != null && WaterMaterial != null) {
-            // Sends this object's forward axis, not LichtSource's, as the light direction.
-            WaterMaterial.SetVector("_WorldLightDir", transform.rotation * Vector3.forward );
+            // Sends LichtSource's forward axis as the light direction.
+            WaterMaterial.SetVector("_WorldLightDir", LichtSource.rotation * Vector3.forward );
         }
     }
 }
