@@ -249,6 +249,14 @@ namespace WelbeVel.Achievements
         /// </summary>
         protected virtual void GenerateDailyAchievements()
         {
+            foreach (AchievementCondition achievementCondition in this._dailyAchievementsCondition)
+            {
+                if (achievementCondition != null && achievementCondition.Enabled)
+                {
+                    achievementCondition.OnDisable();
+                }
+            }
+
             this._dailyAchievementsCondition.Clear();
 
             List<AchievementData> achievementData =
