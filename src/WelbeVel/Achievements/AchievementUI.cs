@@ -202,8 +202,15 @@ namespace WelbeVel.Achievements
 			_lockClaimButton = true;
 
 			var achievementItem = _achievementItems[index];
-			// The click index is used to look up achievements in the first tab only.
-			var achievement = _achievementTab[0].Achievements[index];
+			// The click index runs across all tabs, matching the order rows were filled.
+			int tabIndex;
+			int achievementIndex;
+			if (!FindAchievementSlot(index, out tabIndex, out achievementIndex))
+			{
+				_lockClaimButton = false;
+				return;
+			}
+			var achievement = _achievementTab[tabIndex].Achievements[achievementIndex];
 			var condition = AchievementManager.GetAchievementCondition(achievement.Value.AchievementId);
 
 			if (condition.CanClaim())
@@ -220,6 +227,41 @@ namespace WelbeVel.Achievements
 				// Releases the lock immediately when nothing can be claimed.
 				_lockClaimButton = false;
 			}
+		}
+
+		private bool FindAchievementSlot(int index, out int tabIndex, out int achievementIndex)
+		{
+			int count = 0;
+			for (int i = 0; i < _achievementTab.Length; i++)
+			{
+				var tab = _achievementTab[i];
+				if (tab == null)
+				{
+					continue;
+				}
+
+				for (int j = 0; j < tab.Achievements.Length; j++)
+				{
+					var player = tab.Achievements[j];
+					if (player == null || AchievementManager.GetAchievementCondition(player.Value.AchievementId) == null)
+					{
+						break;
+					}
+
+					if (count == index)
+					{
+						tabIndex = i;
+						achievementIndex = j;
+						return true;
+					}
+
+					count++;
+				}
+			}
+
+			tabIndex = 0;
+			achievementIndex = 0;
+			return false;
 		}
 
 	}
