@@ -55,9 +55,8 @@ namespace WelbeVel.Achievements
 		{
 			AchievementConditionData data = AchievementData.GetAchievementCondition(CurrentStar);
 			CompleteAchievementsData completeAchievementsData = data as CompleteAchievementsData;
-			// The array is sized only once; if the list length changes later, the old size is
-			// kept.
-			if(conditionsInfo == null)
+			// The array is sized again whenever the list length differs from the current size.
+			if(conditionsInfo == null || conditionsInfo.Length != completeAchievementsData.Achievements.Length)
 				conditionsInfo = new ConditionInfo[completeAchievementsData.Achievements.Length];
 			
 			// Progress is rebuilt from scratch, so repeated refreshes never double count.
