@@ -75,7 +75,7 @@ namespace WelbeVel.Ads
 				// With a verified clock the button is disabled when no slot is free; without one
 				// it stays clickable so a click can trigger a time check.
 				button.Interactable = totalSlot != 0;
-				this.NotificationIcon.SetActive (true);
+				if (this.NotificationIcon != null) this.NotificationIcon.SetActive (true);
 			}
 			else
 			{
