@@ -82,11 +82,10 @@ namespace WelbeVel.Cloud
                 {
                     Instance.currentData = cloudSaveInfo;
 
-                    // The result is the loaded save's time replaced by twice the old time, since
-                    // TotalTimePlayed and oldSaveInfo.TotalTimePlayed hold the same value. For
-                    // example, an old time of 2h gives 4h.
-                    Instance.currentData.TotalTimePlayed = TotalTimePlayed;
-                    Instance.currentData.TotalTimePlayed += oldSaveInfo.TotalTimePlayed;
+                    // The result is the loaded save's time plus the old time. For example, a
+                    // loaded time of 3h and an old time of 2h give 5h.
+                    Instance.currentData.TotalTimePlayed = cloudSaveInfo.TotalTimePlayed;
+                    Instance.currentData.TotalTimePlayed += TotalTimePlayed;
 
                     // Save adds realtimeSinceStartup again and bumps Count, and it does nothing
                     // while another save is running or before a load has succeeded.
@@ -130,12 +129,11 @@ namespace WelbeVel.Cloud
                         }
                     }
                 }
-            });
 
-            // The callback fires only if GetAvailableSaves called back synchronously; if it
-            // answers later, foundNewSave is still false here.
-            if (foundNewSave && callBack != null)
-                callBack(saveName);
+                // The callback fires once the available saves have been checked.
+                if (foundNewSave && callBack != null)
+                    callBack(saveName);
+            });
 
         }
 
@@ -261,14 +259,18 @@ namespace WelbeVel.Cloud
             }
             
 
-            // Without authentication OnDataLoaded fires right away and the load below still runs,
-            // so listeners can be called twice.
+            // Without authentication OnDataLoaded fires right away and the load is abandoned.
             if (!UnityEngine.Social.localUser.authenticated)
             {
                 Debug.Log("Social user not authenticated, aborting Cloud load");
 
+                loading = false;
+                if (Instance.Saving != null)
+                    Instance.Saving.SetActive(false);
+
                 if (OnDataLoaded != null)
                     OnDataLoaded();
+                return;
             }
             Debug.Log("Database Load called");
 
@@ -276,9 +278,9 @@ namespace WelbeVel.Cloud
             {
                 Debug.Log("Database Load executed");
 
-                // A null result replaces the current data, and after that the getters that read
-                // currentData.Savedata throw inside their catch blocks and return defaults.
-                Instance.currentData = cloudSaveInfo;
+                // A null result keeps the current data as it is.
+                if (cloudSaveInfo != null)
+                    Instance.currentData = cloudSaveInfo;
                 Instance.loadComplete = (cloudSaveInfo != null);
 
                 if (OnDataLoaded != null)
