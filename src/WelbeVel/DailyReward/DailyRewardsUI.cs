@@ -308,9 +308,8 @@ namespace WelbeVel.DailyReward
             }
 
             bool canClose = true;
-            // Loops over RandomRewards.Count, which must not exceed the number of generated
-            // rewards.
-            for (int i = 0; i < DailyRewardsData.RandomRewards.Count; i++)
+            // Loops over every generated reward.
+            for (int i = 0; i < _saveData.GenerateRewards.Length; i++)
             {
                 if (_saveData.GenerateRewards[i].State == RewardState.UnLocked)
                 {
