@@ -32,8 +32,8 @@ namespace WelbeVel.Effects
             {
                 var tween = Graphics[i].DOColor(StartColor, StartFadeDuration);
                 tween.SetEase(StartEase);
-                // The delay used here is StartFade, not StartFadeDelay.
-                tween.SetDelay(StartFade);
+                // The delay used here is StartFadeDelay.
+                tween.SetDelay(StartFadeDelay);
                 tween.OnComplete(OnStartFadeComplete);
                 tweens.Add(tween);
             }
@@ -45,8 +45,8 @@ namespace WelbeVel.Effects
             {
                 var tween = Graphics[i].DOColor(EndColor, EndFadeDuration);
                 tween.SetEase(EndEase);
-                // The delay used here is EndFade, not EndFadeDelay.
-                tween.SetDelay(EndFade);
+                // The delay used here is EndFadeDelay.
+                tween.SetDelay(EndFadeDelay);
                 // Deactivating calls OnDisable, which kills every tween still in the list.
                 tween.OnComplete(() => gameObject.SetActive(false));
                 tweens.Add(tween);
