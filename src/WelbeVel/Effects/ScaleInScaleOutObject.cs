@@ -39,9 +39,8 @@ namespace WelbeVel.Effects{
         }
 
         protected virtual void OnStartScaleComplete(){
-            // The scale-out uses StartScaleDuration for its length; EndDuration does not change
-            // it.
-            Tween scaleOutTween = Object.DOScale(EndScale, StartScaleDuration);
+            // The scale-out uses EndDuration for its length.
+            Tween scaleOutTween = Object.DOScale(EndScale, EndDuration);
             scaleOutTween.SetEase(EndEase);
             scaleOutTween.SetUpdate(true);
             scaleOutTween.SetDelay(EndScaleDelay);
