@@ -192,7 +192,7 @@ namespace WelbeVel.Equipment
                     break;
                 case ItemSlot.DroppableContainerState.ObjectEntered:
                     // A drag counts as a combine target only when both sides already hold an item.
-                    if (curEquipment != null && curInventory != null)
+                    if (curEquipment != null && !curEquipment.IsEmpty && curInventory != null)
                     {
                         OnEquipmentObjectEntered();
                         if (OnCombineEntered != null)
