@@ -424,6 +424,7 @@ namespace WelbeVel.Equipment
 			if (!curEquipmentCategory.Slots.DragItem.TouchingSlot)
 			{
 				curInventoryCategory.Inventory.Add(curInventoryItem);
+				sourceSlot = -1;
 				Refresh();
 				InventorySelected(curInventoryItem);
 				
