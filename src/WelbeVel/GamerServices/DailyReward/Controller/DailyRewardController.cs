@@ -185,9 +185,9 @@ namespace WelbeVel.GamerServices.DailyReward.Controller
             Model.CurrentDay++;
             onRewarded(Model.CurrentDay);
 
-            // At or past MaxDays nothing is saved here. When ResetAfterMaxDays is on, Reset below
+            // At or past MaxDays with ResetAfterMaxDays on, nothing is saved here; Reset below
             // saves day 0.
-            if (Model.CurrentDay < Model.MaxDays)
+            if (Model.CurrentDay < Model.MaxDays || !Model.ResetAfterMaxDays)
                 Save();
 
             if (Model.ResetAfterMaxDays && Model.CurrentDay >= Model.MaxDays)
@@ -237,12 +237,10 @@ namespace WelbeVel.GamerServices.DailyReward.Controller
                     if (DEBUG)
                         Debug.Log("LastRewardedTime is not DateTime.MinValue, so look futher.");
 
-                    // Only DayOfYear is compared. For example, last day 10 and now 11 gives a
-                    // reward; now 12 with absence reset on resets instead. Going from the last day
-                    // of a year to the first of the next makes now smaller, so the result is
-                    // false.
-                    var dif = Model.SecureTime.DayOfYear - Model.LastRewardedTime.DayOfYear;
-                    if (Model.SecureTime.DayOfYear > Model.LastRewardedTime.DayOfYear)
+                    // Calendar dates are compared. For example, last day 10 and now 11 gives a
+                    // reward; now 12 with absence reset on resets instead.
+                    var dif = (Model.SecureTime.Date - Model.LastRewardedTime.Date).Days;
+                    if (dif > 0)
                     {
                         if (Model.ResetAfterAbscence)
                         {
@@ -283,7 +281,7 @@ namespace WelbeVel.GamerServices.DailyReward.Controller
 
                         return true;
                     }
-                    else if (Model.SecureTime.DayOfYear < Model.LastRewardedTime.DayOfYear)
+                    else if (dif < 0)
                     {
                         if (DEBUG)
                             Debug.Log("SecureTime DayOfYear is under LastRewardedTime DayOfYear.");
