@@ -38,7 +38,7 @@ namespace WelbeVel.GamerServices.DailyReward.Service
         public DateTime LoadLastRewardedDay()
         {
             // Loading and saving both use en-GB, so day and month order match between them.
-            return DateTime.Parse(loadSave.GetString(LAST_REWARDED_TIME_PREFIX, DateTime.MinValue.ToString()), CultureInfo.CreateSpecificCulture("en-GB"));
+            return DateTime.Parse(loadSave.GetString(LAST_REWARDED_TIME_PREFIX, DateTime.MinValue.ToString(CultureInfo.CreateSpecificCulture("en-GB"))), CultureInfo.CreateSpecificCulture("en-GB"));
         }
 
         public void SaveCurrentDay(int day)
