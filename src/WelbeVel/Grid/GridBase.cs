@@ -34,7 +34,9 @@ public abstract class GridBase : MonoBehaviour
 
 	public Vector2 GetWorldMidPoint()
 	{
-		return transform.TransformPoint(GetLocalMidPoint());
+		Vector2 mid = GetLocalMidPoint();
+		Vector3 world = transform.TransformPoint(new Vector3(mid.x, 0, mid.y));
+		return new Vector2(world.x, world.z);
 	}
 	
 	public bool PointInGrid (Vector3 worldPosition)
