@@ -71,6 +71,12 @@ namespace WelbeVel.Hub
         {
             Account.Instance.CurrentCommandorIndex.OnChanged += OnChanged;
 
+            if (_menuData != null)
+            {
+                _menuData.OnDataChange -= OnChanged;
+                _menuData.OnDataChange += OnChanged;
+            }
+
             // Refreshes at once so a card enabled after the selection changed still shows the
             // right Selected marker.
             OnChanged();
