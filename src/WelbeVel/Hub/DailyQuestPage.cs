@@ -148,6 +148,7 @@ namespace WelbeVel.Hub
 
             int Timenow = DateTime.Now.Second + (DateTime.Now.Minute * 60) + (DateTime.Now.Hour * 3600) + (DateTime.Now.DayOfYear * 86400);
             SecurePlayerPrefs.SetInt("TotalSecondsSinceLastSave" + DateTime.Now.Year, Timenow);
+            lastSaveTime = Timenow;
 
             SecurePlayerPrefs.SetString("AllDailyQuestTimers" + DateTime.Now.Year, Times);
         }
