@@ -89,8 +89,11 @@ namespace WelbeVel.Hub
 
         private void HubEvents_OnOpenUpgradePage()
         {
-            // UpgradeBtn is not null-checked here, unlike in Awake.
-            UpgradeBtn.Selected = true;
+            // UpgradeBtn is optional, as in Awake.
+            if (UpgradeBtn != null)
+            {
+                UpgradeBtn.Selected = true;
+            }
             SetUpgradePageActive(true);
         }
 
