@@ -61,6 +61,11 @@ namespace WelbeVel.Hub
 
             if (MenuData != null)
             {
+                if (isActiveAndEnabled)
+                {
+                    _menuData.OnDataChange += PreMenuUpdate;
+                }
+
                 // Init runs once, on the first non-null data, and before the first MenuUpdate.
                 if (!_initialized)
                 {
