@@ -162,6 +162,8 @@ namespace WelbeVel.Hub
         protected void OnItemChanged()
         {
             SetUnlockedSkinList();
+            equippedItem = GetIndex();
+            index = equippedItem;
         }
 
         protected override void MenuUpdate()
