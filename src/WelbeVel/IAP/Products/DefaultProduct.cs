@@ -93,7 +93,7 @@ namespace WelbeVel.IAP.Products
       // Callbacks stay registered after this call until RemoveProductMetadata removes them.
       if (metadataCallBack != null)
       {
-        metadataCallBack(product.metadata);
+        GetProductMetadata(metadataCallBack);
       }
     }
 
