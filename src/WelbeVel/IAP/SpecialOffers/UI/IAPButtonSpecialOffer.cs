@@ -34,6 +34,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
     protected DefaultProduct defaultProduct;
     protected StringBuilder stringBuilder;
     protected IEnumerator updateTimerText;
+    private bool enableSubscribed;
 
     protected override void Awake()
     {
@@ -89,16 +90,20 @@ namespace WelbeVel.IAP.SpecialOffers.UI
         EventManager.OnTurnOffSpecialOffers += new EventManager.Event(EventManager_OnTurnOffSpecialOffers);
         // Escape or back closes this button's window; OnDisable unregisters slot 0.
         Singleton<EscapeHandler>.Instance.Register(0, () => this.gameObject.SetActive(false));
+        this.enableSubscribed = true;
+        if (this.updateTimerText != null)
+          this.StartCoroutine(this.updateTimerText = this.UpdateTimerText());
       }
     }
 
 
     protected override void OnDisable()
     {
-      // Must mirror OnEnable: when blocked nothing was subscribed or registered, so nothing is
-      // removed.
-      if (SpecialOfferBase.SpecialOffersBlocked)
+      // Must mirror OnEnable: when it was blocked nothing was subscribed or registered, so nothing
+      // is removed.
+      if (!this.enableSubscribed)
         return;
+      this.enableSubscribed = false;
       base.OnDisable();
       SpecialOfferBase[] specialOffers = Singleton<IAPManager>.Instance.GetSpecialOffers();
       if (specialOffers != null)
@@ -120,8 +125,8 @@ namespace WelbeVel.IAP.SpecialOffers.UI
       else
       {
         base.Start();
-        // The coroutine restarts itself each second, so this single start keeps the countdown
-        // running while the object is active.
+        // The coroutine restarts itself each second, so this start keeps the countdown running
+        // while the object is active; OnEnable starts it again after a deactivation.
         this.StartCoroutine(this.updateTimerText = this.UpdateTimerText());
       }
     }
@@ -210,6 +215,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
       // shown; other offers that end are ignored.
       if ((UnityEngine.Object) this.currentSpecialOffer != (UnityEngine.Object) null && (UnityEngine.Object) this.currentSpecialOffer == (UnityEngine.Object) specialOffer && ((UnityEngine.Object) product == (UnityEngine.Object) null || !isSpecialOffer))
       {
+        this.IAPProduct = (IAPProduct) this.defaultProduct;
         this.SetSpecialOfferInformation(false);
         this.SetButtonInfo();
         this.currentSpecialOffer = (SpecialOfferBase) null;
