@@ -79,7 +79,7 @@ namespace WelbeVel.IO
         /// </summary>
         public void Update()
         {
-            if (threadCompleted)
+            if (threadCompleted && !thread.IsBusy)
             {
                 WorkCompleted();
             }
@@ -161,6 +161,7 @@ namespace WelbeVel.IO
             {
                 threadCompleted = false;
                 currentState = IOState.Loading;
+                waitingStates.Add(IOState.Loading);
                 thread.DoWork += LoadThread;
                 thread.RunWorkerAsync();   
             }
@@ -233,6 +234,7 @@ namespace WelbeVel.IO
             {
                 threadCompleted = false;
                 currentState = IOState.Saving;
+                waitingStates.Add(IOState.Saving);
                 threadSaveData = data;
                 thread.DoWork += SavingThread;
                 thread.RunWorkerAsync();
