@@ -29,6 +29,7 @@ namespace WelbeVel.InfoScreens.Impl
             if (_instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
 
             _instance = this;
