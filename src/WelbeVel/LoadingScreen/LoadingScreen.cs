@@ -39,6 +39,7 @@ namespace WelbeVel.LoadingScreen
 		// Fake load
 		float FakeLoad;
 		bool isFakeLoading;
+		Action<string> fakeLoadCallbacks;
 
 		[Header("Loading bar")]
 		public Image loadingBar;
@@ -189,7 +190,14 @@ namespace WelbeVel.LoadingScreen
 			}
 			else
 			{
-				UnscaledInvoke("SafetyClose", 0.1f);
+				if (async != null)
+				{
+					UnscaledInvoke("ShowScene", SceneDelay);
+				}
+				else
+				{
+					UnscaledInvoke("SafetyClose", 0.1f);
+				}
 			}
 		}
 		
@@ -275,10 +283,14 @@ namespace WelbeVel.LoadingScreen
 
 			if (AAdsHandler.Instance != null)
 			{
+				// Drops what an earlier fake load left subscribed when its ad was skipped.
+				ClearFakeLoadEvents();
+
 				if (cb != null)
 				{
 					AAdsHandler.Instance.OnInterstitialAdHide += cb;
 					AAdsHandler.Instance.OnInterstitialAdShowFailed += cb;
+					fakeLoadCallbacks += cb;
 				}
 
 				AAdsHandler.Instance.OnInterstitialAdHide += OnFakeLoadClose;
@@ -320,6 +332,7 @@ namespace WelbeVel.LoadingScreen
 
 		void OnFakeLoadClose(string arg)
 		{
+			ClearFakeLoadEvents();
 			isFakeLoading = false;
 
 			if (OnAdClosedEvent != null)
@@ -382,6 +395,27 @@ namespace WelbeVel.LoadingScreen
 				AAdsHandler.Instance.OnInterstitialAdHide += OnAdClosed;
 				AAdsHandler.Instance.OnInterstitialAdShowFailed += OnAdFailClosed;
 			}
+		}
+
+		private void ClearFakeLoadEvents()
+		{
+			if (AAdsHandler.Instance == null)
+			{
+				return;
+			}
+
+			if (fakeLoadCallbacks != null)
+			{
+				foreach (Delegate d in fakeLoadCallbacks.GetInvocationList())
+				{
+					AAdsHandler.Instance.OnInterstitialAdHide -= (Action<string>)d;
+					AAdsHandler.Instance.OnInterstitialAdShowFailed -= (Action<string>)d;
+				}
+			}
+
+			fakeLoadCallbacks = null;
+			AAdsHandler.Instance.OnInterstitialAdHide -= OnFakeLoadClose;
+			AAdsHandler.Instance.OnInterstitialAdShowFailed -= OnFakeLoadClose;
 		}
 
 		void ClearAdCloseEvents()
