@@ -236,12 +236,15 @@ namespace WelbeVel.MiniGames.Treasury
                     // -1.
                     if (info.SlotOnly && (info.Unlocking == false || info.RemainingTime > -1))
                     {
+                        slotItem.OpenButton.gameObject.SetActive(false);
                         if (treasureChest.UnlockType == UnlockType.Ad)
                         {
                             slotItem.AdButton.gameObject.SetActive(true);
+                            slotItem.GemUnlockButton.gameObject.SetActive(false);
                         }
                         else
                         {
+                            slotItem.AdButton.gameObject.SetActive(false);
                             slotItem.GemUnlockButton.gameObject.SetActive(true);
                             
                             if (info.RemainingTime > -1)
