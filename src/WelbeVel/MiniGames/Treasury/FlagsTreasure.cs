@@ -73,9 +73,9 @@ namespace WelbeVel.MiniGames.Treasury
 
         public override int AssignValue(int gold)
         {
-            // The upper bound is exclusive, so the draw covers indices 1 to Count-2. With 5 flags
-            // only indices 1, 2 and 3 can come up.
-            var _flag = Random.Range(1, Database.Instance.Flags.Count - 1);
+            // Index 0 is the "Default" flag every player already owns, so it is skipped; the upper
+            // bound is exclusive, so the draw covers indices 1 to Count-1.
+            var _flag = Random.Range(1, Database.Instance.Flags.Count);
             _currentFlag = Database.Instance.Flags[_flag];
             Database.Instance.InitFlag(_currentFlag);
 

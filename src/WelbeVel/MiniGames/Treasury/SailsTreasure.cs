@@ -26,8 +26,9 @@ namespace WelbeVel.MiniGames.Treasury
 
         public override int AssignValue(int gold)
         {
-            // The exclusive upper bound means indices 1 to Count-2, just as for flags.
-            var _flag = Random.Range(1, Database.Instance.Sails.Count - 1);
+            // As for flags: index 0 is the "Default" sail, and the exclusive upper bound means
+            // indices 1 to Count-1.
+            var _flag = Random.Range(1, Database.Instance.Sails.Count);
             _currentFlag = Database.Instance.Sails[_flag];
             Database.Instance.InitFlag(_currentFlag);
 

@@ -68,9 +68,9 @@ namespace WelbeVel.MiniGames.Treasury
 
         public override int AssignValue(int gold)
         {
-            // Unlike flags, this starts at index 0, but the exclusive upper bound still leaves out
-            // the last skin.
-            var _skin = Random.Range(0, Database.Instance.Skins.Count - 1);
+            // Unlike flags, this starts at index 0 (the skin list has no "Default" entry); the
+            // exclusive upper bound means indices 0 to Count-1.
+            var _skin = Random.Range(0, Database.Instance.Skins.Count);
             _currentSkin = Database.Instance.Skins[_skin];
             Database.Instance.InitSkin(_currentSkin);
 
