@@ -100,6 +100,12 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T SetId<T>(this T t, object id) where T : Tween
         {
             t.id = id;

@@ -63,8 +63,8 @@ namespace WelbeVel.MiniGames.Treasury
         public float TreasureDelay = 0.5f;
 
         /// <summary>
-        /// One slot per scheduled step (indices 0 to 10); OnDisable kills every slot, so a tween
-        /// not stored here keeps running after the object is disabled.
+        /// One slot per scheduled step (indices 0 to 10); OnDisable kills every slot and every
+        /// tween targeted at this component, so any other tween keeps running after disable.
         /// </summary>
         protected Tween[] _tweens = new Tween[11];
 
@@ -83,8 +83,8 @@ namespace WelbeVel.MiniGames.Treasury
 
         protected virtual void Awake()
         {
-            // The open-all listener is added here and again in OnEnable and is never removed, so
-            // each enable adds one more subscription.
+            // The open-all listener is added here and again in OnEnable; OnEnable first removes
+            // any earlier subscription, so only one stays.
             _instance = this;
 
             if(OpenAllCardsButton != null)
@@ -109,6 +109,7 @@ namespace WelbeVel.MiniGames.Treasury
             
             if(OpenAllCardsButton != null)
             {
+                OpenAllCardsButton.onClick.RemoveListener(OpenAllCards);
                 OpenAllCardsButton.onClick.AddListener(OpenAllCards);
             }
             
@@ -134,6 +135,7 @@ namespace WelbeVel.MiniGames.Treasury
                     tween.Kill();
                 }
             }
+            DOTween.Kill(this);
             
             Reset();
         }
@@ -233,9 +235,10 @@ namespace WelbeVel.MiniGames.Treasury
 
         protected virtual void PlayOpenTreasure(string TreasureId, List<TreasureItem> rewards)
         {
-            // Cleanup hides buttons and destroys the previous chest and cards but leaves
-            // _cardCount alone, so a chest played straight after another keeps the old open count.
+            // Cleanup hides buttons and destroys the previous chest and cards; the open count is
+            // cleared here so a chest played straight after another starts from zero.
             Cleanup();
+            _cardCount = 0;
             Camera.gameObject.SetActive(true);
             Canvas.gameObject.SetActive(true);
             
@@ -356,6 +359,7 @@ namespace WelbeVel.MiniGames.Treasury
                     card.Cardfx.PlayCardIntro();
                 });
                 _tweens[5].SetUpdate(true);
+                _tweens[5].SetTarget(this);
             }
 
             if (OpenCardsDirect)
@@ -396,6 +400,7 @@ namespace WelbeVel.MiniGames.Treasury
                 {
                     _tweens[8] = DOVirtual.DelayedCall(time * CardAnimDelay, _cards[i].Cardfx.OnOpenCard);
                     _tweens[8].SetUpdate(true);
+                    _tweens[8].SetTarget(this);
                     time++;
                 }
             }
@@ -462,6 +467,8 @@ namespace WelbeVel.MiniGames.Treasury
         {
             // A queued or caller-supplied callback takes over; only without one does the screen
             // reset and close its menu.
+            string closedTreasureId = _currentTreasureId;
+            List<TreasureItem> closedRewards = _currentRewards;
             if(OnComplete != null)
             {
                 OnComplete();
@@ -475,7 +482,7 @@ namespace WelbeVel.MiniGames.Treasury
             {
                 // Reported after the completion callback, so listeners see the id and rewards of
                 // the chest just closed.
-                OnOpenComplete(_currentTreasureId, _currentRewards);
+                OnOpenComplete(closedTreasureId, closedRewards);
             }
 
             CloseButton.gameObject.SetActive(false);
