@@ -154,9 +154,9 @@ namespace WelbeVel.Notification
                     continue;
                 }
 
-                // Only new times earlier than, or less than two hours after, a pending one are
-                // rejected; a time two or more hours before it passes.
-                if (newNotificationTime - savedNotification[i].Time < TimeSpan.FromHours(AllowedTime).Ticks)
+                // New times less than two hours before or after a pending one are rejected; a
+                // time two or more hours away from it passes.
+                if (Math.Abs(newNotificationTime - savedNotification[i].Time) < TimeSpan.FromHours(AllowedTime).Ticks)
                     return false;
             }
 
