@@ -177,6 +177,10 @@ namespace WelbeVel.Quests
             {
                 QuestReward.ClaimReward(UILocation, onComplete);
             }
+            else if (onComplete != null)
+            {
+                onComplete.Invoke();
+            }
         }
         /// <summary>
         /// Combines only through the fallback, and only while no bundle is still available, so a
@@ -234,8 +238,8 @@ namespace WelbeVel.Quests
         }
 
         /// <summary>
-        /// Unlike the other overload, an unknown key does nothing and never calls onComplete, so a
-        /// caller chain waiting on it stops.
+        /// An unknown key falls back to QuestReward like the other overload, or just calls
+        /// onComplete when there is no fallback.
         /// </summary>
         public override void ClaimReward(Vector3 UILocation, int amount, string key = "", Action onComplete = null)
         {
@@ -261,6 +265,14 @@ namespace WelbeVel.Quests
                         DOVirtual.DelayedCall(0.5f, onComplete.Invoke);
                     }
                 });
+            }
+            else if (QuestReward != null)
+            {
+                QuestReward.ClaimReward(UILocation, onComplete);
+            }
+            else if (onComplete != null)
+            {
+                onComplete.Invoke();
             }
         }
     }
