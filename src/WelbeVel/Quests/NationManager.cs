@@ -83,9 +83,8 @@ namespace WelbeVel.Quests
             {
                 nationsSaveData = new NationsSaveData();
                 nationsSaveData.FactionType = factionType;
-                // A new entry is given 0.5 plus value, not value itself, so SetAffinity(f, 0.2) on
-                // an unknown faction stores 0.7. Existing entries take value directly.
-                nationsSaveData.Affinity = DEFAULTAFFINITY + value;
+                // A new entry takes value directly, the same as existing entries.
+                nationsSaveData.Affinity = value;
                 _nationsSaveData.Add(nationsSaveData);
             }
             nationsSaveData.Affinity = Mathf.Clamp01(nationsSaveData.Affinity);
