@@ -43,14 +43,14 @@ namespace WelbeVel.Services.Impl
 		{
 			String result = String.Empty;
 
-			this._request = (HttpWebRequest) WebRequest.Create(resource);
-			// The one value limits both connecting and each stream read, in milliseconds; 2000 by
-			// default.
-			this._request.Timeout = this._timeOut;
-			this._request.ReadWriteTimeout = this._timeOut;
-
 			try
 			{
+				this._request = (HttpWebRequest) WebRequest.Create(resource);
+				// The one value limits both connecting and each stream read, in milliseconds; 2000 by
+				// default.
+				this._request.Timeout = this._timeOut;
+				this._request.ReadWriteTimeout = this._timeOut;
+
 				using (HttpWebResponse response = (HttpWebResponse) this._request.GetResponse())
 				{
 					bool isOk = (int) response.StatusCode < StatusCodeUpperLimit &&
@@ -61,13 +61,19 @@ namespace WelbeVel.Services.Impl
 						using (StreamReader reader = new StreamReader(stream))
 						{
 							char[] buffer = new char[CharsLimit];
-							// One Read call may return fewer than 80 chars. The whole buffer is
-							// still appended, so a short read leaves trailing '\0' chars.
-							reader.Read(buffer, 0, buffer.Length);
-
-							foreach (char character in buffer)
+							// One Read call may return fewer than 80 chars, so reads repeat until the
+							// buffer is full or the stream ends; only the chars read are appended.
+							int count = 0;
+							int read;
+							while (count < buffer.Length &&
+							       (read = reader.Read(buffer, count, buffer.Length - count)) > 0)
 							{
-								result += character;
+								count += read;
+							}
+
+							for (int i = 0; i < count; i++)
+							{
+								result += buffer[i];
 							}
 						}
 					}
