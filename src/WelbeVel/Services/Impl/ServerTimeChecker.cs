@@ -33,7 +33,7 @@ namespace WelbeVel.Services.Impl
                     new TcpConnection(server.DnsSafeHost, server.Port, TimeOut),
                     new StreamResponse()))
                 {
-                    // A failed connect leaves the default time with no error state, so both count.
+                    // A failed connect reports an error state and leaves the default time; either marks failure.
                     service.GetServerTime((result, state) =>
                     {
                         time = result;

@@ -125,7 +125,7 @@ namespace WelbeVel.Services.Impl
             if(_hasInternet)
             {
                 // The connection calls this lambda only after a successful connect, so when
-                // Connect fails, _state stays "Succes" and time stays at its default value.
+                // Connect fails, the error is read after Connect returns and time stays at its default value.
                 _connection.Connect(NetworkStream => { 
                     var stream = NetworkStream;
                     // Error is compared to the empty string, so an error left by an earlier call
@@ -138,6 +138,10 @@ namespace WelbeVel.Services.Impl
                     var response = service.GetResponse(stream);
                     time = _dateTimeParser.ParseDate(response);
                 } );
+                if(!string.IsNullOrEmpty(_connection.Error))
+                {
+                    _state = _connection.Error;
+                }
             }
             if(callback != null)
             {
