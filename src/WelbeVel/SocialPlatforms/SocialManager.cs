@@ -157,10 +157,11 @@ namespace WelbeVel.SocialPlatforms {
         }
 
         /// <summary>
-        /// The callback stays subscribed for every later load, so calling this repeatedly with the
-        /// same handler makes it fire more than once.
+        /// The callback stays subscribed for every later load; calling this again with the same
+        /// handler keeps a single subscription for it.
         /// </summary>
         public static void GetAvatarImage(Action<Texture2D> loaded, bool refresh = false) {
+            Instance.OnAvatarImageLoaded -= loaded;
             Instance.OnAvatarImageLoaded += loaded;
             if (Instance.AvatarImage != null && !refresh) {
                 loaded(Instance.AvatarImage);
@@ -184,6 +185,15 @@ namespace WelbeVel.SocialPlatforms {
                 }
                 Instance.loadingAvatarImage = false;
             }
+        }
+
+        /// <summary>
+        /// Drops a handler added through GetAvatarImage; its owner calls this when destroyed.
+        /// </summary>
+        public static void RemoveAvatarImageListener(Action<Texture2D> loaded) {
+            SocialManager manager = FindObjectOfType<SocialManager>();
+            if (manager != null)
+                manager.OnAvatarImageLoaded -= loaded;
         }
 
         IEnumerator DownloadAvatarImage() {

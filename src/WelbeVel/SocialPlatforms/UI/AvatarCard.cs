@@ -22,11 +22,15 @@ namespace WelbeVel.SocialPlatforms.UI {
             }
 			
             SocialManager.GetAvatarImage(OnAvatarImageLoaded);
-            // Subscribes with no matching unsubscribe, so the static event keeps a reference to
-            // this card after it is destroyed.
+            // Both handlers are removed again in OnDestroy.
             SocialManager.OnAuthenticated += OnAuthenticated;
 
             PlayerLevel.text = Account.Instance.Level.ToString();
+        }
+
+        void OnDestroy() {
+            SocialManager.RemoveAvatarImageListener(OnAvatarImageLoaded);
+            SocialManager.OnAuthenticated -= OnAuthenticated;
         }
 
         /// <summary>
