@@ -95,6 +95,7 @@ namespace WelbeVel.TimeTools {
 
             if ( diff > TimeCorrectionThreshold ) {
                 _seconds += (int) diff;
+                _elapsed = diff - (int) diff;
             }
         }
     }
