@@ -140,7 +140,9 @@ namespace WelbeVel.TimeTools
                 //We got a response from our timeserver
                 if (serverTime != new DateTime() && daysSinceAftrSync < OneDay)
                 {
-                    UpdateTime(roundSDAftrSync.Days, localTime, true);
+                    //Local time moved a day or more while the server reports less, so the local time was changed
+                    _tamperedWithTime = true;
+                    UpdateTime(roundSDAftrSync.Days, serverTime, true);
                     _minutesSindsLastRecheck = 0;
                     return;
                 }
