@@ -92,7 +92,7 @@ namespace WelbeVel.TimeTools
 
         private TimeSpan GetDifference(DateTime first, DateTime second)
         {
-            return (_cachedServerTime - _utcTime);
+            return (first - second);
         }
 
         private int GetDays(DateTime first, DateTime second)
