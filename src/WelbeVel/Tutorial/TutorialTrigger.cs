@@ -3,7 +3,7 @@ using UnityEngine;
 namespace WelbeVel.Tutorial
 {
     /// <summary>
-    /// Every enter advances the chapter, since triggered stays false.
+    /// Only the first enter advances the chapter, since triggered is then set true.
     /// </summary>
     public class TutorialTrigger : MonoBehaviour
     {
@@ -17,7 +17,10 @@ namespace WelbeVel.Tutorial
         public virtual void OnTriggerEnter()
         {
             if (!triggered)
+            {
+                triggered = true;
                 TutorialManager.NextChapter();
+            }
         }
 
     }
