@@ -123,11 +123,12 @@ namespace WelbeVel.UI
         // ===============================  PROTECTED METHODS  ========================================
         protected virtual void Awake()
         {
-            // A second instance destroys its own object. It still becomes Instance, because
-            // execution continues past Destroy.
+            // A second instance destroys its own object and returns, so the first one stays
+            // Instance.
             if (Instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
 
             Instance = this;
@@ -136,7 +137,7 @@ namespace WelbeVel.UI
 
         protected virtual void OnEnable()
         {
-            if (dialogueActive)
+            if (dialogueActive && !textComplete && !newDialogueAvailable)
             {
                 // Coroutines stop when the object is disabled, so re-enabling mid-dialogue resumes
                 // the reveal.
@@ -236,8 +237,8 @@ namespace WelbeVel.UI
                         inList = false;
                     }
 
-                    // RemoveAt inside a forward loop skips the element that moves into slot i.
-                    if (!el.InRange(index)) _activeElements.RemoveAt(i);
+                    // After RemoveAt the index steps back so the element moved into slot i is checked.
+                    if (!el.InRange(index)) _activeElements.RemoveAt(i--);
                 }
             }
 
@@ -251,9 +252,9 @@ namespace WelbeVel.UI
         protected virtual string TextEndElements()
         {
             string textt = string.Empty;
-            foreach (var item in _activeElements)
+            for (int i = _activeElements.Count - 1; i >= 0; i--)
             {
-                textt += item.EndElementName;
+                textt += _activeElements[i].EndElementName;
             }
             return textt;
         }
@@ -367,14 +368,16 @@ namespace WelbeVel.UI
             // Unlike ShowDialogue, this is called without a null check on TextboxPanel.
             TextboxPanel.SetActive(false);
 
-            if (OnDialogueComplete != null)
-            {
-                OnDialogueComplete();
-            }
-            // Cleared after invoking so each callback runs once per close.
+            var onComplete = OnDialogueComplete;
+            // Cleared before invoking so each callback runs once per close.
             OnDialogueComplete = null;
 
             EscapeHandler.Instance.UnRegister(10, false);
+
+            if (onComplete != null)
+            {
+                onComplete();
+            }
         }
     }
 }
