@@ -32,6 +32,7 @@ public class WorldItemsUIDrawer : MonoBehaviour
 		public IWorldUIObject WorldUIObject;
 		public RectTransform UIRect;
 		public float dist;
+		public bool isEnabled = true;
 	}
 	
 	protected virtual void Awake()
@@ -77,6 +78,7 @@ public class WorldItemsUIDrawer : MonoBehaviour
 		UIObject _uiObject = _UIObjects.Find(a=>a.WorldUIObject == worldUIObject);
 		if(_uiObject != null)
 		{
+			_uiObject.isEnabled = value;
 			_uiObject.UIRect.gameObject.SetActive(value);
 		}
 	}
@@ -117,7 +119,7 @@ public class WorldItemsUIDrawer : MonoBehaviour
 			Vector3 dir = (MainCamera.transform.position - _uiObject.WorldUIObject.ObjTransform.position);
 			// A negative dot means the object lies in front of the camera; markers behind it are
 			// hidden.
-			if(Vector3.Dot(dir, (MainCamera.transform.rotation * Vector3.forward)) < 0)
+			if(_uiObject.isEnabled && Vector3.Dot(dir, (MainCamera.transform.rotation * Vector3.forward)) < 0)
 			{
 				// Only visible markers update their distance, so hidden ones keep their last
 				// value.
