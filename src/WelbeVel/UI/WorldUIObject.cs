@@ -33,6 +33,11 @@ namespace WelbeVel.UI
 			}
 		}
 
+		private void OnDestroy()
+		{
+			Destroy();
+		}
+
 		// removes object from the drawer
 		protected virtual void Destroy()
 		{
