@@ -101,6 +101,10 @@ public class BattleOutcomeTests
             EventManager.SetMission(m);
             EventManager.MissionComplete(); // raised when the victory animation ends
         }
+        EventManager.SetDifficulty(0); // the episode's last mission replayed on normal
+        EventManager.SetMission(3);
+        EventManager.MissionComplete();
+        Assert.Equal(2, LevelManager.Instance.GetDifficultyUnlocked(1)); // hard stays unlocked
         Singleton<Database>.Instance.Missions[1].HardGoldReward = -1; // mission 2 has no veteran variant
 
         var missions = new List<UIButton>();

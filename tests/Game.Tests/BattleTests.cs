@@ -183,6 +183,48 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheBossHealthPanelShowsWhileTheBossIsAfloat()
+    {
+        TestHost.NewSave();
+        UnityEngine.Random.InitState(5);
+        var player = NewBattle();
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(5, FactionType.Pirate, "Black Gull", ShipType.HMS_Draver, false, true);
+        var ui = new GameObject("BossUI").AddComponent<BossSliderUI>();
+        ui.HideObject = new GameObject("BossPanel");
+        ui.BossName = new GameObject("BossName").AddComponent<UnityEngine.UI.Text>();
+        ui.BossSlider = new GameObject("BossFill").AddComponent<UnityEngine.UI.Image>();
+        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
+        mission.PlayerSpawner = player.transform;
+        Engine.RunFrames(3);
+        var foe = UnityEngine.Object.FindObjectOfType<Enemy>();
+        foe.IsBoss = true;
+        EventManager.RegisterEnemy(foe.transform);
+        Engine.RunFrames(1);
+        Assert.Equal(1f, ui.BossSlider.fillAmount, 3);
+        Assert.True(ui.HideObject.activeSelf); // full health: the panel is up during the fight
+    }
+
+    [Fact]
+    public void EveryAddOfAFleetGetsTheSameLevelAndHull()
+    {
+        TestHost.NewSave();
+        UnityEngine.Random.InitState(5);
+        var player = NewBattle();
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(55, FactionType.Pirate, "Black Gull", false, true);
+        Assert.Equal(2, PlayerData.CurrentEnemy.Adds.Length); // level 52-57: a main ship and two adds
+        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
+        mission.PlayerSpawner = player.transform;
+        Engine.RunFrames(3);
+
+        var ships = mission.DynamicDestructibles.DestructibleItems;
+        Assert.Equal(3, ships.Length);
+        var first = ships[1].GetComponent<EnemyHealth>();
+        var second = ships[2].GetComponent<EnemyHealth>();
+        Assert.Equal(ships[1].GetComponent<Enemy>().Level, ships[2].GetComponent<Enemy>().Level);
+        Assert.Equal(first.StartHealth, second.StartHealth, 3); // the second add is not weakened again
+    }
+
+    [Fact]
     public void SailsAndHelmDriveTheShipAndQuickTurnSwingsTheAimToThatSide()
     {
         TestHost.NewSave();
@@ -274,6 +316,12 @@ public class BattleTests
         ally.GetComponentInChildren<BehaviorEventListener>().ShipAttack(foe.transform);
         Assert.True(Engine.RunUntil(() => foeHull.lastAttacker == ally.transform, 90));
         Assert.True(foeHull.CurrentHealth < foeHull.StartHealth);
+
+        // The ally's target sinks: its guns and the shared AllyTarget move to the other foe.
+        var foe2 = NewFoe(new Vector3(-90f, 0f, 120f));
+        Engine.RunFrames(3);
+        foeHull.TakeDamage(foeHull.CurrentHealth, ProjectileType.Cannonball);
+        Assert.Same(foe2.gameObject, BehaviorDesigner.Runtime.GlobalVariables.Instance.GetVariable("AllyTarget").GetValue());
 
         // A shell on the ally turns it hostile; its sinking is reported as the ally's loss.
         Transform lost = null;

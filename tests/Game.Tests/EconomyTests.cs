@@ -244,6 +244,35 @@ public class EconomyTests
     }
 
     [Fact]
+    public void DailyCardStreakGoesOnAfterTheYearTurns()
+    {
+        Account account = Boot();
+        PlayerPrefs.SetInt("REWARDED_DAY_PREFIX", 1);
+        PlayerPrefs.SetString("LAST_REWARDED_TIME_PREFIX", new System.DateTime(System.DateTime.Now.Year - 1, 12, 31, 12, 0, 0).ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-GB")));
+        var go = new GameObject("DailyRewards");
+        go.SetActive(false);
+        var cards = new DailyCard[3];
+        for (int i = 0; i < cards.Length; i++)
+        {
+            var card = new GameObject("Card");
+            card.transform.SetParent(go.transform);
+            cards[i] = card.AddComponent<DailyCard>();
+            cards[i].CurrentButton = Child<UIButton>(cards[i].gameObject);
+            cards[i].LockedCard = new GameObject("Locked");
+        }
+        go.AddComponent<DailyRewardUI>().dailyCards = cards;
+        go.AddComponent<DailyRewardMediator>().Rewards = new[]
+        {
+            new RewardModel { Name = "Money", Amount = 100, RewardType = RewardType.Money },
+            new RewardModel { Name = "Gems", Amount = 3, RewardType = RewardType.Gems },
+            new RewardModel { Name = "Gold", Amount = 50, RewardType = RewardType.Gold },
+        };
+        go.SetActive(true);
+        Assert.Equal(2, PlayerPrefs.GetInt("REWARDED_DAY_PREFIX")); // day 2 is due: the last reward was last year
+        Assert.False(cards[1].LockedCard.activeSelf);
+    }
+
+    [Fact]
     public void AGoldPackIsPaidInGemsOnlyWhenThereAreEnough()
     {
         Account account = Boot();
@@ -481,6 +510,7 @@ public class EconomyTests
         var claim = Make<ClaimTreasureUI>("Data", data, "TreasurySlotPrefab", ChestSlot(), "SlotParent", slots, "ClaimButton", Btn(),
             "SlotsFull", new GameObject("SlotsFull"), "GemUnlockButton", Btn(), "AdUnlockButton", Btn());
         Engine.Step();
+        Assert.False(slots.GetChild(0).GetComponent<TreasurySlotItem>().OpenButton.gameObject.activeSelf); // a locked chest offers no Open
         TestHost.Tap(slots.GetChild(0).GetComponent<TreasurySlotItem>().GemUnlockButton.gameObject);
         Assert.Equal(6, account.IAPCurrency);
 

@@ -167,4 +167,20 @@ public class MapTests
         Assert.False(ally.activeSelf);
         Assert.Empty(Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.AlwaysPersue));
     }
+
+    [Fact]
+    public void StopSpawningKeepsTheSeaEmpty()
+    {
+        TestHost.NewSave();
+        UnityEngine.Random.InitState(7);
+        NewMap(out Camera cam, out MissionMapTouchPanel panel);
+        var map = NewTraffic();
+        Func<int> active = () => Array.FindAll(UnityEngine.Object.FindObjectsOfType<MapShip>(), m => m.gameObject.activeInHierarchy).Length;
+        Engine.RunFrames(240); // 8 s: the 3-6 s spawn loop has chained past its first, named link
+        map.StopSpawning();
+        int before = active();
+        Assert.True(before < 15);
+        Engine.RunFrames(600);
+        Assert.Equal(before, active());
+    }
 }

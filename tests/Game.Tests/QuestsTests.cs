@@ -226,6 +226,9 @@ public class QuestsTests
 
         TestHost.Tap(hud.Find("MainQuestAccept/Window/Accept").gameObject);
         Assert.False(button.activeSelf);
+        Singleton<EscapeHandler>.Instance.Escape(); // back key after accepting
+        Assert.True(accept.windowTween.ToggleHeader()); // the window stayed closed, so the next toggle opens it
+        accept.windowTween.ToggleHeader();
         Assert.Equal(QuestType.ReachLocation, QuestManager.MainQuest.QuestType);
         Assert.Equal(LocationID.Settlement_Havanna, QuestManager.MainQuest.LocationID);
         Assert.Equal(StoryQuestID.StoryQuest1, QuestManager.StoryQuest.StoryQuestID);
@@ -290,5 +293,23 @@ public class QuestsTests
         TestHost.Restart();
         TestHost.Boot("Database", "Account", "AchievementManager");
         Assert.Equal(today, AchievementManager.GetDailyAchievementsCondition().Select(c => c.AchievementId));
+    }
+
+    [Fact]
+    public void LogRowFollowsTheQuestItShowsAfterAnEarlierOneIsAbandoned()
+    {
+        var account = Boot();
+        QuestManager.CreateQuest(QuestType.Kill, FactionType.British, 3, 100, ItemType.None, 50);
+        QuestManager.CreateQuest(QuestType.Kill, FactionType.Spanish, 3, 100, ItemType.None, 50);
+        QuestManager.CreateQuest(QuestType.Kill, FactionType.Dutch, 3, 100, ItemType.None, 50);
+        var log = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Quests/QuestLog")).GetComponent<QuestLogUI>();
+        Engine.Step();
+        TestHost.Tap(log.questsUI[0].transform.Find("Abandon").gameObject);
+        TestHost.Tap(log.questsUI[0].transform.Find("AbandonPanel/Confirm").gameObject);
+        HubEvents.InventoryUpdated(); // the log refills its rows
+        var row = log.questsUI[1]; // the Dutch quest moved up from the third row
+        Assert.Equal(FactionType.Dutch, row.Quest.FactionType);
+        QuestManager.HandleProgression(FactionType.Dutch, 1);
+        Assert.Equal("1/3", row.transform.Find("Progress/Text").GetComponent<UnityEngine.UI.Text>().text);
     }
 }

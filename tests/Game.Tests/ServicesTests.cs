@@ -139,6 +139,19 @@ public class ServicesTests
         Assert.StartsWith("Set sail!<color", text.text);
         Singleton<EscapeHandler>.Instance.Escape();
         Assert.True(done && !panel.activeSelf);
+
+        // A dialogue chained from the completion callback keeps its own callback and back key.
+        bool chainedDone = false;
+        dialogue.OnDialogueComplete += () =>
+        {
+            dialogue.ShowDialogue(new DialogueSequence { Dialogues = new[] { new Dialogue { Text = "Aye." } } });
+            dialogue.OnDialogueComplete += () => chainedDone = true;
+        };
+        dialogue.ShowDialogue(new DialogueSequence { Dialogues = new[] { new Dialogue { Text = "First." } } });
+        Singleton<EscapeHandler>.Instance.Escape();
+        Assert.True(panel.activeSelf);
+        Singleton<EscapeHandler>.Instance.Escape();
+        Assert.True(chainedDone && !panel.activeSelf);
     }
 
     [Fact]
@@ -159,6 +172,11 @@ public class ServicesTests
         Assert.Equal(2, help.questionPanel.transform.childCount);
         TestHost.Tap(help.questionPanel.transform.GetChild(1).gameObject);
         Assert.StartsWith("In the warehouse", help.awnersPanel.text);
+
+        help.gameObject.SetActive(false); // closed and opened again
+        help.gameObject.SetActive(true);
+        Engine.Step();
+        Assert.Equal(2, help.topicPanel.transform.childCount);
     }
 
     [Fact]
@@ -326,6 +344,8 @@ public class ServicesTests
         Assert.Equal(10, scheduled.Count);
         Assert.Equal((int)TimeSpan.FromDays(2).TotalSeconds, scheduled[0].Time);
         Assert.Equal(-1, PushNotification.ScheduleLocalNotification("Too close", TimeSpan.FromDays(2).Add(TimeSpan.FromHours(1))));
+        Assert.Equal(-1, PushNotification.ScheduleLocalNotification("Too close before", TimeSpan.FromDays(2).Subtract(TimeSpan.FromHours(1))));
+        Assert.NotEqual(-1, PushNotification.ScheduleLocalNotification("Chest opened. Claim Now!", TimeSpan.FromHours(4)));
 
         TestHost.Boot("Database", "Account");
         int gold = Singleton<Account>.Instance.HardCurrencyProperty.Property;

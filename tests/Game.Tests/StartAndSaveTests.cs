@@ -88,6 +88,13 @@ public class StartAndSaveTests
         Account account = Singleton<Account>.Instance;
         account.CurrentShipId.Property = "HMS_Draver";
         Assert.Equal("El_Gigante", SecurePlayerPrefs.GetString("CurrentShipId", "El_Gigante"));
+        // A cloud load with no signed-in player reports once and keeps the session's cloud values.
+        int loads = 0;
+        WelbeVel.Cloud.CloudDatabase.OnDataLoaded += () => loads++;
+        WelbeVel.Cloud.CloudDatabase.SetInt("Probe", 5);
+        WelbeVel.Cloud.CloudDatabase.Load();
+        Assert.Equal(1, loads);
+        Assert.Equal(5, WelbeVel.Cloud.CloudDatabase.GetInt("Probe", 0));
         Engine.SendApplicationPause(true);
 
         TestHost.Restart();
