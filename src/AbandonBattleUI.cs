@@ -77,11 +77,10 @@ public class AbandonBattleUI : MonoBehaviour {
 
     protected void SetUI () {
 
-        // Despite its name this is the fee itself, not a multiplier.
-        int priceMiltiplier = CalcBribe();
+        int bribeFee = CalcBribe();
 
         // A fee of zero or less counts as paid, for example with fewer than 10 hard currency.
-        if(priceMiltiplier <= 0) {
+        if(bribeFee <= 0) {
             _bribePaid = true;
         }
 
@@ -90,7 +89,7 @@ public class AbandonBattleUI : MonoBehaviour {
             if(bribeCostText != null) {
                 // When paid, a styled 0 is shown; otherwise the fee is shown as a negative, for
                 // example 250 currency shows "-25".
-                bribeCostText.text = _bribePaid ? "<Color=#F1DAA6FF>0</Color>" : "-" + priceMiltiplier;
+                bribeCostText.text = _bribePaid ? "<Color=#F1DAA6FF>0</Color>" : "-" + bribeFee;
             }
         }
 

@@ -14,7 +14,7 @@ public class RewardManager
     private static GlobalStats gs;
 
     private static ItemType[] _availableItems;
-    public const float ThreeQuarter = 0.33333334f;
+    public const float OneThird = 0.33333334f;
 
 
     private static GlobalStats globalStats
@@ -347,7 +347,7 @@ public class RewardManager
     public static float GetCrewBonus(float value)
     {
         // Remaps a value from [1/3, 1] to [0, 1]; 1/3 gives 0 and 1 gives 1.
-        return (value - ThreeQuarter) / 0.6666666f;
+        return (value - OneThird) / 0.6666666f;
     }
 
     public static float GetSailUpgradeBoost(UpgradeSlotType slotType, string id)

@@ -178,13 +178,12 @@ namespace WelbeVel.Hub
                 if (Arrow != null)
                 {
                     RectTransform arrowRect = (RectTransform)Arrow.transform;
-                    // Holds half the bar width despite the name; the arrow spans the bar's centre
-                    // plus or minus this.
-                    float halfHeight = rect.rect.width / 2f;
+                    // The arrow spans the bar's centre plus or minus half its width.
+                    float halfWidth = rect.rect.width / 2f;
                     var pos = arrowRect.anchoredPosition3D;
                     // Clamping to 0.01..0.99 keeps the arrow just inside the bar ends, e.g. a
                     // value of 0 is drawn at 1 percent.
-                    pos.x = Mathf.Lerp(rect.anchoredPosition3D.x - halfHeight, rect.anchoredPosition3D.x + halfHeight, Mathf.Clamp(value, 0.01f, 0.99f));
+                    pos.x = Mathf.Lerp(rect.anchoredPosition3D.x - halfWidth, rect.anchoredPosition3D.x + halfWidth, Mathf.Clamp(value, 0.01f, 0.99f));
                     arrowRect.anchoredPosition3D = pos;
                 }
 
@@ -216,9 +215,9 @@ namespace WelbeVel.Hub
 
                 Vector3 pos = rect.anchoredPosition3D;
 
-                float halfHeight = rect.rect.width / 2f;
+                float halfWidth = rect.rect.width / 2f;
 
-                pos.x = Mathf.Lerp(rect.anchoredPosition3D.x - halfHeight, rect.anchoredPosition3D.x + halfHeight, (float)i / steps);
+                pos.x = Mathf.Lerp(rect.anchoredPosition3D.x - halfWidth, rect.anchoredPosition3D.x + halfWidth, (float)i / steps);
                 pos.y = 0;
                 ((RectTransform)div.transform).anchoredPosition3D = pos;
             }

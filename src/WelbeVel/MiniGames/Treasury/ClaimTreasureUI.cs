@@ -282,9 +282,8 @@ namespace WelbeVel.MiniGames.Treasury
 
         protected virtual void OnClaimButton()
         {
-            // SlotsFull returns true when a slot is free, so the claim goes ahead only if there is
-            // room.
-            if (Data.SlotsFull())
+            // The claim goes ahead only if there is room.
+            if (Data.HasFreeSlot())
             {
                 Data.TreasureSaveData.Add(_currentTreasure);
                 Data.Save();

@@ -21,7 +21,7 @@ namespace WelbeVel.MiniGames.Treasury
 	    public string SaveId = "TreasureChestData";
 	    /// <summary>
 	    /// Null until Load runs; readers such as GetSavedSlotOnlyTreasureSlots load on demand,
-	    /// while SlotsFull treats null as "no room".
+	    /// while HasFreeSlot treats null as "no room".
 	    /// </summary>
 	    public List<TreasureInfoSaveData> TreasureSaveData { get; set; }
 	    public Action OnChanged;
@@ -340,10 +340,9 @@ namespace WelbeVel.MiniGames.Treasury
 	    }
 
         /// <summary>
-        /// Despite its name this returns true while there is still room: fewer than MaxSlots
-        /// slot-only entries. OnClaimButton relies on that meaning.
+        /// True while there is still room: fewer than MaxSlots slot-only entries.
         /// </summary>
-        public virtual bool SlotsFull()
+        public virtual bool HasFreeSlot()
 	    {
 	        if (TreasureSaveData == null)
 	        {
