@@ -132,10 +132,10 @@ public class FlagShop : MonoBehaviour
             }
         }
         // Caps drawing at the total flag count so slots beyond it are never indexed.
-        int iNotMatla = CurrentFlags.Count < Icons.Length ? CurrentFlags.Count : Icons.Length;
+        int drawableIconCount = CurrentFlags.Count < Icons.Length ? CurrentFlags.Count : Icons.Length;
         for (int i = 0; i < Icons.Length; i++)
         {
-            if (i < numIconsNeeded && i < iNotMatla)
+            if (i < numIconsNeeded && i < drawableIconCount)
             {
                 bool unlock = unlocked.Contains(CurrentFlags[(currentPageIndex * Icons.Length) + i].ID);
                 string path = CurrentFlags[(currentPageIndex * Icons.Length) + i].Path;

@@ -291,9 +291,9 @@ public class LoadInScenes : Singleton<LoadInScenes>
         // random map.
         if (PlayerData.CurrentEnemy != null && PlayerData.CurrentEnemy.IsStoryQuest)
         {
-            StoryQuestProperties studd = Singleton<Database>.Instance.StoryQuestline.StoryQuestLineProperties[Singleton<Account>.Instance.CurrentStoryQuestIndex];
-            environment = studd.EnvironmentSceneName;
-            mission = studd.MissionSceneName;
+            StoryQuestProperties storyQuest = Singleton<Database>.Instance.StoryQuestline.StoryQuestLineProperties[Singleton<Account>.Instance.CurrentStoryQuestIndex];
+            environment = storyQuest.EnvironmentSceneName;
+            mission = storyQuest.MissionSceneName;
             return;
         }
 
@@ -356,10 +356,10 @@ public class LoadInScenes : Singleton<LoadInScenes>
         // when a scene name is configured.
         if (QuestManager.StoryQuest != null && QuestManager.StoryQuest.QuestType != QuestType.ReachLevel)
         {
-            StoryQuestProperties studd = Singleton<Database>.Instance.StoryQuestline.StoryQuestLineProperties[Singleton<Account>.Instance.CurrentStoryQuestIndex];
-            if (!string.IsNullOrEmpty(studd.MissionMapSceneName))
+            StoryQuestProperties storyQuest = Singleton<Database>.Instance.StoryQuestline.StoryQuestLineProperties[Singleton<Account>.Instance.CurrentStoryQuestIndex];
+            if (!string.IsNullOrEmpty(storyQuest.MissionMapSceneName))
             {
-                asyncOperators.Add(SceneManager.LoadSceneAsync(studd.MissionMapSceneName, LoadSceneMode.Additive));
+                asyncOperators.Add(SceneManager.LoadSceneAsync(storyQuest.MissionMapSceneName, LoadSceneMode.Additive));
             }
         }
         StartCoroutine(ProcessSceneLoading());
@@ -552,10 +552,10 @@ public class LoadInScenes : Singleton<LoadInScenes>
 
         if (QuestManager.StoryQuest != null && QuestManager.StoryQuest.QuestType != QuestType.ReachLevel)
         {
-            StoryQuestProperties studd = Singleton<Database>.Instance.StoryQuestline.StoryQuestLineProperties[Singleton<Account>.Instance.CurrentStoryQuestIndex];
-            if (!string.IsNullOrEmpty(studd.HubSceneName))
+            StoryQuestProperties storyQuest = Singleton<Database>.Instance.StoryQuestline.StoryQuestLineProperties[Singleton<Account>.Instance.CurrentStoryQuestIndex];
+            if (!string.IsNullOrEmpty(storyQuest.HubSceneName))
             {
-                asyncOperators.Add(SceneManager.LoadSceneAsync(studd.HubSceneName, LoadSceneMode.Additive));
+                asyncOperators.Add(SceneManager.LoadSceneAsync(storyQuest.HubSceneName, LoadSceneMode.Additive));
             }
         }
 

@@ -50,12 +50,12 @@ public class StoryAlly : Enemy
         EventManager.OnEnemyKilled += EventManager_OnEnemyKilled;
         EventManager.OnSaveAllyHealth += EventManager_OnSaveAllyHealth;
         
-        var hurr = new SharedGameObjectList();
+        var wayPoints = new SharedGameObjectList();
         // The waypoint list is shared by reference, so later edits to DestinationsHolder reach the
         // behavior tree.
-        hurr.Value = DestinationsHolder;
+        wayPoints.Value = DestinationsHolder;
         if (behaviorTree != null)
-            behaviorTree.SetVariable("WayPoint", hurr);
+            behaviorTree.SetVariable("WayPoint", wayPoints);
     }
 
     protected override void OnDestroy()

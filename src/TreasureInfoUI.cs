@@ -130,13 +130,13 @@ public class TreasureInfoUI : MonoBehaviour
 
         if (WelbeVel.Singleton<Account>.Instance.CollectedTreasures.Property.FindIndex(x => x == treasureButton.TreasureID) != -1)
         {
-            Database.TreasureQuest ttq = WelbeVel.Singleton<Database>.Instance.GetTreasureQuest(treasureButton.TreasureID);
+            Database.TreasureQuest treasureQuest = WelbeVel.Singleton<Database>.Instance.GetTreasureQuest(treasureButton.TreasureID);
 
             // Localization keys are built as "Treasure/" plus the name, with " Description" and "
             // Reward Description" suffixes; missing keys follow I2 lookup behaviour.
-            treasureTitle.text = I2.Loc.ScriptLocalization.Get("Treasure/" + ttq.TreasureData.TreasureName);
-            treasureDescription.text = I2.Loc.ScriptLocalization.Get("Treasure/" + ttq.TreasureData.TreasureName + " Description");
-            treasureRewardDescription.text = I2.Loc.ScriptLocalization.Get("Treasure/" + ttq.TreasureData.TreasureName + " Reward Description");
+            treasureTitle.text = I2.Loc.ScriptLocalization.Get("Treasure/" + treasureQuest.TreasureData.TreasureName);
+            treasureDescription.text = I2.Loc.ScriptLocalization.Get("Treasure/" + treasureQuest.TreasureData.TreasureName + " Description");
+            treasureRewardDescription.text = I2.Loc.ScriptLocalization.Get("Treasure/" + treasureQuest.TreasureData.TreasureName + " Reward Description");
             treasureSpin.SetTreasure(treasureButton.TreasureID);
             treasureSpin.gameObject.SetActive(true);
             treasureButton.TreasureFoundIcon.SetActive(true);

@@ -322,14 +322,14 @@ namespace WelbeVel.Hub
             TimeSpan difference = newResupplyTime.Subtract(lastResupplyTime);
             // Seconds left until resupply; once this is zero or below, the label shows "...". The
             // label formats hours, minutes and seconds only, so any whole days are not shown.
-            TimeSpan timerla = TimeSpan.FromSeconds(timeToResupply - difference.TotalSeconds);
-            if (timerla.TotalSeconds <= 0)
+            TimeSpan timeLeft = TimeSpan.FromSeconds(timeToResupply - difference.TotalSeconds);
+            if (timeLeft.TotalSeconds <= 0)
             {
                 ResupplyTimerText.text = "...";
             }
             else
             {
-                ResupplyTimerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timerla.Hours, timerla.Minutes, timerla.Seconds);
+                ResupplyTimerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
             }
 
             switch (TimeType)

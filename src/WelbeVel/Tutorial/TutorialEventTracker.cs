@@ -595,8 +595,8 @@ namespace WelbeVel.Tutorial
 		public void SetShipIndex()
 		{
 			// Throws if no menu has this exact Id, because Array.Find returns null.
-			MenuInfo asd = Array.Find(MenuManager.Instance.Menus, x => x.Id == "ShipYard");
-			GarageMenu garageMenu = asd.MenuRect.GetComponent<GarageMenu>();
+			MenuInfo shipYardMenu = Array.Find(MenuManager.Instance.Menus, x => x.Id == "ShipYard");
+			GarageMenu garageMenu = shipYardMenu.MenuRect.GetComponent<GarageMenu>();
 			// Raises hard currency to at least 160 and never lowers it. The garage then selects
 			// item 1 for purchase.
 			if (Singleton<Account>.Instance.HardCurrency < 160)
@@ -668,8 +668,8 @@ namespace WelbeVel.Tutorial
 		{
 			if (canTrack)
 			{
-				MenuInfo asd = Array.Find(MenuManager.Instance.Menus, x => x.Id == "Upgrades");
-				upgradeButtons = asd.MenuRect.GetComponentsInChildren<UpgradeItemUI>();
+				MenuInfo upgradesMenu = Array.Find(MenuManager.Instance.Menus, x => x.Id == "Upgrades");
+				upgradeButtons = upgradesMenu.MenuRect.GetComponentsInChildren<UpgradeItemUI>();
 
 				for (int i = 0; i < upgradeButtons.Length; i++)
 				{
