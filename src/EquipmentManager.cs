@@ -283,20 +283,19 @@ public class EquipmentManager : ItemManager
 	{
 		// The returned array always has the category's slot count; if more saved items of this
 		// type exist than slots, the copy throws.
-		int num = slotAmounts[type];
+		int slotCount = slotAmounts[type];
 		if (_equipmentSaveData == null)
 		{
 			InitEquipment();
 		}
-		int num2 = 0;
-		ItemData[] array = new ItemData[num];
-		ItemData[] array2 = Array.FindAll(_equipmentSaveData, (ItemData x) => x.Type == type);
-		num2 = array2.Length;
-		for (int i = 0; i < num2; i++)
+		ItemData[] equipped = new ItemData[slotCount];
+		ItemData[] savedOfType = Array.FindAll(_equipmentSaveData, (ItemData x) => x.Type == type);
+		int savedCount = savedOfType.Length;
+		for (int i = 0; i < savedCount; i++)
 		{
-			array[i] = array2[i];
+			equipped[i] = savedOfType[i];
 		}
-		return array;
+		return equipped;
 	}
 
 	/// <summary>
@@ -309,19 +308,19 @@ public class EquipmentManager : ItemManager
 	{
 		string[] equipment = curSaveData.Equipment;
 		List<ItemData> list = new List<ItemData>();
-		int num = equipment.Length;
+		int entryCount = equipment.Length;
 		EquipmentType equipmentType = EquipmentType.Cannon;
-		int num2 = slotAmounts[equipmentType];
-		int num3 = 0;
-		int num4 = num2;
-		for (int i = 0; i < num; i++)
+		int cannonSlots = slotAmounts[equipmentType];
+		int typeStart = 0;
+		int typeSlots = cannonSlots;
+		for (int i = 0; i < entryCount; i++)
 		{
 			string value = equipment[i];
-			if (i == num3 + num4)
+			if (i == typeStart + typeSlots)
 			{
 				equipmentType++;
-				num3 += num2;
-				slotAmounts.TryGetValue(equipmentType, out num4);
+				typeStart += cannonSlots;
+				slotAmounts.TryGetValue(equipmentType, out typeSlots);
 			}
 			ItemData item = (string.IsNullOrEmpty(value) ? NullableItemData(new ItemData(), equipmentType) : new EquipmentData(value, true));
 			list.Add(item);

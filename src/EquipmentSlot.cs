@@ -27,7 +27,7 @@ public class EquipmentSlot : ItemSlot
 
 	/// <summary>
 	/// Compares by GetValue: the green arrow means item is worth more than the current slot item,
-	/// the red arrow less. An empty slot makes num -1, showing green.
+	/// the red arrow less. An empty slot makes the difference -1, showing green.
 	/// </summary>
 	public override void SetComparison(bool state, ItemData item)
 	{
@@ -38,16 +38,16 @@ public class EquipmentSlot : ItemSlot
 			RedArrow.SetActive(value: false);
 			return;
 		}
-		int num = -1;
+		int valueDifference = -1;
 		if (CurItem != null)
 		{
-			EquipmentData equipmentData = (EquipmentData)item;
-			EquipmentData equipmentData2 = (EquipmentData)CurItem;
-			num = equipmentData2.GetValue() - equipmentData.GetValue();
+			EquipmentData comparedEquipment = (EquipmentData)item;
+			EquipmentData currentEquipment = (EquipmentData)CurItem;
+			valueDifference = currentEquipment.GetValue() - comparedEquipment.GetValue();
 		}
-		GreenArrow.SetActive((num < 0) ? true : false);
-		Equal.SetActive((num == 0) ? true : false);
-		RedArrow.SetActive((num > 0) ? true : false);
+		GreenArrow.SetActive((valueDifference < 0) ? true : false);
+		Equal.SetActive((valueDifference == 0) ? true : false);
+		RedArrow.SetActive((valueDifference > 0) ? true : false);
 	}
 
 	public override void TogglePreview(bool state, bool active)

@@ -75,18 +75,18 @@ public class EquipmentStats : MonoBehaviour
 		{
 			return;
 		}
-		string text2;
+		string label;
 		if (amount > 0f)
 		{
-			text2 = "+" + amount;
+			label = "+" + amount;
 			text.color = Color.green;
 		}
 		else
 		{
-			text2 = amount.ToString();
+			label = amount.ToString();
 			text.color = Color.red;
 		}
-		text.text = text2;
+		text.text = label;
 	}
 
 	/// <summary>
