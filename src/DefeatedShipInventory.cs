@@ -37,8 +37,8 @@ public class DefeatedShipInventory : ShipInventory
         //get all the gold...
         for(int i = 0; i < InventorySlots.Count; i++)
         {
-            // Item type 0 is taken as gold.
-            if((int)InventorySlots[i].Type == 0)
+            // ItemType.None is taken as gold.
+            if(InventorySlots[i].Type == ItemType.None)
             {
                 // Adds to any earlier reward; calling Initialize twice counts gold twice.
                 GoldReward += InventorySlots[i].CurrentAmount;
@@ -49,7 +49,7 @@ public class DefeatedShipInventory : ShipInventory
         //... and take it away from the Inventory
         for(int i = 0; i < curItems.Count; i++)
         {
-            if((int)curItems[i].Type == 0)
+            if(curItems[i].Type == ItemType.None)
             {
                 curItems.RemoveAt(i);
                 // Steps back so removing an item does not skip the next one.

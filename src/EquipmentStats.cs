@@ -141,8 +141,8 @@ public class EquipmentStats : MonoBehaviour
 				array[i] = Mathf.RoundToInt(shipUpgrade.Min * ((float)globalStats.ShipStats[i].Value / 10f));
 			}
 		}
-		// Crew base is the fixed 15 plus the ship's crew stat at index 3.
-		baseCrew = (float)(15 + array[3]);
+		// Crew base is the fixed BASE_CREW plus the ship's crew stat at index 3.
+		baseCrew = EquipmentManager.BASE_CREW + array[3];
 		num = equipment.Length;
 		for (int i = 0; i < num; i++)
 		{

@@ -271,22 +271,22 @@ namespace DaldeRio.Networking
             if (debug > 9)
                 Debug.Log("Message from:" + senderId + " message: " + BitConverter.ToString(data.Data));
 
-            if (data.Data[0] == 50) //RPC
+            if (data.Data[0] == MessageConstants.RPCCALL) //RPC
             {
                 InvokeRPC(senderId, data);
                 return;
             }
-            else if (data.Data[0] == 102) // ObjectRPC
+            else if (data.Data[0] == MessageConstants.OBJECTRPC) // ObjectRPC
             {
                 NetworkGameObjects.ObjectRPC(data);
                 return;
             }
-            else if (data.Data[0] == 25) // SyncTransform
+            else if (data.Data[0] == MessageConstants.SYNCTRANSFORM) // SyncTransform
             {
                 NetworkGameObjects.SyncTransform(data);
                 return;
             }
-            else if(data.Data[0] == 201) // Peer connected to game
+            else if(data.Data[0] == MessageConstants.CONNECTEDTOGAME) // Peer connected to game
             {
                 OnPeerConnectedToGame(senderId);
                 return;

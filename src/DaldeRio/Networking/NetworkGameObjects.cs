@@ -82,7 +82,7 @@ namespace DaldeRio.Networking
 
             if (sender != NetworkGameHandler.Instance.GetSelf().PeerId)
             {
-                if (reader.Data[0] == 100) // Spawn object
+                if (reader.Data[0] == MessageConstants.SPAWNOBJECT) // Spawn object
                 {
                     reader.ReadByte();
                     int idx = reader.ReadInt();
@@ -125,7 +125,7 @@ namespace DaldeRio.Networking
                         Debug.Log("Creating an object with ID: " + oid);
                     }
                 }
-                else if (reader.Data[0] == 101) // Destroy object
+                else if (reader.Data[0] == MessageConstants.DESTROYOBJECT) // Destroy object
                 {
                     reader.ReadByte();
                     string oid = reader.ReadString();
@@ -301,7 +301,7 @@ namespace DaldeRio.Networking
             Debug.Log("Sending Destroy object " + obj.ID + " message !");
 
             NetworkWriter writer = new NetworkWriter(32);
-            writer.Write((byte)101);
+            writer.Write(MessageConstants.DESTROYOBJECT);
             writer.Write(obj.ID);
             writer.Write(delay);
 
@@ -377,7 +377,7 @@ namespace DaldeRio.Networking
                 Debug.Log("Sending RPC:" + id + " m:" + method + " params size:" + parameters.Length);
 
             NetworkWriter writer = new NetworkWriter(256);
-            writer.Write((byte)102);
+            writer.Write(MessageConstants.OBJECTRPC);
             writer.Write(id);
             writer.Write(method);
             writer.WriteArray(parameters);
@@ -445,7 +445,7 @@ namespace DaldeRio.Networking
         public static byte[] GetSpawnMessage(GameObject prefab, string networkId, Vector3 position, Quaternion rotation)
         {
             NetworkWriter writer = new NetworkWriter(64);
-            writer.Write((byte)100);
+            writer.Write(MessageConstants.SPAWNOBJECT);
             writer.Write(_instance.networkPrefabsIndex[prefab]);
             writer.Write(networkId);
             writer.Write(position);

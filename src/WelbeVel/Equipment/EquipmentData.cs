@@ -145,20 +145,19 @@ namespace WelbeVel.Equipment
             }
 
             // Weight of types
-            int itemType = (int)type != 0 ? (int)type : UnityEngine.Random.Range(1, 4);
+            int itemType = type != EquipmentType.NotAnEquip ? (int)type : UnityEngine.Random.Range(1, 4);
 
-            float[] array;
-            if (itemType != 3)
+            float[] weightOfType;
+            if (itemType != (int)EquipmentType.Hull)
             {
-                // Type 3 gets four weights, the others two; the weights always add up to 1.
-                array = new float[2];
+                // Hull gets four weights, the others two; the weights always add up to 1.
+                weightOfType = new float[2];
             }
             else
             {
-                array = new float[4];
+                weightOfType = new float[4];
             }
 
-            float[] weightOfType = array;
             int length = weightOfType.Length;
             float roundedTotalValue = 1f;
 
