@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J01: the boot as Play runs it, on a fresh save folder, then again on the same folder.
+// The boot as Play runs it, on a fresh save folder, then again on the same folder.
 public class BootTests
 {
     [Fact]

@@ -21,7 +21,7 @@ using Xunit;
 using GemRewardState = WelbeVel.GemMine.RewardState;
 using RewardState = WelbeVel.DailyReward.RewardState;
 
-// Jobs J22-J31: repair, equipment shop, gem mine, daily rewards, wheel, chests, store, ads, power-ups, Christmas gift.
+// Repair, equipment shop, gem mine, daily rewards, wheel, chests, store, ads, power-ups, Christmas gift.
 public class EconomyTests
 {
     // The boot managers the economy screens reach: database and account on a fresh save, and a menu manager
