@@ -282,7 +282,7 @@ public class Fireable : MonoBehaviour
 
     protected virtual GameObject SpawnProjectile()
     {
-        GameObject projectile = (GameObject)Object.Instantiate(shell, transform.position + (Vector3.up * 10), Quaternion.identity);
+        GameObject projectile = Object.Instantiate(shell, transform.position + (Vector3.up * 10), Quaternion.identity);
         SetLayer(projectile);
         return projectile;
     }

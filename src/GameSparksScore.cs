@@ -142,13 +142,13 @@ public class GameSparksScore : IScore
 		GSData playerEntry = (GSData)response.JSONData[GameSparksLeaderboard.LEADERBOARD_NAME];
 		value = (playerEntry.GetInt(KEY_SKILL_ATTRIBUTE)).GetValueOrDefault(0);
 		// Fields missing from the entry fall back to 0, or to the file time epoch for the date.
-		rank = (int)playerEntry.GetInt("rank").GetValueOrDefault(0);
+		rank = playerEntry.GetInt("rank").GetValueOrDefault(0);
 		userID = playerEntry.GetString("userId");
 		date = playerEntry.GetDate("when").GetValueOrDefault(DateTime.FromFileTime(0));
 		leaderboardID = GameSparksLeaderboard.LEADERBOARD_NAME;
 
 		// League data comes from script data, not from the entry itself.
-		league = (int)response.ScriptData.GetInt(KEY_LEAGUE).GetValueOrDefault(0);
+		league = response.ScriptData.GetInt(KEY_LEAGUE).GetValueOrDefault(0);
 		leagueName = response.ScriptData.GetString(KEY_LEAGUE_NAME);
 	}
 }

@@ -149,7 +149,7 @@ public class HeaderUI : MonoBehaviour
 			totalPercent += commander.GetAverageBoosts();
 		}
 
-		return (int)Mathf.RoundToInt((totalPercent / 3f) * 100);
+		return Mathf.RoundToInt((totalPercent / 3f) * 100);
 	}
 
 	protected void SetCommanderStats()

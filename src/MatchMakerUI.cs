@@ -154,7 +154,7 @@ public class MatchMakerUI : NetworkMenuHandler
     public void Save()
     {
         // Stores a fixed value of 2 under "SavedShip", and Query reads that same key back.
-        GameSparksDatabase.SaveValue("SavedShip", (int)2);
+        GameSparksDatabase.SaveValue("SavedShip", 2);
     }
 
     public void Query()

@@ -99,7 +99,7 @@ public class MissionDescriptions : MonoBehaviour {
         int gold;
 
         mission.GetReward(LoadInScenes.Instance.Difficulty, out reward, out gold);
-        if (LevelManager.IsLevelCompleted(item, (int)LoadInScenes.Instance.Difficulty))
+        if (LevelManager.IsLevelCompleted(item, LoadInScenes.Instance.Difficulty))
         {
             // We finished the level already, we only get half money
             reward = reward / 2;

@@ -214,7 +214,7 @@ public class MissionFinishUI: MonoBehaviour {
                             continue;
                         }
 
-                        Transform _slot = (Instantiate(SlotPrefab) as GameObject).transform;
+                        Transform _slot = Instantiate(SlotPrefab).transform;
                         _slot.SetParent(Container);
                         _slot.localScale = Vector3.one;
                         InventorySlot slot = _slot.GetComponent<InventorySlot>();

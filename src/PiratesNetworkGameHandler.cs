@@ -658,8 +658,8 @@ public class PiratesNetworkGameHandler : DaldeRio.Networking.NetworkGameHandler
         long hostMatchStart = (long)_packet.Data.GetLong(1);
         // Remaining time equals match length minus the time since the server start. Example:
         // 300000 minus 45000 elapsed gives 255 seconds.
-        long timeElapsed = (long)(hostMatchStart - serverStartTime);
-        long hostMatchTime = (long)(serverMatchTime - timeElapsed);
+        long timeElapsed = hostMatchStart - serverStartTime;
+        long hostMatchTime = serverMatchTime - timeElapsed;
 
         EventManager.NetworkMatchTimeLeftUpdated((int)(hostMatchTime / 1000));
     }

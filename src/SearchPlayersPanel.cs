@@ -121,7 +121,7 @@ public class SearchPlayersPanel : MonoBehaviour
 
         foreach (SearchPlayersItem item in data.players)
         {
-            SearchPlayersPanelItem panelItem = Instantiate(itemTemplate, itemContainer) as SearchPlayersPanelItem;
+            SearchPlayersPanelItem panelItem = Instantiate(itemTemplate, itemContainer);
             panelItem.Init(item);
             panelItem.gameObject.SetActive(true);
         }

@@ -86,7 +86,7 @@ namespace PathologicalGames
             }
             else
             {
-                GameObject go = (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity);
+                GameObject go = Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 inst = go.transform;
                 inst.SetParent(transform);
                 go.SetActive(true);

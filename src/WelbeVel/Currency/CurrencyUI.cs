@@ -114,7 +114,7 @@ namespace WelbeVel.Currency
             _currencyFX = new CurrencyAnim[MaxSpawn];
             for (int i = 0; i < MaxSpawn; i++)
             {
-                cfx = Instantiate(CurrencyFXPrefab.gameObject, cfxTransform) as GameObject;
+                cfx = Instantiate(CurrencyFXPrefab.gameObject, cfxTransform);
                 _currencyFX[i] = cfx.GetComponent<CurrencyAnim>();
                 cfx.SetActive(false);
             }

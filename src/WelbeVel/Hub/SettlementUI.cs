@@ -209,7 +209,7 @@ namespace WelbeVel.Hub
 
             for (int i = 0; i < steps; i++)
             {
-                GameObject div = Instantiate (AffinityDevidePrefab.gameObject, BarFill.transform) as GameObject;
+                GameObject div = Instantiate (AffinityDevidePrefab.gameObject, BarFill.transform);
 
                 RectTransform rect = BarFill.rectTransform;
 

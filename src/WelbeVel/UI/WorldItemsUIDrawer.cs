@@ -51,7 +51,7 @@ public class WorldItemsUIDrawer : MonoBehaviour
 		_uiObject.WorldUIObject = worldUIObject;
 		
 		// A prefab whose root has no RectTransform is never added to the list.
-		_uiObject.UIRect = (Instantiate(worldUIObject.UIPrefab, transform) as GameObject).transform as RectTransform;
+		_uiObject.UIRect = Instantiate(worldUIObject.UIPrefab, transform).transform as RectTransform;
 
 		if (_uiObject.UIRect == null)
 		{

@@ -151,7 +151,7 @@ namespace WelbeVel.IAP.UI
         {
             // Instantiating under SpawnParent puts the button in the layout; its rect is reset
             // next so it fills the parent.
-            GameObject go = Instantiate(Prefab.gameObject, SpawnParent) as GameObject;
+            GameObject go = Instantiate(Prefab.gameObject, SpawnParent);
             go.name = product.ID;
             RectTransform rt = (RectTransform)go.transform;
 

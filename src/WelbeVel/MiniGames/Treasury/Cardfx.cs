@@ -55,7 +55,7 @@ namespace WelbeVel.MiniGames.Treasury
             {
                 // Each card gets its own instantiated material carrying its front, back and mask
                 // sprites. This copy is destroyed in OnDestroy.
-                cardMat = Instantiate(CardImage.material) as Material;
+                cardMat = Instantiate(CardImage.material);
                 CardImage.sprite = null;
                 cardMat.SetSprite("_Mask", Mask);
                 cardMat.SetSprite("_MainTex", FrontTexture);

@@ -65,7 +65,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
           DiscountGameObject.SetActive(false);
         // An already purchased default product gets no offer and no subscriptions, only the
         // regular view.
-        if ((UnityEngine.Object) this.defaultProduct != (UnityEngine.Object) null && this.defaultProduct.IsPurchased)
+        if (this.defaultProduct != null && this.defaultProduct.IsPurchased)
         {
           this.SetSpecialOfferInformation(false);
         }
@@ -135,7 +135,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
     {
       // Calling SetButtonState(false) first drops the offer and purchase subscriptions of the
       // previous product before the switch.
-      if ((UnityEngine.Object) this.IAPProduct != (UnityEngine.Object) null)
+      if (this.IAPProduct != null)
         this.SetButtonState(false);
       this.ProductId = id;
       // An empty id only clears the button; ProductId is still set to the empty string.
@@ -145,45 +145,45 @@ namespace WelbeVel.IAP.SpecialOffers.UI
       // The cast throws if the product is not a DefaultProduct.
       this.defaultProduct = (DefaultProduct) this.IAPProduct;
       this.SetSpecialOfferInformation(false);
-      if ((UnityEngine.Object) this.IAPProduct != (UnityEngine.Object) null)
+      if (this.IAPProduct != null)
       {
         this.SetButtonInfo();
-        this.SetButtonState(!this.IAPProduct.IsPurchased && (UnityEngine.Object) this.IAPProduct != (UnityEngine.Object) null);
+        this.SetButtonState(!this.IAPProduct.IsPurchased && this.IAPProduct != null);
       }
     }
 
     private void EventManager_OnTurnOffSpecialOffers()
     {
-      if (!((UnityEngine.Object) this.gameObject != (UnityEngine.Object) null))
+      if (!(this.gameObject != null))
         return;
       this.gameObject.SetActive(false);
     }
 
     public override void SetProduct(IAPProduct product)
     {
-      if ((UnityEngine.Object) this.IAPProduct != (UnityEngine.Object) null)
+      if (this.IAPProduct != null)
         this.SetButtonState(false);
       this.ProductId = product.ID;
       this.IAPProduct = product;
       this.defaultProduct = (DefaultProduct) this.IAPProduct;
       this.SetSpecialOfferInformation(false);
-      if ((UnityEngine.Object) this.IAPProduct != (UnityEngine.Object) null)
+      if (this.IAPProduct != null)
       {
         this.SetButtonInfo();
-        this.SetButtonState(!this.IAPProduct.IsPurchased && (UnityEngine.Object) this.IAPProduct != (UnityEngine.Object) null);
+        this.SetButtonState(!this.IAPProduct.IsPurchased && this.IAPProduct != null);
       }
     }
 
     protected override void SetButtonInfo()
     {
       base.SetButtonInfo();
-      if ((UnityEngine.Object) this.defaultProduct != (UnityEngine.Object) null && (UnityEngine.Object) this.DefaultPrice != (UnityEngine.Object) null)
+      if (this.defaultProduct != null && this.DefaultPrice != null)
       {
         // The crossed out regular price is the highest price in the group, not the offer's own
         // price.
-        IAPProduct mostExpensiveIap = (IAPProduct) this.GetMostExpensiveIAP(this.defaultProduct.ProductGroup);
-        if ((UnityEngine.Object) mostExpensiveIap != (UnityEngine.Object) null && (UnityEngine.Object) this.DefaultPrice != (UnityEngine.Object) null)
-          mostExpensiveIap.GetProductMetadata((System.Action<ProductMetadata>) (meta => this.DefaultPrice.text = meta.localizedPriceString));
+        IAPProduct mostExpensiveIap = this.GetMostExpensiveIAP(this.defaultProduct.ProductGroup);
+        if (mostExpensiveIap != null && this.DefaultPrice != null)
+          mostExpensiveIap.GetProductMetadata(meta => this.DefaultPrice.text = meta.localizedPriceString);
       }
     }
 
@@ -194,12 +194,12 @@ namespace WelbeVel.IAP.SpecialOffers.UI
     protected DefaultProduct GetMostExpensiveIAP(string groupName)
     {
       IAPProduct[] productGroup = Singleton<IAPManager>.Instance.GetProductGroup(groupName);
-      DefaultProduct defaultProduct = (DefaultProduct) null;
+      DefaultProduct defaultProduct = null;
       float num = 0.0f;
       foreach (IAPProduct iapProduct in productGroup)
       {
         DefaultProduct defaultProduct1 = iapProduct as DefaultProduct;
-        if (!((UnityEngine.Object) defaultProduct1 == (UnityEngine.Object) null) && (double) defaultProduct1.Price > (double) num)
+        if (!(defaultProduct1 == null) && (double) defaultProduct1.Price > (double) num)
         {
           num = defaultProduct1.Price;
           defaultProduct = defaultProduct1;
@@ -213,17 +213,17 @@ namespace WelbeVel.IAP.SpecialOffers.UI
       IAPProduct product = specialOffer.GetProduct();
       // An offer that ends or loses its product resets the button only when it is the offer now
       // shown; other offers that end are ignored.
-      if ((UnityEngine.Object) this.currentSpecialOffer != (UnityEngine.Object) null && (UnityEngine.Object) this.currentSpecialOffer == (UnityEngine.Object) specialOffer && ((UnityEngine.Object) product == (UnityEngine.Object) null || !isSpecialOffer))
+      if (this.currentSpecialOffer != null && this.currentSpecialOffer == specialOffer && (product == null || !isSpecialOffer))
       {
-        this.IAPProduct = (IAPProduct) this.defaultProduct;
+        this.IAPProduct = this.defaultProduct;
         this.SetSpecialOfferInformation(false);
         this.SetButtonInfo();
-        this.currentSpecialOffer = (SpecialOfferBase) null;
+        this.currentSpecialOffer = null;
       }
       else
       {
         // Offers with no product group, or no default product here to match against, are ignored.
-        if ((UnityEngine.Object) product == (UnityEngine.Object) null || (UnityEngine.Object) this.defaultProduct == (UnityEngine.Object) null || !(product.ProductGroup != string.Empty))
+        if (product == null || this.defaultProduct == null || !(product.ProductGroup != string.Empty))
           return;
         if (product.ProductGroup == this.defaultProduct.ProductGroup && isSpecialOffer)
         {
@@ -248,12 +248,12 @@ namespace WelbeVel.IAP.SpecialOffers.UI
         DiscountGameObject.SetActive(isSpecialOffer);
       }
 
-      if ((UnityEngine.Object) this.TimerObject != (UnityEngine.Object) null)
+      if (this.TimerObject != null)
       {
         this.TimerObject.SetActive(isSpecialOffer);
       }
 
-      if ((UnityEngine.Object) DefaultPriceGameObject != (UnityEngine.Object) null)
+      if (DefaultPriceGameObject != null)
       {
         this.DefaultPriceGameObject.SetActive(isSpecialOffer);
       }
@@ -265,7 +265,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
       }
       else
       {
-        iapProduct = (IAPProduct) this.defaultProduct;
+        iapProduct = this.defaultProduct;
       }
 
       // This cast throws if the offer product is not a DefaultProduct.
@@ -291,7 +291,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
         string discountText = string.Empty;
 
         // The label keeps its old text when no discount can be worked out.
-        if ((UnityEngine.Object) this.DiscountText != (UnityEngine.Object) null && IAPUtility.GetSpecialOfferDiscount(this.IAPProduct, out discountText))
+        if (this.DiscountText != null && IAPUtility.GetSpecialOfferDiscount(this.IAPProduct, out discountText))
         {
           this.DiscountText.text = discountText;
         }
@@ -347,7 +347,7 @@ namespace WelbeVel.IAP.SpecialOffers.UI
 
     protected IEnumerator UpdateTimerText()
     {
-      if ((UnityEngine.Object) this.TimerText != (UnityEngine.Object) null && (UnityEngine.Object) this.currentSpecialOffer != (UnityEngine.Object) null)
+      if (this.TimerText != null && this.currentSpecialOffer != null)
       {
         // Time left, never negative: 90 seconds left shows "00:01:30". Whole days are dropped, so
         // 1 day 2 hours shows "02:00:00".
@@ -359,13 +359,13 @@ namespace WelbeVel.IAP.SpecialOffers.UI
         this.SetTimeText(this.stringBuilder.ToString());
       }
       // Realtime wait, so the countdown keeps ticking while Time.timeScale is 0.
-      yield return (object) new WaitForSecondsRealtime(1f);
+      yield return new WaitForSecondsRealtime(1f);
       this.StartCoroutine(this.updateTimerText = this.UpdateTimerText());
     }
 
     protected virtual void SetTimeText(string time)
     {
-      if (!((UnityEngine.Object) this.TimerText != (UnityEngine.Object) null))
+      if (!(this.TimerText != null))
         return;
       this.TimerText.text = time;
     }
