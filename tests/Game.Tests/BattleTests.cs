@@ -8,6 +8,15 @@ using Xunit;
 public class BattleTests
 {
     // The battle scenes' shared part: data singletons, camera, pools, the game manager and the player's ship.
+    // The map foe's battle: the mission prefab spawns the player and PlayerData.CurrentEnemy.
+    private static DynamicMission StartMission(Player player)
+    {
+        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
+        mission.PlayerSpawner = player.transform;
+        Engine.RunFrames(3);
+        return mission;
+    }
+
     private static Player NewBattle()
     {
         TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
@@ -164,9 +173,11 @@ public class BattleTests
         UnityEngine.Random.InitState(5);
         var player = NewBattle();
         PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(5, FactionType.Pirate, "Black Gull", ShipType.HMS_Draver, false, true);
-        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
-        mission.PlayerSpawner = player.transform;
-        Engine.RunFrames(3);
+        var bossUI = new GameObject("BossUI").AddComponent<BossSliderUI>();
+        bossUI.HideObject = new GameObject("BossPanel");
+        bossUI.BossName = new GameObject("BossName").AddComponent<UnityEngine.UI.Text>();
+        bossUI.BossSlider = new GameObject("BossFill").AddComponent<UnityEngine.UI.Image>();
+        var mission = StartMission(player);
 
         var foe = UnityEngine.Object.FindObjectOfType<Enemy>();
         Assert.True(Vector3.Distance(foe.transform.position, new Vector3(150f, 0f, 0f)) < 5f);
@@ -180,28 +191,13 @@ public class BattleTests
         Assert.Equal(40.1f, player.GetComponent<PlayerHealth>().StartHealth, 3); // El Gigante's base hull 40 (its data), +0.1 commander
         Assert.Equal(new[] { foe.transform }, mission.DynamicDestructibles.DestructibleItems);
         Assert.Equal(foe.transform, GameManager.Instance.Target);
-    }
 
-    [Fact]
-    public void TheBossHealthPanelShowsWhileTheBossIsAfloat()
-    {
-        TestHost.NewSave();
-        UnityEngine.Random.InitState(5);
-        var player = NewBattle();
-        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(5, FactionType.Pirate, "Black Gull", ShipType.HMS_Draver, false, true);
-        var ui = new GameObject("BossUI").AddComponent<BossSliderUI>();
-        ui.HideObject = new GameObject("BossPanel");
-        ui.BossName = new GameObject("BossName").AddComponent<UnityEngine.UI.Text>();
-        ui.BossSlider = new GameObject("BossFill").AddComponent<UnityEngine.UI.Image>();
-        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
-        mission.PlayerSpawner = player.transform;
-        Engine.RunFrames(3);
-        var foe = UnityEngine.Object.FindObjectOfType<Enemy>();
+        // A boss at full health: its health panel is up during the fight.
         foe.IsBoss = true;
         EventManager.RegisterEnemy(foe.transform);
         Engine.RunFrames(1);
-        Assert.Equal(1f, ui.BossSlider.fillAmount, 3);
-        Assert.True(ui.HideObject.activeSelf); // full health: the panel is up during the fight
+        Assert.Equal(1f, bossUI.BossSlider.fillAmount, 3);
+        Assert.True(bossUI.HideObject.activeSelf);
     }
 
     [Fact]
@@ -212,9 +208,7 @@ public class BattleTests
         var player = NewBattle();
         PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(55, FactionType.Pirate, "Black Gull", false, true);
         Assert.Equal(2, PlayerData.CurrentEnemy.Adds.Length); // level 52-57: a main ship and two adds
-        var mission = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/MissionDestroy")).GetComponent<DynamicMission>();
-        mission.PlayerSpawner = player.transform;
-        Engine.RunFrames(3);
+        var mission = StartMission(player);
 
         var ships = mission.DynamicDestructibles.DestructibleItems;
         Assert.Equal(3, ships.Length);

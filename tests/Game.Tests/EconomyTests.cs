@@ -211,10 +211,9 @@ public class EconomyTests
         Assert.Contains("day1_gold", SecurePlayerPrefs.GetString("DailyRewardsUI"));
     }
 
-    [Fact]
-    public void DailyCardClaimPaysItsRewardAndTheNextDayStaysLocked()
+    // The three-day daily reward screen (mediator, view and cards), switched on.
+    private static DailyCard[] NewDailyRewardCards()
     {
-        Account account = Boot();
         var go = new GameObject("DailyRewards");
         go.SetActive(false);
         var cards = new DailyCard[3];
@@ -234,6 +233,14 @@ public class EconomyTests
             new RewardModel { Name = "Gold", Amount = 50, RewardType = RewardType.Gold },
         };
         go.SetActive(true);
+        return cards;
+    }
+
+    [Fact]
+    public void DailyCardClaimPaysItsRewardAndTheNextDayStaysLocked()
+    {
+        Account account = Boot();
+        var cards = NewDailyRewardCards();
         Assert.False(cards[0].LockedCard.activeSelf);
         Assert.True(cards[1].LockedCard.activeSelf);
 
@@ -249,25 +256,7 @@ public class EconomyTests
         Account account = Boot();
         PlayerPrefs.SetInt("REWARDED_DAY_PREFIX", 1);
         PlayerPrefs.SetString("LAST_REWARDED_TIME_PREFIX", new System.DateTime(System.DateTime.Now.Year - 1, 12, 31, 12, 0, 0).ToString(System.Globalization.CultureInfo.CreateSpecificCulture("en-GB")));
-        var go = new GameObject("DailyRewards");
-        go.SetActive(false);
-        var cards = new DailyCard[3];
-        for (int i = 0; i < cards.Length; i++)
-        {
-            var card = new GameObject("Card");
-            card.transform.SetParent(go.transform);
-            cards[i] = card.AddComponent<DailyCard>();
-            cards[i].CurrentButton = Child<UIButton>(cards[i].gameObject);
-            cards[i].LockedCard = new GameObject("Locked");
-        }
-        go.AddComponent<DailyRewardUI>().dailyCards = cards;
-        go.AddComponent<DailyRewardMediator>().Rewards = new[]
-        {
-            new RewardModel { Name = "Money", Amount = 100, RewardType = RewardType.Money },
-            new RewardModel { Name = "Gems", Amount = 3, RewardType = RewardType.Gems },
-            new RewardModel { Name = "Gold", Amount = 50, RewardType = RewardType.Gold },
-        };
-        go.SetActive(true);
+        var cards = NewDailyRewardCards();
         Assert.Equal(2, PlayerPrefs.GetInt("REWARDED_DAY_PREFIX")); // day 2 is due: the last reward was last year
         Assert.False(cards[1].LockedCard.activeSelf);
     }
