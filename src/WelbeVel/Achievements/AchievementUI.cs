@@ -30,6 +30,8 @@ namespace WelbeVel.Achievements
 		/// Rows are pooled by position; a slot is rebuilt when its prefab or parent changes.
 		/// </summary>
 		protected List<AchievementItemInfo> _achievementItems = new List<AchievementItemInfo>();
+		// The achievement each row shows, by row index across all tabs.
+		private readonly List<ResourceAchievementData> _rowAchievements = new List<ResourceAchievementData>();
 
 		protected AchievementItemUI GetAchievemenItem(int index, AchievementItemUI prefab, Transform parent)
 		{
@@ -118,6 +120,7 @@ namespace WelbeVel.Achievements
 		{
 
 			int index = 0;
+			_rowAchievements.Clear();
 
 			for (int i = 0; i < _achievementTab.Length; i++)
 			{
@@ -150,6 +153,7 @@ namespace WelbeVel.Achievements
 					}
 
 					var item = GetAchievemenItem(index, AchievementPrefab, Content);
+					_rowAchievements.Add(player);
 					// Refresh before reading the state so the completed, claimable and in-progress
 					// checks see current values.
 					condition.RefreshCondition();
@@ -203,14 +207,12 @@ namespace WelbeVel.Achievements
 
 			var achievementItem = _achievementItems[index];
 			// The click index runs across all tabs, matching the order rows were filled.
-			int tabIndex;
-			int achievementIndex;
-			if (!FindAchievementSlot(index, out tabIndex, out achievementIndex))
+			if (index >= _rowAchievements.Count)
 			{
 				_lockClaimButton = false;
 				return;
 			}
-			var achievement = _achievementTab[tabIndex].Achievements[achievementIndex];
+			var achievement = _rowAchievements[index];
 			var condition = AchievementManager.GetAchievementCondition(achievement.Value.AchievementId);
 
 			if (condition.CanClaim())
@@ -227,41 +229,6 @@ namespace WelbeVel.Achievements
 				// Releases the lock immediately when nothing can be claimed.
 				_lockClaimButton = false;
 			}
-		}
-
-		private bool FindAchievementSlot(int index, out int tabIndex, out int achievementIndex)
-		{
-			int count = 0;
-			for (int i = 0; i < _achievementTab.Length; i++)
-			{
-				var tab = _achievementTab[i];
-				if (tab == null)
-				{
-					continue;
-				}
-
-				for (int j = 0; j < tab.Achievements.Length; j++)
-				{
-					var player = tab.Achievements[j];
-					if (player == null || AchievementManager.GetAchievementCondition(player.Value.AchievementId) == null)
-					{
-						break;
-					}
-
-					if (count == index)
-					{
-						tabIndex = i;
-						achievementIndex = j;
-						return true;
-					}
-
-					count++;
-				}
-			}
-
-			tabIndex = 0;
-			achievementIndex = 0;
-			return false;
 		}
 
 	}
