@@ -22,7 +22,6 @@ public class Looting : MonoBehaviour
 
     private InventoryItem[] remainingItems;
     private InventoryItem bonusLoot;
-    private bool bonusClaimed;
     private int enemyAmount;
 
     /// <summary>
@@ -69,8 +68,6 @@ public class Looting : MonoBehaviour
         // The bonus is taken from PlayerData and cleared so it is only given to this looting.
         PlayerData.BonusLoot = null;
 
-        bonusClaimed = bonusLoot == null;
-
         // PowerUps
         EventManager.OnRequestObtainedLoot += GetObtainedLoot;
     }
@@ -91,7 +88,6 @@ public class Looting : MonoBehaviour
         if (bonusLoot != null)
         {
             remainingItems[remainingItems.Length - 1] = bonusLoot;
-            bonusClaimed = true;
         }
     }
 
