@@ -49,11 +49,7 @@ public class AudioSequencePlayer : MonoBehaviour
 	public void Stop()
 	{
 		PlayIndex = 0;
-		if (checkTimeRoutine != null)
-		{
-			StopCoroutine(checkTimeRoutine);
-			checkTimeRoutine = null;
-		}
+		StopCheckTime();
 		source.Stop();
 	}
 
@@ -64,11 +60,7 @@ public class AudioSequencePlayer : MonoBehaviour
 
 		source.clip = playData.Clip;
 
-		if (checkTimeRoutine != null)
-		{
-			StopCoroutine(checkTimeRoutine);
-			checkTimeRoutine = null;
-		}
+		StopCheckTime();
 
 		// A negative EndFrame waits for the full clip length; a looping entry never advances.
 		if (!playData.Loop && playData.EndFrame < 0f)
@@ -89,6 +81,16 @@ public class AudioSequencePlayer : MonoBehaviour
 		// Restores volume after a previous FadeOut.
 		source.volume = 1;
 
+	}
+
+	// Stops the wait for the current entry's end, so a restarted sequence does not advance twice.
+	private void StopCheckTime()
+	{
+		if (checkTimeRoutine != null)
+		{
+			StopCoroutine(checkTimeRoutine);
+			checkTimeRoutine = null;
+		}
 	}
 
 	IEnumerator CheckTime()
