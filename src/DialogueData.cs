@@ -48,8 +48,8 @@ public class DialogueData : ScriptableObject
                         // Like the no-match branch below, name and sprite are set only when the
                         // character was found.
                         if(character != null){
-                        dialogue.Name = character.Name;
-                        dialogue.Sprite = character.Sprite;
+                            dialogue.Name = character.Name;
+                            dialogue.Sprite = character.Sprite;
                         }
 
                         dialogue.Text = WordsReplace(match.Value, wordReplace);
