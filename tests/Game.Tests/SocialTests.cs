@@ -42,6 +42,17 @@ public class SocialTests
         Assert.Equal(2.5f, r.ReadFloat());
         Assert.Equal(new Vector3(1f, -2f, 3.5f), r.ReadVector3());
         Assert.Equal(new object[] { "id", 7, 1.25f, 9L, (byte)3, Vector3.up }, r.ReadArray());
+
+        // Two synced values of one player: a message for the second reaches it past the first.
+        TestHost.Restart();
+        var speed = new SyncFloat(10, "p2", false);
+        var heading = new SyncFloat(11, "p2", false);
+        var m = new NetworkWriter(8);
+        m.Write((byte)11);
+        m.Write(90f);
+        NetworkGameHandler.OnMessageReceived("p2", new NetworkReader(m.ToArray()));
+        Assert.Equal(90f, heading.Value);
+        Assert.Equal(0f, speed.Value);
     }
 
     [Fact]

@@ -53,11 +53,10 @@ namespace DaldeRio.Networking
         }
 
 		protected void OnMessageReceived(string senderID, NetworkReader reader) {
-			// The message ID byte is consumed here for every message. A subscriber that does not
-			// match still advances the shared reader.
-			byte msgID = reader.ReadByte();
-
-			if (msgID == MessageID && senderID == PlayerID) {
+			// The reader is shared by every subscriber, so the message ID byte is only peeked at
+			// and is consumed by the matching one alone.
+			if (reader.Data[0] == MessageID && senderID == PlayerID) {
+				reader.ReadByte();
 				ReceiveBytes(reader);
 
 				if (OnValueChanged != null) {
