@@ -72,10 +72,7 @@ public class ShootingTutorial : UIPageSequence
 
         if (repairAmount <= 0)
         {
-            // Repair is only granted here when torpedo was also empty; otherwise RepairWasEmtpy is
-            // set but the stock stays at zero until ShowHealth's repair step.
-            if(torpedoWasEmpty)
-                WelbeVel.Singleton<Account>.Instance.SpecialPowerAmounts.Property[SpecialType.Repair] = 1;
+            WelbeVel.Singleton<Account>.Instance.SpecialPowerAmounts.Property[SpecialType.Repair] = 1;
 
             RepairWasEmtpy = true;
         }

@@ -560,11 +560,14 @@ public class BattleOutcomeTests
         return powers;
     }
 
-    [Fact]
-    public void ShootingTutorialWalksFireTargetKillSpecialsAndRepairAndTakesBackTheLentCharges()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(2)] // own torpedoes, no repair kit: the repair step still gets one
+    public void ShootingTutorialWalksFireTargetKillSpecialsAndRepairAndTakesBackTheLentCharges(int torpedoes)
     {
         TestHost.NewSave();
         TestHost.Boot("Database", "Account", "LoadInScenes", "PowerUpsManager");
+        Singleton<Account>.Instance.SpecialPowerAmounts.Property[SpecialType.Torpedo] = torpedoes;
         TestHost.Add<SpawnManager>();
         TestHost.Add<GameManager>().EnemyDestroyedEffect = new GameObject("Fire");
         var hull = NewTutorialShip().GetComponent<PlayerHealth>();
@@ -580,7 +583,7 @@ public class BattleOutcomeTests
         var account = Singleton<Account>.Instance;
         Engine.RunFrames(5);
         Assert.Equal(800f, hull.StartHealth); // the tutorial ship's own upgrade values
-        Assert.Equal(1, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]); // lent for the lesson
+        Assert.Equal(Math.Max(torpedoes, 1), account.SpecialPowerAmounts.Property[SpecialType.Torpedo]); // lent for the lesson
 
         EventManager.FireInput(); // the fire button
         Assert.True(tutorial.Pages[1].activeSelf);
@@ -600,7 +603,7 @@ public class BattleOutcomeTests
         MissionEvents.OnExternalCompleteMission -= done;
         UnityEngine.Object.Destroy(holder);
         Engine.Step();
-        Assert.Equal(0, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
+        Assert.Equal(torpedoes, account.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
         Assert.Equal(0, account.SpecialPowerAmounts.Property[SpecialType.Repair]);
     }
 }
