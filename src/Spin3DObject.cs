@@ -57,8 +57,8 @@ public class Spin3DObject : MonoBehaviour {
     {
         tweenComplete = false;
         doSpin = true;
-        // Entries with no Object are built from the product: ships from the database prefab, then
-        // cloned under the pivot and hidden.
+        // Entries with no Object are built from the product: ships from the database prefab, chests
+        // from their chest's mesh, then cloned under the pivot and hidden.
         for (int i = 0; i < spinObjects.Length; i++)
         {
             if (spinObjects[i].Object != null)
@@ -76,7 +76,7 @@ public class Spin3DObject : MonoBehaviour {
                 {
                     var product = (TreasureChestProduct) spinObjects[i].Product;
 
-                    spinObjects[i].Object.SetActive(false);
+                    spinObjects[i].Object = Singleton<Database>.Instance.GlobalTreasuryItems.GetTreasureChest(product.Treasures[0].Name).MeshPrefab;
                 }
                 GameObject temp = Instantiate(spinObjects[i].Object, rotationPivot.position, Quaternion.identity, rotationPivot);
                 spinObjects[i].Object = temp;
@@ -136,13 +136,13 @@ public class Spin3DObject : MonoBehaviour {
             // These are overwritten each pass, so only the last entry's DoSpin counts after Start.
             tweenComplete = !spinObjects[i].DoSpin;
             doSpin = spinObjects[i].DoSpin;
+        }
 
-            // A product requested before Start is applied once here.
-            if (ShowStartProduct)
-            {
-                Show3DObject(StartProduct);
-                ShowStartProduct = false;
-            }
+        // A product requested before Start is applied once here, after every object is built.
+        if (ShowStartProduct)
+        {
+            Show3DObject(StartProduct);
+            ShowStartProduct = false;
         }
     }
 

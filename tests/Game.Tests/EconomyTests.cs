@@ -684,5 +684,26 @@ public class EconomyTests
         TestHost.Tap(info.PurchaseBtn.gameObject);
         Engine.RunFrames(5);
         Assert.Equal(new[] { "gems_small", "ship_charlatans_lust" }, asked);
+
+        // The preview turntable: a chest entry is built from its chest's mesh, and a product asked
+        // for before the turntable starts is the only one shown.
+        System.Type entryType = typeof(Spin3DObject).GetNestedType("SpinObject", BindingFlags.NonPublic);
+        System.Array entries = System.Array.CreateInstance(entryType, 2);
+        var ship = new GameObject("Ship");
+        object[] products = { store.GetProduct("chest_golden"), store.GetProduct("ship_charlatans_lust") };
+        for (int i = 0; i < 2; i++)
+        {
+            entries.SetValue(System.Activator.CreateInstance(entryType), i);
+            Set(entries.GetValue(i), "Product", products[i]);
+        }
+        Set(entries.GetValue(0), "isChest", true);
+        Set(entries.GetValue(1), "Object", ship);
+        var pivot = new GameObject("Pivot").transform;
+        var turntable = Make<Spin3DObject>("rotationPivot", pivot, "spinObjects", entries, "SpinTweens", new DG.Tweening.DOTweenAnimation[0]);
+        turntable.Show3DObject(store.GetProduct("chest_golden"));
+        Engine.Step();
+        Assert.Equal("Golden(Clone)", pivot.GetChild(0).name);
+        Assert.True(pivot.GetChild(0).gameObject.activeSelf);
+        Assert.False(ship.activeSelf);
     }
 }
