@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using WelbeVel;
 using WelbeVel.Garage;
 using WelbeVel.Hub;
+using WelbeVel.TimeTools;
 using WelbeVel.UI;
 using Xunit;
 
@@ -360,6 +361,16 @@ public class HubTests
         Assert.True(Engine.RunUntil(() => data.GetLevel() == 1, 70 * 30));
         Assert.Equal(275, account.WarehouseStackSize.Property);
         Assert.Equal("Storehouse(Clone)", building.transform.GetChild(0).name);
+
+        // The next build finishes while the game is closed: the level is up as soon as it starts.
+        TestHost.Restart();
+        data = Resources.Load<MenuBaseData>("Hub/Warehouse");
+        data.SaveData.NextUpgradeLevel = 2;
+        data.SaveData.UpgradeTime = ProtectedTime.GetUTCTime().AddSeconds(-700).Ticks;
+        data.Save();
+        SecurePlayerPrefs.Save();
+        TestHost.Restart();
+        Assert.Equal(2, Resources.Load<MenuBaseData>("Hub/Warehouse").GetLevel());
     }
 
     [Fact]

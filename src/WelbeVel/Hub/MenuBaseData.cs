@@ -71,10 +71,10 @@ namespace WelbeVel.Hub
 
         public virtual void Load()
         {
-            // Runs before SaveData is loaded, so it does nothing here.
-            CheckUpgrade();
             // Missing or unreadable save data falls back to a fresh save at level 0.
             SaveData = SerializeToString.XmlDeserializeFromString<MenuSaveData>(SecurePlayerPrefs.GetString(SaveId, string.Empty)) ?? new MenuSaveData();
+            // An upgrade whose build time passed while the game was closed completes here.
+            CheckUpgrade();
             OnUpdateEvent();
         }
 
