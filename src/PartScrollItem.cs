@@ -30,13 +30,15 @@ public class PartScrollItem : MenuPart<ItemData>
         base.OnPointerDown(eventData);
 
         pointerDown = true;
+        escapeCanceled = false;
 
         // if the user drags or scrolls, this becomes a drag event
         // if not and we get OnPointerUp, this becomes a select
         StartCoroutine(SetDraggedPosition(eventData));
 
         // Escape while the pointer is held cancels the press. It runs OnPointerUp with the escape
-        // flag set, so the press neither selects nor deselects. It is unregistered in OnPointerUp.
+        // flag set, so neither it nor the real pointer up selects or deselects. It is unregistered
+        // in OnPointerUp, and the flag is cleared by the next press.
         Singleton<EscapeHandler>.Instance.Register((int)EscapableMenu.DragMenu, () =>
         {
             escapeCanceled = true;
@@ -61,8 +63,7 @@ public class PartScrollItem : MenuPart<ItemData>
         }
         else if (escapeCanceled)
         {
-            // The flag is cleared so the next tap toggles selection again.
-            escapeCanceled = false;
+            // The press was cancelled: no toggle, also on the real pointer up that follows.
         }
         else  // we didn't drag, but tapped
         {

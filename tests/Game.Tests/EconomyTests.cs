@@ -589,6 +589,12 @@ public class EconomyTests
         Engine.Step();
         var items = screen.Find("Scroll").GetComponentsInChildren<PartScrollItem>();
         Assert.Equal(2, items.Length);
+        // A press cancelled with the back key selects nothing, also when the finger lifts.
+        var press = new UnityEngine.EventSystems.PointerEventData(null);
+        items[0].OnPointerDown(press);
+        Singleton<EscapeHandler>.Instance.Escape();
+        items[0].OnPointerUp(press);
+        Assert.False(items[0].IsSelected);
         TestHost.Tap(items[0].gameObject);
         TestHost.Tap(screen.Find("Inspector/Equip").gameObject);
         var cannon = (EquipmentData)screen.Find("Cannons").GetComponentInChildren<EquipmentSlot>().CurItem;
