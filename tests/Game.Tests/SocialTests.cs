@@ -67,6 +67,8 @@ public class SocialTests
         Assert.True(Saved("first_blood").Completed);
         Assert.Equal(100, Saved("first_blood").Progress);
         Assert.Equal(2, Saved("sea_wolf").Progress);
+        SocialStatsManager.Instance.UnlockAchievement("sea_wolf");
+        Assert.Equal(1f, SocialStatsManager.Instance.GetProgressRatio("sea_wolf"));
     }
 
     private static SocialButton Button(SocialButton.SocalType type)

@@ -288,13 +288,14 @@ namespace WelbeVel.SocialPlatforms {
 
             var achievements = achievementProps.Where((x) => { return x.Value.Collection == collectionName; });
             foreach (var achievement in achievements) {
-                DispatchProgress(achievement.Value.Name, 0, AddZero);
+                DispatchProgress(achievement.Value.Name, int.MaxValue, OverrideProgress);
             }
             SaveData();
         }
 
         public void UnlockAchievement(string name) {
-            DispatchProgress(name, 0, AddZero);
+            // Validate brings the value down to the goal.
+            DispatchProgress(name, int.MaxValue, OverrideProgress);
         }
 
         /// <summary>
