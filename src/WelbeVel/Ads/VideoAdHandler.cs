@@ -37,8 +37,7 @@ namespace WelbeVel.Ads
 			callBack = onComplete;
 			failedCallback = onFail;
 
-			// Handlers are added on every call, and each one removes only its own event. Without a
-			// failure the failed handler stays subscribed, so repeated calls can stack it.
+			// Handlers are added on every call, and whichever result comes removes both.
 			AAdsHandler.Instance.OnRewardedVideoAdResultComplete += OnVideoCompleted;
 			AAdsHandler.Instance.OnRewardedVideoAdShowFailed += OnVideoFailed;
 
@@ -73,6 +72,7 @@ namespace WelbeVel.Ads
 			startCallback = null;
 
 			AAdsHandler.Instance.OnRewardedVideoAdResultComplete -= OnVideoCompleted;
+			AAdsHandler.Instance.OnRewardedVideoAdShowFailed -= OnVideoFailed;
 			AAdsHandler.Instance.OnRewardedVideoAdShow -= OnStartCallback;
 
 			// A new ad is preloaded right after each result so the next request can find one
@@ -112,6 +112,7 @@ namespace WelbeVel.Ads
 			}
 
 			AAdsHandler.Instance.OnRewardedVideoAdShowFailed -= OnVideoFailed;
+			AAdsHandler.Instance.OnRewardedVideoAdResultComplete -= OnVideoCompleted;
 			AAdsHandler.Instance.OnRewardedVideoAdShow -= OnStartCallback;
 
 			AAdsHandler.Instance.PreloadRewardedVideoAd ();
