@@ -78,7 +78,8 @@ namespace WelbeVel.TimeTools
                     _lastTimeChecked = _utcTime;
                 });
             }
-            _lastServerTimeResult = new ServerTimeResult(_cachedServerTime, succesState, _utcTime, _tamperedWithTime);
+            // A failed query carries the default time, as ServerTimeResult.ServerTime promises.
+            _lastServerTimeResult = new ServerTimeResult(succesState ? _cachedServerTime : new DateTime(), succesState, _utcTime, _tamperedWithTime);
             SendCallback(callback, _lastServerTimeResult);
         }
 
