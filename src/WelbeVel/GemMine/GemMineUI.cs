@@ -90,8 +90,8 @@ namespace WelbeVel.GemMine {
 
 			_gemMineSaveData = GemMineSaveData.Load();
 			
-			// Built with the serialized MaxHours; MenuUpdate rebuilds it once MaxHours has been
-			// read from the menu tab.
+			// Built with the serialized MaxHours; MenuUpdate rebuilds it and gives it the menu tab's
+			// MaxHours.
 			_timeInfo = new TimeInfo(_gemMineSaveData.Time, MaxHours);
 
 			_product = Singleton<IAPManager>.Instance.GetProduct(ProductId);
@@ -246,6 +246,7 @@ namespace WelbeVel.GemMine {
 			// Gem count and duration come from the menu tab, overriding the serialized values.
 			MaxGems = _gemMineTab.GemAmount;
 			MaxHours = _gemMineTab.MaxHours;
+			_timeInfo.MaxHours = MaxHours;
 			_currentPos = 0;
 
 			if (_product.IsPurchased) {
