@@ -72,6 +72,7 @@ namespace WelbeVel.GemMine {
 			} catch (Exception e) {
 				Debug.LogError("GemMineIAPReward Error:" + e);
 			}
+			ClaimGoldReward(data, UIWorldPos);
 
 			DOVirtual.DelayedCall(1f, callBack.Invoke, true);
 		} // ClaimReward
