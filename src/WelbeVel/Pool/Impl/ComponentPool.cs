@@ -96,6 +96,8 @@ namespace WelbeVel.Pool.Impl
                 // Push resets and deactivates each new item before it is queued.
                 Push(ReturnNewItem());
             }
+
+            Instantiated();
         }
 
         public override IPoolableItem Pop()
@@ -128,6 +130,7 @@ namespace WelbeVel.Pool.Impl
                 }
 
                 result.Enable();
+                Popped(result);
             }
 
             // When a fixed pool is empty, a new bare item is returned. It is not parented to the
@@ -169,6 +172,7 @@ namespace WelbeVel.Pool.Impl
             item.ResetState();
             item.Disable();
             _queue.Enqueue(item);
+            Pushed(item);
         }
 
         protected override IPoolableItem ReturnNewItem()
@@ -196,6 +200,7 @@ namespace WelbeVel.Pool.Impl
             }
 
             _queue.Clear();
+            Cleaned();
         }
 
         protected override void OnDestroy()
