@@ -674,9 +674,8 @@ public class Player : PlayerShip
                 firingConeFx.SetCone(curFireDirection);
             }
 
-            // lastTarget is dereferenced here, so it must be assigned before the target first
-            // changes.
-            if (!ShowEnemyThatGotHit && lastTarget.GetComponent<EnemyHealth>())
+            // With no last target, or one that sank and was destroyed, the change is announced.
+            if (!ShowEnemyThatGotHit && (lastTarget == null || lastTarget.GetComponent<EnemyHealth>()))
             {
                 lastTarget = target;
                 EventManager.TargetChanged(target);
