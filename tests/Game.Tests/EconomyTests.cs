@@ -209,6 +209,18 @@ public class EconomyTests
         Assert.Equal(gold, account.HardCurrencyProperty.Property);
         Assert.Equal(RewardState.Locked, days[1].CurrentState);
         Assert.Contains("day1_gold", SecurePlayerPrefs.GetString("DailyRewardsUI"));
+
+        // A collected cycle is followed by the next days of the Days list (the seventh day first).
+        var shipped = Resources.Load<DailyRewardsData>("Data/DailyRewards");
+        var data = ScriptableObject.CreateInstance<DailyRewardsData>();
+        data.Days.AddRange(new[] { shipped.Days[0], shipped.Days[0], shipped.Days[0], shipped.Days[0], shipped.Days[0], shipped.Days[0], shipped.Days[1] });
+        data.RandomRewards = shipped.RandomRewards;
+        var collected = new WelbeVel.DailyReward.GeneratedRewardSaveData { id = "day1_gold", State = RewardState.Collected };
+        SecurePlayerPrefs.SetString("DailyRewardsUI", WelbeVel.Serialize.SerializeToString.JsonSerializeToString(new DailyRewardsUI.RewardsSaveData { GenerateRewards = new[] { collected } }));
+        Make<DailyRewardsUI>("DailyRewardsData", data, "CollectButtonPrefab", RewardButton(), "SpawnParent", new GameObject("Next").transform, "FinalCollectButton", RewardButton());
+        var next = WelbeVel.Serialize.SerializeToString.JsonDeserializeFromString<DailyRewardsUI.RewardsSaveData>(SecurePlayerPrefs.GetString("DailyRewardsUI"));
+        Assert.Equal(6, next.Day);
+        Assert.Equal("day2_gems", next.GenerateRewards[0].id);
     }
 
     // The three-day daily reward screen (mediator, view and cards), switched on.

@@ -14,14 +14,14 @@ namespace WelbeVel.DailyReward
         public List<RewardBase> RandomRewards = new List<RewardBase>();
 
         /// <summary>
-        /// Fixed day rewards come first, from day up to the smaller of total and Days.Count. Random
-        /// rewards then fill the list up to total entries.
+        /// Fixed day rewards come first, from day up to the smaller of day + total and Days.Count.
+        /// Random rewards then fill the list up to total entries.
         /// </summary>
         public virtual GeneratedRewardSaveData[] GenerateRewards(int day, int total)
         {
             List<GeneratedRewardSaveData> result = new List<GeneratedRewardSaveData>();
 
-            for (int i = day; i < Mathf.Min(total, Days.Count); i++)
+            for (int i = day; i < Mathf.Min(day + total, Days.Count); i++)
             {
                 if (Days[i].CanGenerateRewards())
                     result.Add(Days[i].GenerateRewards());

@@ -117,9 +117,9 @@ namespace WelbeVel.DailyReward
 
             if (allCollected)
             {
-                _saveData.GenerateRewards = DailyRewardsData.GenerateRewards(_saveData.Day, MaxDays + 1);
                 // Day moves forward one full cycle, e.g. from 0 to 6 when MaxDays is 5.
                 _saveData.Day += MaxDays + 1;
+                _saveData.GenerateRewards = DailyRewardsData.GenerateRewards(_saveData.Day, MaxDays + 1);
                 canUnlockNextReward = true;
                 _needsASave = true;
                 _showNewRewardsFx = true;

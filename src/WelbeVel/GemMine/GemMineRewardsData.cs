@@ -13,12 +13,12 @@ namespace WelbeVel.GemMine {
 
         /// <summary>
         /// This returns total entries when RandomRewards is not empty. Day rewards come first, from
-        /// index day up to total or Days.Count, skipping those that can't generate. Random picks
+        /// index day up to day + total or Days.Count, skipping those that can't generate. Random picks
         /// fill the rest.
         /// </summary>
         public virtual GeneratedRewardSaveData[] GenerateRewards(int day, int total) {
             var rewards = new List<GeneratedRewardSaveData>();
-            for (var i = day; i < Mathf.Min(total, Days.Count); i++) {
+            for (var i = day; i < Mathf.Min(day + total, Days.Count); i++) {
                 if (Days[i].CanGenerateRewards())
                     rewards.Add(Days[i].GenerateRewards());
             }
