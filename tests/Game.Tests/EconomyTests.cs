@@ -356,6 +356,14 @@ public class EconomyTests
         Assert.Equal(((HardCurrencyWheelItem)wheel.WheelItems[0]).Amount, account.HardCurrencyProperty.Property);
         Assert.Equal(2, SecurePlayerPrefs.GetInt("SpinTheWheel_SpinCount"));
         Assert.Equal(-1, SecurePlayerPrefs.GetInt("SpinTheWheel_GenerateItem"));
+
+        // The last winner keeps a third of its own chance: a one-prize wheel that it won still lands on it.
+        SecurePlayerPrefs.SetInt("SpinTheWheel_LastGenerateItem", 0);
+        DailySpin single = Wheel<DailySpin>(9);
+        TestHost.Tap(single.SpinButton.gameObject);
+        Assert.True(Engine.RunUntil(() => single.SpinCount == 1, 200));
+        Engine.RunFrames(60);
+        Assert.Equal(0, single.CurrentItem);
     }
 
     [Fact]

@@ -93,9 +93,8 @@ namespace WelbeVel.SpinTheWheel{
                 WheelItemBase WheelItem = WheelItems[i];
 
                 if(_lastGenerateItem == i){
-                    // The last winner's weight is a third of the value left over from the item
-                    // before it, e.g. 9 becomes 3.
-                    _chancesOfWinningCurrentItem = Mathf.RoundToInt(Mathf.Max(_chancesOfWinningCurrentItem / 3F, 0F));
+                    // The last winner's weight is a third of its own chance, e.g. 9 becomes 3.
+                    _chancesOfWinningCurrentItem = Mathf.RoundToInt(Mathf.Max(WheelItem.ChancesOfWinning / 3F, 0F));
                 }else{
                     _chancesOfWinningCurrentItem = (int)WheelItem.ChancesOfWinning;
                 }
@@ -118,7 +117,7 @@ namespace WelbeVel.SpinTheWheel{
                 WheelItemBase WheelItem = WheelItems[i];
 
                 if(_lastGenerateItem == i){
-                    _chancesOfWinningCurrentItem = Mathf.RoundToInt(Mathf.Max(_chancesOfWinningCurrentItem / 3F, 0F));
+                    _chancesOfWinningCurrentItem = Mathf.RoundToInt(Mathf.Max(WheelItem.ChancesOfWinning / 3F, 0F));
                 }else{
                     _chancesOfWinningCurrentItem = (int)WheelItem.ChancesOfWinning;
                 }
