@@ -38,10 +38,15 @@ namespace Firebase.RemoteConfig
             this.text = text;
         }
 
-        // An absent key answers 0; text that is not a whole number throws, as the SDK's conversion does.
+        // An absent key answers 0; text that is not a number of the asked kind throws, as the SDK's conversion does.
         public long LongValue
         {
             get { return string.IsNullOrEmpty(text) ? 0 : long.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture); }
+        }
+
+        public double DoubleValue
+        {
+            get { return string.IsNullOrEmpty(text) ? 0 : double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture); }
         }
     }
 

@@ -449,6 +449,9 @@ public class ServicesTests
         Assert.True(Engine.RunUntil(() => SecurePlayerPrefs.GetString("RemoteConfigSavedData") != string.Empty, 10));
         var saved = SerializeToString.XmlDeserializeFromString<Dictionary<string, object>>(SecurePlayerPrefs.GetString("RemoteConfigSavedData"));
         Assert.Equal(1L, saved["interstitial_ads_enabled"]);
+        // The difficulty modifier's fraction reaches the account.
+        Singleton<Account>.Instance.DynamicDifficulty = 0;
+        Assert.Equal(0.25f, Singleton<Account>.Instance.DynamicDifficultyRCO.ConfigValue);
 
         SecurePlayerPrefs.SetInt("Level", 2);
         Singleton<Account>.Instance.Load();

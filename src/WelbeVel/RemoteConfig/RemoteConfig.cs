@@ -175,15 +175,18 @@ namespace WelbeVel.RemoteConfig
                 try
                 {
                     var configValue = FirebaseRemoteConfig.GetValue(Keys[j]);
+                    // The difficulty modifier is a fraction, read by its callers as a float; every
+                    // other key holds a whole number.
+                    object value = Keys[j] == "dynamic_difficulty_modifier" ? (object)(float)configValue.DoubleValue : configValue.LongValue;
 
                     // The copy is needed because the for-loop variable is shared. Without it,
                     // every delegate would see the final j.
                     int tempJ = j;
                     // A key at 0 or below gets no handler and so never calls back, which callers
                     // treat as disabled.
-                    if (configValue.LongValue > 0)
+                    if (configValue.DoubleValue > 0)
                     {
-                        object tempValue = configValue.LongValue;
+                        object tempValue = value;
                         OnCheckKeyEnabled += delegate (string key, System.Action<object> callback)
                         {
                             if (key == Keys[tempJ])
@@ -198,7 +201,7 @@ namespace WelbeVel.RemoteConfig
                     }
 
                     if (save)
-                        configData[Keys[j]] = configValue.LongValue;
+                        configData[Keys[j]] = value;
                 }
                 catch { }
             }
