@@ -114,6 +114,10 @@ public class ServicesTests
         Assert.False(fire.activeSelf);
         TestHost.Tap(show.gameObject);
         Assert.True(fire.activeSelf);
+        // The close-current button hides whichever panel is up.
+        close.eventType = TutorialEvent.EventType.CloseCurrentTutorial;
+        TestHost.Tap(close.gameObject);
+        Assert.False(fire.activeSelf);
     }
 
     [Fact]

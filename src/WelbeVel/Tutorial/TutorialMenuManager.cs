@@ -196,10 +196,11 @@ namespace WelbeVel.Tutorial
         }
 
         /// <summary>
-        /// Only resets the time scale and reports no menu; the current panel stays visible.
+        /// Closes the current panel, resets the time scale and reports no menu.
         /// </summary>
         public virtual void CloseCurrentMenu()
         {
+            SetMenuState(currentMenu, MenuState.Close);
             Time.timeScale = resetTimeScale;
 
             MenuChanged(null);
