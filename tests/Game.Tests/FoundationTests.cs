@@ -80,6 +80,12 @@ public class FoundationTests
             TestHost.NewSave();
             Assert.False(ProtectedTime.IsTimeValid());
             Assert.True((ProtectedTime.GetUTCTime() - DateTime.UtcNow).Duration() < TimeSpan.FromMinutes(1));
+
+            // Play time carries over to the next start (the three-minute time check saves it).
+            Engine.RunFrames(5430);
+            SecurePlayerPrefs.Save();
+            TestHost.Restart();
+            Assert.InRange(ProtectedTime.GetPlayTime(), 180, 182);
         }
         finally
         {

@@ -68,6 +68,7 @@ namespace WelbeVel.TimeTools
                 }
 
                 _currentTime = new DateTime(_timeProtectorData.Time);
+                _totalPlayTime = _timeProtectorData.TotalPlayTime;
                 LoadServerTime(true);
             }
         }
@@ -77,6 +78,7 @@ namespace WelbeVel.TimeTools
             if (_timeProtectorData != null)
             {
                 _timeProtectorData.Time = _currentTime.Ticks;
+                _timeProtectorData.TotalPlayTime = _totalPlayTime + (long)Time.time;
             }
             SecurePlayerPrefs.SetString("ProtectorTimeData", SerializeToString.XmlSerializeToString(_timeProtectorData));
         }
