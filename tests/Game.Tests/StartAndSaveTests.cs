@@ -95,6 +95,10 @@ public class StartAndSaveTests
         WelbeVel.Cloud.CloudDatabase.Load();
         Assert.Equal(1, loads);
         Assert.Equal(5, WelbeVel.Cloud.CloudDatabase.GetInt("Probe", 0));
+        // Without a signed-in load the cloud save is refused, and its caller hears so.
+        bool? saved = null;
+        WelbeVel.Cloud.CloudDatabase.Save(s => saved = s);
+        Assert.False(saved);
         Engine.SendApplicationPause(true);
 
         TestHost.Restart();

@@ -162,13 +162,19 @@ namespace WelbeVel.Cloud
             if (Instance.currentData == null)
             {
                 Debug.LogWarning("Current data is empty, call the Load() function first?");
+                if (Saved != null)
+                    Saved(false);
                 return;
             }
 
             // Saving is blocked until an authenticated load has finished, so empty data cannot
-            // overwrite a cloud save.
+            // overwrite a cloud save; the caller is told that nothing was saved.
             if (_saving || !_hasLoaded)
+            {
+                if (Saved != null)
+                    Saved(false);
                 return;
+            }
 
             _saving = true;
 
