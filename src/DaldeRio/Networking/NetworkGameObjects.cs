@@ -87,6 +87,7 @@ namespace DaldeRio.Networking
                     reader.ReadByte();
                     int idx = reader.ReadInt();
                     string oid = reader.ReadString();
+                    string ownerId = reader.ReadString();
 
                     if(instantiatedObjects.ContainsKey(oid))
                     {
@@ -105,14 +106,14 @@ namespace DaldeRio.Networking
                     if (no == null)
                         no = obj.AddComponent<NetworkGameObject>();
 
-                    var p = NetworkGameHandler.Instance.GetPlayer(sender);
+                    var p = NetworkGameHandler.Instance.GetPlayer(ownerId);
                     if (p != null)
                     {
                         no.Owner = p;
                     }
                     else
                     {
-                        Debug.LogError("Owner with PeerId: [" + sender + "] who owns the ObjectId: [" + oid + "] not found in connected players, Instantiation failed, destroying object....");
+                        Debug.LogError("Owner with PeerId: [" + ownerId + "] who owns the ObjectId: [" + oid + "] not found in connected players, Instantiation failed, destroying object....");
                         Destroy(obj);
                         return;
                     }
@@ -159,7 +160,7 @@ namespace DaldeRio.Networking
 
                 var transform = obj.gameObject.transform;
 
-                var data = GetSpawnMessage(networkPrefabs[idx], oid, transform.position, transform.rotation);
+                var data = GetSpawnMessage(networkPrefabs[idx], oid, CurrentlySpawnedObejcts[oid].Owner, transform.position, transform.rotation);
                 NetworkGameHandler.SendMessageToPeer(Int32.Parse(peerID), true, data);
             }
         }
@@ -260,7 +261,7 @@ namespace DaldeRio.Networking
             nextObjectId++;
 
             byte[] spawnMessage =
-            GetSpawnMessage(prefab, id, position, rotation);
+            GetSpawnMessage(prefab, id, owner, position, rotation);
 
             _instance.objectIdAndPrefabId.Add(id, _instance.networkPrefabsIndex[prefab]);
 
@@ -442,12 +443,13 @@ namespace DaldeRio.Networking
             }
         }
 
-        public static byte[] GetSpawnMessage(GameObject prefab, string networkId, Vector3 position, Quaternion rotation)
+        public static byte[] GetSpawnMessage(GameObject prefab, string networkId, NetworkPlayer owner, Vector3 position, Quaternion rotation)
         {
             NetworkWriter writer = new NetworkWriter(64);
             writer.Write(MessageConstants.SPAWNOBJECT);
             writer.Write(_instance.networkPrefabsIndex[prefab]);
             writer.Write(networkId);
+            writer.Write(owner.PeerId);
             writer.Write(position);
             writer.Write(rotation.eulerAngles);
 
